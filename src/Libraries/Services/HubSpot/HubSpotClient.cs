@@ -1,0 +1,25 @@
+using RestSharp;
+using RestSharp.Authenticators.OAuth2;
+
+namespace velvivan.Libraries.Services.HubSpot;
+
+/// <summary>
+/// Builds a RestClient for the HubSpot API that sends the access token as a Bearer authorization
+/// header.
+/// </summary>
+public class HubSpotClient
+{
+    private const string Bearer = "Bearer";
+    private const string AccessToken = "YOUR_HUBSPOT_ACCESS_TOKEN";
+    
+    /// <summary>
+    /// Each call returns a new client. Callers create one per request.
+    /// </summary>
+    public static RestClient Create()
+    {
+        return new RestClient(new RestClientOptions("https://api.hubspot.com")
+        {
+            Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(AccessToken, Bearer)
+        });
+    }
+}

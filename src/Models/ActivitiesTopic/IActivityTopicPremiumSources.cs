@@ -1,0 +1,14 @@
+using Prism.Mvvm;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.ActivitiesTopic
+{
+	/// <summary>
+	/// Detail takes a list item and returns its full record.
+	/// </summary>
+	public interface IActivityTopicPremiumSources
+	{
+		Task<IEnumerable<ActivityTopicPremium>> Get();
+		Task<ActivityTopicPremium> Detail(ActivityTopicPremium activityTopicPremium);
+	}
+}

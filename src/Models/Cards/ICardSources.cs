@@ -1,0 +1,16 @@
+using Prism.Mvvm;
+using velvivan.Constants.Enums;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.Cards
+{
+	/// <summary>
+	/// Call InvalidateCache so that the next GetCards fetches fresh cards.
+	/// </summary>
+	public interface ICardSources
+	{
+		Task<IEnumerable<CardModel>> GetCards();
+		void InvalidateCache();
+	}
+}

@@ -1,0 +1,20 @@
+using Prism.Navigation;
+using velvivan.Libraries.Services.Version;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+using velvivan.Libraries.Services.Bot;
+using velvivan.Libraries.Services.Celebration;
+using velvivan.Constants.Enums;
+
+namespace velvivan.Models.Notification
+{
+	/// <summary>
+	/// ChangeStatus moves a notification between New, Execute and Expired.
+	/// </summary>
+	public interface IUserInAppNotificationSources
+	{
+		Task ChangeStatus(int id, NotificationStatesEnum state);
+		Task Delete(int id);
+		Task Read(int id);
+	}
+}

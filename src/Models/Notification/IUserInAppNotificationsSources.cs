@@ -1,0 +1,17 @@
+using Prism.Mvvm;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+using velvivan.Constants.Enums;
+using static velvivan.Libraries.Services.Firebase.RemoteConfigurationService;
+
+namespace velvivan.Models.Notification
+{
+    /// <summary>
+    /// Pass reload true, or call InvalidateCache, to refetch instead of using the cache.
+    /// </summary>
+    public interface IUserInAppNotificationsSources
+    {
+        Task<IEnumerable<UserInAppNotification>> Get(bool reload = false);
+        void InvalidateCache();
+    }
+}

@@ -1,0 +1,17 @@
+using Prism.Mvvm;
+using velvivan.Constants.Enums;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.Posts
+{
+	/// <summary>
+	/// GetPostTypes is synchronous and returns a local list.
+	/// </summary>
+	public interface IPostSources
+	{
+		Task<PostModel> GetPost(int postId);
+		List<PostTypeModel> GetPostTypes();
+		void InvalidateCache();
+	}
+}

@@ -1,0 +1,16 @@
+using Prism.Mvvm;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.Product
+{
+	/// <summary>
+	/// A null site means products are not filtered by site.
+	/// </summary>
+	public interface IProductSource
+	{
+		Task<IEnumerable<ProductModel>> Get(int? site = null, bool reload = false);
+
+		Task<ProductModel> RouletteSpin();
+	}
+}

@@ -1,0 +1,13 @@
+using Prism.Mvvm;
+using velvivan.Libraries.Services.Messaging;
+
+namespace velvivan.Models.Promotions
+{
+	/// <summary>
+	/// Returns whether a promotion applies to the current user.
+	/// </summary>
+	public interface IApplicableUserSource
+	{
+		Task<bool> IsApplicableAsync();
+	}
+}

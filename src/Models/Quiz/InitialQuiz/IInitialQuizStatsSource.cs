@@ -1,0 +1,15 @@
+using Prism.Mvvm;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.Quiz.InitialQuiz
+{
+	/// <summary>
+	/// Pass reload true to refetch the stats.
+	/// </summary>
+	public interface IInitialQuizStatsSource
+	{
+		Task<InitialQuizStatsModel> Get(bool reload = false);
+		void InvalidateCache();
+	}
+}

@@ -1,0 +1,15 @@
+using Prism.Mvvm;
+using System.Collections.Generic;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.SelfEvaluation
+{
+	/// <summary>
+	/// Questions and answers are scoped to one category.
+	/// </summary>
+	public interface ISelfEvaluationSources
+	{
+		Task<IEnumerable<Quiz.QuizQuestionModel>> GetQuestionsAsync(int categoryId);
+		Task SendAnswers(int categoryId, Dictionary<string, object> model);
+	}
+}

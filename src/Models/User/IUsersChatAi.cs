@@ -1,0 +1,20 @@
+using Azure.Communication.Chat;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.User
+{
+	/// <summary>
+	/// Records are keyed by the chat identity string.
+	/// </summary>
+	public interface IUsersChatAi
+	{
+		Task<UserChatAiModel> Detail(string identity);
+
+		/// <summary>
+		/// Links the identity to its chat thread.
+		/// </summary>
+		Task<UserChatAiModel> Create(string identity, string chatThreadId);
+		Task<UserChatAiModel> GetIdentity();
+	}
+}

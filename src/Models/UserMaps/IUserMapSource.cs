@@ -1,0 +1,15 @@
+using Prism.Mvvm;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.UserMaps
+{
+	/// <summary>
+	/// Gets a single user map by id.
+	/// </summary>
+	public interface IUserMapSource
+	{
+		Task<UserMapsModel> Get(int userMapId, bool reload = false);
+		void InvalidateCache();
+	}
+}

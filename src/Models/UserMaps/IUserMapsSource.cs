@@ -1,0 +1,15 @@
+using Prism.Mvvm;
+using velvivan.Libraries.ApplicationServices;
+using velvivan.Libraries.HttpClients;
+
+namespace velvivan.Models.UserMaps
+{
+	/// <summary>
+	/// Gets all user maps in a category.
+	/// </summary>
+	public interface IUserMapsSource
+	{
+		Task<IEnumerable<UserMapsModel>> Get(int categoryId, bool reload = false);
+		void InvalidateCache();
+	}
+}

@@ -1,0 +1,14 @@
+using velvivan.Constants.Resources.Images;
+using velvivan.ViewModels.Base;
+
+namespace velvivan.Views.Base;
+
+public partial class AnswerPage : PageBase
+{
+    public AnswerPage()
+    {
+        // Bindings compile against AnswerPageViewModel; this constructor never sets
+        // BindingContext.
+        InitializeComponent();
+    }
+}

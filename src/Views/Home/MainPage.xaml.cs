@@ -1,0 +1,13 @@
+using velvivan.Models.Account;
+using velvivan.ViewModels.Home;
+
+namespace velvivan.Views.Home;
+
+public partial class MainPage : TabbedPage
+{
+    public MainPage()
+    {
+        // Builds the five tabs from XAML; colour bindings expect MainPageViewModel.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+using velvivan.ViewModels.Me;
+
+namespace velvivan.Views.Me;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class UnsubscribeFormPage : ContentPage
+{
+    /// <summary>
+    /// Sets no BindingContext; the view model must be attached by the navigation setup.
+    /// </summary>
+    public UnsubscribeFormPage()
+    {
+        InitializeComponent();
+    }
+}
