@@ -1,5 +1,7 @@
+#if ANDROID
 using Android.Runtime;
 using Firebase;
+#endif
 using Microsoft.Maui.LifecycleEvents;
 
 namespace velvivan
@@ -8,6 +10,7 @@ namespace velvivan
     {
         public static MauiAppBuilder RegisterFirebaseServices(MauiAppBuilder builder)
         {
+#if ANDROID
             builder.ConfigureLifecycleEvents(events =>
             {
                 // Firebase is initialized from the activity's OnCreate hook because both plugins
@@ -21,6 +24,7 @@ namespace velvivan
                 })
                 );
             });
+#endif
 
             // Registered as a factory, so the messaging instance is only fetched when first
             // resolved.

@@ -65,7 +65,6 @@ using velvivan.Models.Walkthrough;
 using velvivan.Models;
 using velvivan.Models.Notification;
 using velvivan.Models.User;
-using velvivan.Libraries.Services.Dialogs.Contracts;
 using velvivan.Models.UserActivity;
 using velvivan.Models.Dialogs;
 

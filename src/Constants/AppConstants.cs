@@ -15,6 +15,7 @@ public static class AppConstants
     /// </summary>
     public const string Pro = "Store";
     public const string EmailContact = "info@app.example";
+    public static string GeneralErrorMessage => Libraries.i18n.Translate.Text("ErrorServerGenericPopupMessage");
     public const string AndroidAppCenter = "YOUR_APPCENTER_ANDROID_SECRET";
     
     public const string REMOTE_CONFIG_KEY = "RemoteConfigPro";

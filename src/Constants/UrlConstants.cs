@@ -20,12 +20,12 @@ public static class UrlConstants
     public const string TiktokVelvivanUrl = "https://www.tiktok.com/@exampleapp";
 
     /// <summary>
-    /// Always returns SERVER_URL_STORE, whatever ModeEnv holds, so every address below points at
-    /// that host.
+    /// Returns the APP_SERVER_URL setting where it is set, else SERVER_URL_STORE, whatever ModeEnv
+    /// holds, so every address below points at that host.
     /// </summary>
     public static string URL_BASE()
     {
-        var baseUrl = SERVER_URL_STORE;
+        var baseUrl = System.Environment.GetEnvironmentVariable("APP_SERVER_URL") ?? SERVER_URL_STORE;
 
         return baseUrl;
     }

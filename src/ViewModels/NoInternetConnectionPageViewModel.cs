@@ -6,7 +6,7 @@ using System;
 using System.Threading.Tasks;
 using velvivan.Constants.Enums;
 using velvivan.Libraries.i18n;
-using velvivan.Libraries.Network.RestUtils;
+using static velvivan.Libraries.Network.RestUtils;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;

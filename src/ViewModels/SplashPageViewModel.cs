@@ -9,7 +9,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
 using Microsoft.AppCenter.Crashes;
 using velvivan.Libraries.Cache;
-using velvivan.Libraries.Network.RestUtils;
+using static velvivan.Libraries.Network.RestUtils;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Services.Firebase;
 using velvivan.Libraries.Services.HubSpot;

@@ -22,9 +22,7 @@ using velvivan.Models.Posts;
 using velvivan.Models.Product;
 using velvivan.Models.Purchases;
 using velvivan.Models.Quiz.InitialQuiz;
-using velvivan.Models.Settings;
 using velvivan.Models.User;
-using velvivan.Services;
 using velvivan.Utils;
 using velvivan.ViewModels.Home.Journey;
 using velvivan.Views.Dialogs;
@@ -227,21 +225,26 @@ public class ViewModelBase : BindableBase, INotifyPropertyChanged, INavigationAw
     /// <summary>
     /// With the default displayError of true, the error popup is awaited before navigating, so the
     /// page pops only after the user dismisses it. When nextCard is true, the previous page
-    /// receives Action=NextPage.
+    /// receives Action=NextPage. showAnimation or animated false asks Prism to move without
+    /// animation ("animated" parameter); navigateToHomePage goes to the main tabs instead of the
+    /// previous page; pop names the default move, back to the previous page.
     /// </summary>
-    protected async Task GoBack(bool nextCard = false, bool displayError = true)
+    protected async Task GoBack(bool nextCard = false, bool displayError = true, bool showAnimation = true,
+        bool navigateToHomePage = false, bool animated = true, bool pop = true)
     {
         if (displayError) await DisplayAlertPopup();
 
-        if (nextCard)
+        NavigationParameters parameters = new();
+        if (nextCard) parameters.Add("Action", "NextPage");
+        if (!showAnimation || !animated) parameters.Add("animated", false);
+
+        if (navigateToHomePage)
         {
-            NavigationParameters parameters = new();
-            parameters.Add("Action", "NextPage");
-            await NavigationService.GoBackAsync(parameters);
+            await NavigationService.NavigateAsync("/NavigationPage/MainPage", parameters);
         }
         else
         {
-            await NavigationService.GoBackAsync();
+            await NavigationService.GoBackAsync(parameters);
         }
     }
 
@@ -263,9 +266,11 @@ public class ViewModelBase : BindableBase, INotifyPropertyChanged, INavigationAw
 
     /// <summary>
     /// Runs the task under a single busy flag. If IsBusy is already set, the call returns without
-    /// awaiting the task, so work that has already started is never observed.
+    /// awaiting the task, so work that has already started is never observed. showReloadView
+    /// false leaves out the failure alert that invites the user to try again.
     /// </summary>
-    protected async Task RunSafe(Task task, bool showLoading = true, string loadingMessage = "", bool showLoadingList = false)
+    protected async Task RunSafe(Task task, bool showLoading = true, string loadingMessage = "", bool showLoadingList = false,
+        bool showReloadView = true)
     {
         try
         {
@@ -295,7 +300,7 @@ public class ViewModelBase : BindableBase, INotifyPropertyChanged, INavigationAw
             Crashes.TrackError(e);
 
             // Display error   
-            await UserDialogs.Instance.AlertAsync("Error", "Check your internet connection", "Ok");
+            if (showReloadView) await UserDialogs.Instance.AlertAsync("Error", "Check your internet connection", "Ok");
         }
         finally
         {
@@ -303,6 +308,14 @@ public class ViewModelBase : BindableBase, INotifyPropertyChanged, INavigationAw
             IsBusyList = false;
             if (showLoading) UserDialogs.Instance.HideHud();
         }
+    }
+
+    /// <summary>
+    /// Raises PropertyChanged for the calling property, or for the name given.
+    /// </summary>
+    protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+    {
+        OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
     }
 
     protected static UserModel GetUserLocal()

@@ -12,6 +12,8 @@ namespace velvivan.Constants.Enums
 		Activities = 2,
 		Charity = 3,
 		Promotion = 4,
-		SpecialPromotion = 5
+		SpecialPromotion = 5,
+		Promo = Promotion,
+		SpecialPromo = SpecialPromotion
 	}
 }

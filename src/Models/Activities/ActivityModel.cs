@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using velvivan.Constants.Enums;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Session;
-using velvivan.Models.Maps;
 
 namespace velvivan.Models.Activities;
 

@@ -1,5 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.ActivitiesTopic
 {

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using velvivan.Constants.Enums;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.Categories
 {

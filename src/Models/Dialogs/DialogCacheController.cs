@@ -22,10 +22,7 @@ public class DialogCacheController : CacheItemController<IEnumerable<DialogModel
 
     protected override IEnumerable<DialogModel> FetchData()
     {
-        // bypassCache asks the REST layer not to reuse its own copy, leaving caching to this
-        // controller.
-        return RestUtils.GetItems<DialogModel>(RestApi.CreateClient(UrlConstants.API_URL), UrlConstants.DIALOGS,
-            bypassCache: true);
+        return RestUtils.GetItems<DialogModel>(RestApi.CreateClient(UrlConstants.API_URL), UrlConstants.DIALOGS);
     }
 
     protected override void UpdateData(Dictionary<string, object> model)

@@ -1,6 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 using velvivan.Models.Cards;
 using velvivan.Models.UserMaps;
 using velvivan.Models.Product;
@@ -8,7 +6,6 @@ using velvivan.Models.Notification;
 using velvivan.Models.User;
 using velvivan.Models.FeelU;
 using velvivan.Models.Quiz.InitialQuiz;
-using velvivan.Libraries.Services.Roulette;
 using velvivan.Constants;
 using velvivan.Libraries.Services.Pages;
 using velvivan.Constants.Enums;

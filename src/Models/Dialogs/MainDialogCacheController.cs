@@ -34,7 +34,7 @@ public class MainDialogCacheController : CacheItemController<IEnumerable<MainDia
         // Each fetched page is recorded so InvalidateCache can later clear every page entry.
         MainDialogUtil.SetMainDialogPage(Page);
         
-        return RestUtils.GetItems<MainDialogModel>(RestApi.CreateClient(UrlConstants.API_URL), apiUrl, bypassCache: true);
+        return RestUtils.GetItems<MainDialogModel>(RestApi.CreateClient(UrlConstants.API_URL), apiUrl);
     }
 
     /// <summary>

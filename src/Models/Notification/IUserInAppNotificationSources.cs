@@ -1,9 +1,4 @@
 using Prism.Navigation;
-using velvivan.Libraries.Services.Version;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
-using velvivan.Libraries.Services.Bot;
-using velvivan.Libraries.Services.Celebration;
 using velvivan.Constants.Enums;
 
 namespace velvivan.Models.Notification

@@ -1,6 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 using velvivan.Constants.Enums;
 using static velvivan.Libraries.Services.Firebase.RemoteConfigurationService;
 

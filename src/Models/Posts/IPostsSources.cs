@@ -1,7 +1,5 @@
 using Prism.Mvvm;
 using velvivan.Constants.Enums;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.Posts
 {

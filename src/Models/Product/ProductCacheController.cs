@@ -23,7 +23,7 @@ namespace velvivan.Models.Product
 
         protected override IEnumerable<ProductModel> FetchData()
         {
-            return RestUtils.GetItems<ProductModel>(CreateClient(), UrlConstants.PRODUCTS, queryParams: QueryParams);
+            return RestUtils.GetItems<ProductModel>(CreateClient(), UrlConstants.PRODUCTS, parameters: QueryParams);
         }
 
         protected override void UpdateData(Dictionary<string, object> model)

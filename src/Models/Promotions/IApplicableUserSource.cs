@@ -1,5 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.Services.Messaging;
 
 namespace velvivan.Models.Promotions
 {

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using System.Collections.Generic;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.SelfEvaluation
 {

@@ -1,10 +1,6 @@
-using Android.Gms.Extensions;
 using CommunityToolkit.Maui.Converters;
 using Prism.Mvvm;
 using velvivan.Constants.Enums;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.Exceptions;
-using velvivan.Libraries.HttpClients;
 using velvivan.Libraries.Services.Firebase;
 
 namespace velvivan.Models.User

@@ -1,6 +1,4 @@
 using Azure.Communication.Chat;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.User
 {

@@ -1,6 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.Services.Roulette;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.UserActivity
 {

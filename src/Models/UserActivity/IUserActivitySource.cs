@@ -2,8 +2,6 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Prism.Mvvm;
 using velvivan.Constants.Enums;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 using velvivan.Models.User;
 
 namespace velvivan.Models.UserActivity

@@ -6,7 +6,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using velvivan.Constants.Enums;
-using velvivan.Helpers;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Services.Firebase;

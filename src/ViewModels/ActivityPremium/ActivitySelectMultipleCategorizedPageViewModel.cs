@@ -5,11 +5,10 @@ using Prism.Events;
 using Prism.Navigation;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Services.Firebase;
-using velvivan.Libraries.Values;
 using velvivan.Models.Activities;
 using velvivan.Models.User;
 using velvivan.Models.UserActivity;
-using velvivan.Views.Activities;
+using velvivan.Views.ActivityPremium;
 using velvivan.Views.Dialogs;
 
 namespace velvivan.ViewModels.ActivityPremium;

@@ -6,7 +6,6 @@ using velvivan.Constants.Enums;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Services.Firebase;
 using Prism.Common;
-using velvivan.Constants.Dialogs;
 using velvivan.Libraries.Extensions;
 using velvivan.Libraries.i18n;
 using velvivan.Models;

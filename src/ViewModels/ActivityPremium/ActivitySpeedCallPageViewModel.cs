@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
-using velvivan.Libraries.Dependencies;
 using velvivan.Libraries.Extensions;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Services.Dialogs;

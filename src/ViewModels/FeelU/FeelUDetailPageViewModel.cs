@@ -1,6 +1,5 @@
 using velvivan.Constants.Enums;
 using velvivan.Libraries.Services.Dialogs;
-using velvivan.Libraries.Services.File;
 using velvivan.Models.FeelU;
 using velvivan.Models.User;
 using velvivan.Utils;

@@ -85,6 +85,47 @@ public partial class MePageViewModel : MainBaseViewModel
     }
 
     /// <summary>
+    /// Set by the page when it disappears; it ends the page's premium poll loop.
+    /// </summary>
+    public bool ViewIsDisappearing { get; set; }
+
+    private bool isPremium;
+
+    /// <summary>
+    /// The user's premium state as last polled by the page
+    /// </summary>
+    public bool IsPremium
+    {
+        get => isPremium;
+        set
+        {
+            if (isPremium == value)
+                return;
+
+            isPremium = value;
+            OnPropertyChanged();
+        }
+    }
+
+    private ImageSource? logoLeft;
+
+    /// <summary>
+    /// The app bar's left icon: a back arrow inside a nested section, a cancel icon otherwise
+    /// </summary>
+    public ImageSource? LogoLeft
+    {
+        get => logoLeft;
+        set
+        {
+            if (Equals(logoLeft, value))
+                return;
+
+            logoLeft = value;
+            OnPropertyChanged();
+        }
+    }
+
+    /// <summary>
     /// To back the home page
     /// </summary>
     public DelegateCommand BackHomeCommand { get; }

@@ -15,7 +15,6 @@ using velvivan.Models.Quiz.InitialQuiz;
 using velvivan.Models.User;
 using velvivan.Utils;
 using velvivan.ViewModels.Home.Journey;
-using velvivan.Views.Quiz;
 
 namespace velvivan.ViewModels.InitialQuiz
 {

@@ -3,7 +3,6 @@ using Prism.Events;
 using Prism.Navigation;
 using velvivan.Constants.Enums;
 using velvivan.Libraries.Services.Dialogs;
-using velvivan.Models.Child;
 using velvivan.Models.Quiz.UserQuiz;
 using velvivan.Models.User;
 using velvivan.Utils;

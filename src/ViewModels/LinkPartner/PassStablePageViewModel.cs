@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using velvivan.Constants.Enums;
-using velvivan.Events.Enums;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Session;

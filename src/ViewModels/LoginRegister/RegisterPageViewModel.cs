@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 using velvivan.Models.Dialogs;
 using velvivan.Models.User;
 using velvivan.Constants.Enums;
-using velvivan.Libraries.Network.RestUtils;
+using static velvivan.Libraries.Network.RestUtils;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Libraries.Services.Firebase;
 using velvivan.Libraries.Session;

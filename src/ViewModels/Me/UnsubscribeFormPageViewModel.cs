@@ -579,7 +579,7 @@ public class UnsubscribeFormPageViewModel : ViewModelBase
 
         // Hides the loading indicator before the alert so the alert is not covered; on success the
         // indicator is left to RunSafe.
-        Controls.UserDialogs.Maui.UserDialogs.Instance.HideHud();
+        global::Controls.UserDialogs.Maui.UserDialogs.Instance.HideHud();
         await DisplayAlertPopup(string.Empty, string.Empty);
     }
 }

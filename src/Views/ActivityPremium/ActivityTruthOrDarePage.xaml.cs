@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Views;
 using velvivan.Constants;
 using velvivan.Constants.Enums;
-using velvivan.Ext;
 using velvivan.Libraries.i18n;
 using velvivan.ViewModels.ActivityPremium;
 

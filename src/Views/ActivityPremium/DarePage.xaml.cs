@@ -1,4 +1,3 @@
-using velvivan.Constants.AnalyticsResources;
 using velvivan.Libraries;
 using velvivan.ViewModels.ActivityPremium;
 

@@ -1,4 +1,3 @@
-using velvivan.Constants.Resources.Images;
 using velvivan.ViewModels.Base;
 
 namespace velvivan.Views.Base;

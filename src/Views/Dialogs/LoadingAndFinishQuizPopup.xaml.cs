@@ -4,7 +4,6 @@ using Microsoft.Maui.Devices;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Session;
 using velvivan.Models.Dialogs;
-using velvivan.Models.Quiz.Couple.Response;
 using velvivan.Models.Quiz.InitialQuiz;
 using velvivan.ViewModels.Home.Journey;
 

@@ -216,7 +216,7 @@ public partial class MainDialogPopup : Popup
             if (User?.Id == null)
                 return;
             
-            await _dialogSource.MarkAsRead(dialogId, User.Id.Value);
+            await _dialogSource.MarkAsRead(dialogId, User.Id);
             // Runs only after MarkAsRead completes, so the next read fetches the list with this
             // message marked.
             _mainDialogSource.InvalidateCache();

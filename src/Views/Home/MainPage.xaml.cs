@@ -1,4 +1,3 @@
-using velvivan.Models.Account;
 using velvivan.ViewModels.Home;
 
 namespace velvivan.Views.Home;

@@ -15,7 +15,7 @@ public partial class MePage : ContentPage
         InitializeComponent();
     }
 
-    public MePageViewModel ViewModel { get; }
+    public MePageViewModel ViewModel { get => BindingContext as MePageViewModel; private set => BindingContext = value; }
     private readonly Stack<VisualElement> _elementDisappearStack = new Stack<VisualElement>();
 
     protected override void OnAppearing()

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace velvivan.Views.Home
 {
-    [XamlFilePath("Views\\Home\\MePage.xaml")]
     public partial class MePage : global::Microsoft.Maui.Controls.ContentPage
     {
         public MePage()

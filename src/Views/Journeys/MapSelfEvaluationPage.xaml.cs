@@ -1,5 +1,4 @@
 using velvivan.Libraries.i18n;
-using velvivan.Libraries.Handlers;
 
 namespace velvivan.Views.Journeys;
 

@@ -17,6 +17,12 @@ public partial class RegisterUpdateProfilePage : ContentPage
         InitializeComponent();
     }
 
+    /// <summary>
+    /// The page under the name it registers, as the source of the bindings that reach the page
+    /// view model from inside the carousel items.
+    /// </summary>
+    private RegisterUpdateProfilePage RegisterUpdateProfile => this;
+
     private void InitializeComponent()
     {
         var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
@@ -64,7 +70,7 @@ public partial class RegisterUpdateProfilePage : ContentPage
         carousel.SetBinding(CarouselView.PositionProperty, "Position");
         carousel.SetBinding(CarouselView.PositionChangedCommandProperty, "PositionChangedCommand");
         carousel.VerticalOptions = LayoutOptions.FillAndExpand;
-        carousel.ItemTemplate = new DataTemplate(CreateQuestionPageTemplate);
+        carousel.ItemTemplate = new DataTemplate(LoadQuestionPageTemplate);
         grid.Children.Add(carousel);
 
         var backButton = new CircularButton();

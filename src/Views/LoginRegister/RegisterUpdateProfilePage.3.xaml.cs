@@ -6,6 +6,7 @@ using velvivan.Constants.Enums;
 using velvivan.Libraries.i18n;
 using velvivan.Views.Templates.Avatars;
 using velvivan.Views.Templates.Base;
+using velvivan.Views.Templates.Selectors;
 
 namespace velvivan.Views.LoginRegister;
 
@@ -93,7 +94,7 @@ public partial class RegisterUpdateProfilePage : ContentPage
         // PageType decides which of the two lists is on screen.
         genderOptions.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Options"));
         genderOptions.Triggers.Add(CreateVisibleTrigger(typeof(StackLayout), PagesTypeEnum.Gender));
-        BindableLayout.SetItemTemplate(genderOptions, new DataTemplate(() => builder.AddDashboardOption()));
+        BindableLayout.SetItemTemplate(genderOptions, new DataTemplate(() => AddDashboardOption()));
 
         var relationshipStatusOptions = new StackLayout
         {
@@ -103,7 +104,7 @@ public partial class RegisterUpdateProfilePage : ContentPage
         };
         relationshipStatusOptions.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Options"));
         relationshipStatusOptions.Triggers.Add(CreateVisibleTrigger(typeof(StackLayout), PagesTypeEnum.RelationshipStatus));
-        BindableLayout.SetItemTemplate(relationshipStatusOptions, new DataTemplate(() => builder.AddDashboardOption()));
+        BindableLayout.SetItemTemplate(relationshipStatusOptions, new DataTemplate(() => AddDashboardOption()));
 
         var caption = new CaptionTemplate
         {
@@ -159,9 +160,16 @@ public partial class RegisterUpdateProfilePage : ContentPage
         };
 
     /// <summary>
-    /// ProvideValue is called with a null service provider, so the text is looked up once when the
-    /// view is built and will not follow a later language change.
+    /// One row of the gender or relationship-status options (a GenericModel); tapping it sends the
+    /// option to the page view model's OptionSelectedCommand.
     /// </summary>
-    private static object Translate(string text) =>
-        ((IMarkupExtension)new TranslateExtension { Text = text }).ProvideValue(null);
+    private View AddDashboardOption()
+    {
+        var option = new SimpleAnswerTemplate();
+        option.SetBinding(SimpleAnswerTemplate.OptionTextProperty, new Binding("Value"));
+        option.SetBinding(SimpleAnswerTemplate.IsSelectedProperty, new Binding("Selected"));
+        option.SetBinding(SimpleAnswerTemplate.CommandProperty, new Binding("BindingContext.OptionSelectedCommand", source: RegisterUpdateProfile));
+        option.SetBinding(SimpleAnswerTemplate.CommandParameterProperty, new Binding("."));
+        return option;
+    }
 }

@@ -1,16 +1,101 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using velvivan.Constants.Enums;
 using velvivan.Models.Product;
 using velvivan.ViewModels.Purchases;
+using velvivan.Views.Purchases.Templates;
 
 namespace velvivan.Views.Purchases
 {
 
     public partial class SubscriptionPackPage : ContentPage
     {
+
+        /// <summary>
+        /// The products are laid out in code: whenever the view model shows another list (the
+        /// charity paywall shows its own), GenerateLayout builds the cards again.
+        /// </summary>
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (BindingContext is SubscriptionPackPageViewModel viewModel)
+            {
+                viewModel.PropertyChanged += OnViewModelPropertyChanged;
+            }
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName is not (nameof(SubscriptionPackPageViewModel.SubscriptionsList)
+                or nameof(SubscriptionPackPageViewModel.SubscriptionsListCharity)
+                or nameof(SubscriptionPackPageViewModel.PaywallType)))
+            {
+                return;
+            }
+
+            var viewModel = (SubscriptionPackPageViewModel)sender;
+            var shown = viewModel.PaywallType == SubscriptionTypeEnum.Charity ? viewModel.SubscriptionsListCharity : viewModel.SubscriptionsList;
+            var products = new ObservableCollection<ProductModel>(shown ?? new List<ProductModel>());
+            GenerateLayout(ref products);
+        }
+
+        /// <summary>
+        /// Builds one SubscriptionPackTemplate per product in SubscriptionPacksLayout and keeps the
+        /// list in _currentProducts. A new list is watched instead of the old one: a change of a
+        /// property shown on a card reaches the matching On…Changed handler.
+        /// </summary>
+        private void GenerateLayout(ref ObservableCollection<ProductModel>? products)
+        {
+            if (!ReferenceEquals(products, _currentProducts))
+            {
+                if (_currentProducts is not null)
+                {
+                    foreach (var product in _currentProducts)
+                    {
+                        product.PropertyChanged -= OnProductPropertyChanged;
+                    }
+                }
+
+                foreach (var product in products)
+                {
+                    product.PropertyChanged += OnProductPropertyChanged;
+                }
+
+                _currentProducts = products;
+            }
+
+            SubscriptionPacksLayout.Children.Clear();
+            foreach (var product in products)
+            {
+                var template = new SubscriptionPackTemplate { BindingContext = product, CommandParameter = product };
+                template.SetBinding(SubscriptionPackTemplate.CommandProperty,
+                    new Binding("BindingContext.SubscriptionPackSelectedCommand", source: this));
+                template.SetBinding(SubscriptionPackTemplate.IsLightProperty, CreateIsPopularBinding());
+                template.SetBinding(SubscriptionPackTemplate.IsSelectedProperty, CreateSelectedBinding());
+                template.SetBinding(SubscriptionPackTemplate.PriceProperty, CreatePriceTextBinding());
+                template.SetBinding(SubscriptionPackTemplate.PricePerMonthProperty, CreatePricePerMonthBinding());
+                template.SetBinding(SubscriptionPackTemplate.PromotionsProperty, CreateProductPromotionBinding());
+                template.SetBinding(SubscriptionPackTemplate.TitleTextProperty, CreateTitleBinding());
+                SubscriptionPacksLayout.Children.Add(template);
+            }
+        }
+
+        private void OnProductPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case nameof(ProductModel.IsPopular): OnIsPopularChanged(sender, e); break;
+                case nameof(ProductModel.Selected): OnSelectedChanged(sender, e); break;
+                case nameof(ProductModel.PriceText): OnPriceTextChanged(sender, e); break;
+                case nameof(ProductModel.PricePerMonth): OnPricePerMonthChanged(sender, e); break;
+                case nameof(ProductModel.ProductPromotion): OnProductPromotionChanged(sender, e); break;
+                case nameof(ProductModel.Title): OnTitleChanged(sender, e); break;
+            }
+        }
 
         private void OnIsPopularChanged(object bindable, EventArgs e)
         {

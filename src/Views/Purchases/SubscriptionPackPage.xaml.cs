@@ -10,6 +10,12 @@ namespace velvivan.Views.Purchases;
 
 public partial class SubscriptionPackPage
 {
+    public SubscriptionPackPage()
+    {
+        // The product cards are added by GenerateLayout once the view model has its list.
+        InitializeComponent();
+    }
+
     /// <summary>
     /// Has no fields or members, and being private, only SubscriptionPackPage can create it.
     /// </summary>

@@ -4,20 +4,12 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using UraniumUI.Material.Controls;
 using velvivan.Constants.Enums;
-using velvivan.Helpers.Serializers;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Session;
-using velvivan.Models.Base;
 using velvivan.Models.Cards;
 using velvivan.Models.User;
 using velvivan.Resources.Fonts;
-using velvivan.Resources.Images;
-using velvivan.Services.Api.Dating;
-using velvivan.ViewModels.Cards;
-using velvivan.Views.Pages.Account.Login;
-using velvivan.Views.Pages.Main.Cards.Cards;
 using velvivan.Views.Templates.Avatars;
-using velvivan.Views.Templates.Base.Buttons;
 
 namespace velvivan.Controls.Cards.Dating;
 

@@ -1,12 +1,11 @@
-using Button = velvivan.Views.Templates.Buttons.DefaultTemplate;
-
 namespace velvivan.Controls.Cards.Inspiration;
 
 using Microsoft.AppCenter.Crashes;
 using Prism.Commands;
 using Microsoft.Maui.Controls;
 using velvivan.Constants.Enums;
-using velvivan.Libraries;
+using i18n = velvivan.Libraries.i18n;
+using Button = velvivan.Views.Templates.Buttons.DefaultTemplate;
 using velvivan.Libraries.Session;
 using velvivan.Models.Cards;
 using velvivan.Utils;

@@ -1,7 +1,7 @@
 using Microsoft.AppCenter.Crashes;
 using Prism.Commands;
 using velvivan.Constants.Enums;
-using velvivan.Libraries;
+using i18n = velvivan.Libraries.i18n;
 using velvivan.Libraries.Session;
 using velvivan.Models.Cards;
 

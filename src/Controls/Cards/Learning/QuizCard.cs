@@ -1,11 +1,12 @@
 using Microsoft.AppCenter.Crashes;
 using Prism.Commands;
-using velvivan.Libraries;
+using i18n = velvivan.Libraries.i18n;
+using Session = velvivan.Libraries.Session;
 using velvivan.Models.Cards;
 using velvivan.Utils;
 using Button = velvivan.Views.Templates.Buttons.DefaultTemplate;
 using Category = velvivan.Views.Templates.Badges.SkeletonTemplate;
-using Header = velvivan.Views.Templates.Base.CardHeaderTemplate;
+using Header = velvivan.Controls.Cards.CardHeaderTemplate;
 using Duration = velvivan.Views.Templates.Base.DurationAndOwnerTemplate;
 
 namespace velvivan.Controls.Cards.Learning;

@@ -74,7 +74,7 @@ namespace velvivan.Libraries.Services.AppMedia
                     { "image",photoPath}
                 };
 
-                await RestUtils.SimplePost(RestApi.CreateClient(), UrlConstants.AVATARS, attachment: attachments);
+                await RestUtils.SimplePost(RestApi.CreateClient(), UrlConstants.AVATARS, files: attachments);
                 return true;
             }
             catch (Exception)

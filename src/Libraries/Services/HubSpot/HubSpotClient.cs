@@ -13,11 +13,12 @@ public class HubSpotClient
     private const string AccessToken = "YOUR_HUBSPOT_ACCESS_TOKEN";
     
     /// <summary>
-    /// Each call returns a new client. Callers create one per request.
+    /// Each call returns a new client. Callers create one per request. The HUBSPOT_URL setting, where set,
+    /// takes the place of HubSpot's address.
     /// </summary>
     public static RestClient Create()
     {
-        return new RestClient(new RestClientOptions("https://api.hubspot.com")
+        return new RestClient(new RestClientOptions(System.Environment.GetEnvironmentVariable("HUBSPOT_URL") ?? "https://api.hubspot.com")
         {
             Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(AccessToken, Bearer)
         });

@@ -23,7 +23,7 @@ public class HubSpotService : IHubSpotService
         if (AppConstants.NoIsPro) return;
         
         var client = HubSpotClient.Create();
-        var request = new RestRequest("https://api.hubspot.com/crm/v3/objects/contacts", Method.Post);
+        var request = new RestRequest("crm/v3/objects/contacts", Method.Post);
         var properties = new Dictionary<string, object>
         {
             { "email", user?.Email },
@@ -63,7 +63,7 @@ public class HubSpotService : IHubSpotService
         if (AppConstants.NoIsPro) return;
         
         var client = HubSpotClient.Create();
-        var request = new RestRequest("https://api.hubspot.com/events/v3/send", Method.Post);
+        var request = new RestRequest("events/v3/send", Method.Post);
         var jsonResult = JsonConvert.SerializeObject(new Dictionary<string, object>()
         {
             { EventName, eventName },
@@ -86,7 +86,7 @@ public class HubSpotService : IHubSpotService
         var id = JsonConvert.DeserializeObject<Dictionary<string, object>>(content)?["message"]?.ToString()?.Split(':')[1].Trim();
 
         var client = HubSpotClient.Create();
-        var request = new RestRequest($"https://api.hubspot.com/crm/v3/objects/contacts/{id}", method: Method.Patch);
+        var request = new RestRequest($"crm/v3/objects/contacts/{id}", method: Method.Patch);
         var jsonResult = JsonConvert.SerializeObject(body);
         request.AddParameter("application/json", jsonResult, ParameterType.RequestBody);
 

@@ -1,12 +1,11 @@
 using velvivan.Constants;
 using velvivan.Libraries.Services.Utils.Contracts;
 using velvivan.Models.User;
-using velvivan.Views.Theming.Onboarding;
+using velvivan.Views.Me;
 using Prism.Navigation;
 using UraniumUI.Dialogs;
 using velvivan.Libraries.i18n;
-using velvivan.ViewModels.Theming.Onboarding;
-using velvivan.Views.Administration;
+using velvivan.Views.Purchases;
 
 // ReSharper disable StringLiteralTypo
 

@@ -1,6 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.ApplicationServices;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.Quiz.InitialQuiz
 {

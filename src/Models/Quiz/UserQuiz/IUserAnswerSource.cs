@@ -1,6 +1,4 @@
 using Prism.Mvvm;
-using velvivan.Libraries.Exceptions;
-using velvivan.Libraries.HttpClients;
 
 namespace velvivan.Models.Quiz.UserQuiz
 {

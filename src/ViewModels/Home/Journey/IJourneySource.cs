@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Models.Categories;
 using velvivan.Models.Quiz.InitialQuiz;
-using velvivan.Models.Reactions;
-using velvivan.Models.Stickers;
 using velvivan.Models.User;
 using velvivan.Models.UserMaps;
 using Prism.Navigation;

@@ -9,6 +9,8 @@ using velvivan.Models.Quiz.InitialQuiz;
 using velvivan.Models.User;
 using velvivan.Models.UserMaps;
 using velvivan.Views.Dialogs;
+using velvivan.Views.InitialQuiz;
+using velvivan.Views.LinkPartner;
 using velvivan.Libraries.i18n;
 
 namespace velvivan.ViewModels.Home.Journey;
@@ -123,7 +125,7 @@ public class JourneySource : IJourneySource
             // Dating couples go straight to the mood page before any partner-link or quiz check.
             if (user.CoupleDetail?.CoupleState == CoupleStateEnum.Dating)
             {
-                await navigationService.NavigateAsync(nameof(Mood.PassStablePage));
+                await navigationService.NavigateAsync(nameof(PassStablePage));
                 return true;
             }
 
@@ -146,7 +148,7 @@ public class JourneySource : IJourneySource
                 
                 if (result == null) return false;
                 
-                await navigationService.NavigateAsync(nameof(Quiz.BalanceRelationshipQuiz.BalanceRelationshipQuizPage));
+                await navigationService.NavigateAsync(nameof(BalanceRelationshipQuizPage));
                 return true;
             }
             
@@ -217,7 +219,7 @@ public class JourneySource : IJourneySource
 
     public async Task NavigateToBalanceRelationshipResult(INavigationService navigationService, InitialQuizStatsModel balanceRelationship)
     {
-        await navigationService.NavigateAsync(nameof(Quiz.BalanceRelationshipQuiz.BalanceRelationshipResultPage),
+        await navigationService.NavigateAsync(nameof(BalanceRelationshipResultPage),
             new NavigationParameters{{"Object",balanceRelationship}});
     }
 }

@@ -4,7 +4,6 @@ using velvivan.Constants.Enums;
 using velvivan.Models.Cards;
 using velvivan.Models.Categories;
 using velvivan.Models.User;
-using static velvivan.Constants.StaticData;
 
 namespace velvivan.Views.Cards.Advance;
 

@@ -1,4 +1,5 @@
 using velvivan.Constants;
+using Enums = velvivan.Constants.Enums;
 using velvivan.Libraries.i18n;
 
 namespace velvivan.Views.Journeys.Templates;

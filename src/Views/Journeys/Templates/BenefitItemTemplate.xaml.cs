@@ -23,7 +23,7 @@ public partial class BenefitItemTemplate : Microsoft.Maui.Controls.TemplatedView
                 return;
             }
             base.SetValue(BenefitItemTemplate.BenefitTextProperty, value);
-            ((Microsoft.Maui.Controls.Element)this).OnPropertyChanged("BenefitText");
+            OnPropertyChanged("BenefitText");
         }
     }
 
@@ -45,7 +45,7 @@ public partial class BenefitItemTemplate : Microsoft.Maui.Controls.TemplatedView
                 return;
             }
             base.SetValue(BenefitItemTemplate.CategoryColorProperty, value);
-            ((Microsoft.Maui.Controls.Element)this).OnPropertyChanged("CategoryColor");
+            OnPropertyChanged("CategoryColor");
         }
     }
 

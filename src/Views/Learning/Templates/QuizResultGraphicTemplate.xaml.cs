@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using velvivan.Controls.Charts;
 using velvivan.Models.Quiz.UserQuiz;
+using SkiaSharp;
 
 namespace velvivan.Views.Learning.Templates;
 
@@ -90,5 +92,39 @@ public partial class QuizResultGraphicTemplate : TemplatedView
     public QuizResultGraphicTemplate()
     {
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// Draws the stats: ChartData gets one slice per stat that has a colour, sized by its progress.
+    /// The page colours the stats after handing the list over, so the slices are rebuilt whenever a
+    /// stat changes.
+    /// </summary>
+    private static void UpdateUserQuizStatsList(BindableObject bindable, object oldValue, object newValue)
+    {
+        var template = (QuizResultGraphicTemplate)bindable;
+
+        if (oldValue is List<UserQuizStatModel> oldStats)
+            foreach (var stat in oldStats)
+                stat.PropertyChanged -= template.OnUserQuizStatChanged;
+
+        if (newValue is not List<UserQuizStatModel> stats)
+            return;
+
+        foreach (var stat in stats)
+            stat.PropertyChanged += template.OnUserQuizStatChanged;
+
+        template.UpdateChartData();
+    }
+
+    private void OnUserQuizStatChanged(object sender, PropertyChangedEventArgs e) => UpdateChartData();
+
+    private void UpdateChartData()
+    {
+        // A colour that fails to parse draws red, as the results page does.
+        ChartData = UserQuizStatsList
+            .Where(stat => stat.Color != null)
+            .Select(stat => new ChartData(stat.Progress,
+                SKColor.TryParse(stat.Color, out var color) ? color : SKColors.Red))
+            .ToList();
     }
 }

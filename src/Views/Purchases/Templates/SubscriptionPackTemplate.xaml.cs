@@ -1,15 +1,114 @@
 using System;
+using System.Collections.Generic;
+using System.Windows.Input;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Controls.Xaml.Internals;
 using Microsoft.Maui.Devices;
 using UraniumUI.Material.Controls;
+using velvivan.Models.Product;
 
 namespace velvivan.Views.Purchases.Templates {
     public partial class SubscriptionPackTemplate : TemplatedView {
 
+        public static readonly BindableProperty CommandProperty =
+            BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(SubscriptionPackTemplate));
+
+        public static readonly BindableProperty CommandParameterProperty =
+            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(SubscriptionPackTemplate));
+
+        public static readonly BindableProperty TitleTextProperty =
+            BindableProperty.Create(nameof(TitleText), typeof(string), typeof(SubscriptionPackTemplate));
+
+        public static readonly BindableProperty PriceProperty =
+            BindableProperty.Create(nameof(Price), typeof(string), typeof(SubscriptionPackTemplate));
+
+        public static readonly BindableProperty PricePerMonthProperty =
+            BindableProperty.Create(nameof(PricePerMonth), typeof(string), typeof(SubscriptionPackTemplate));
+
+        public static readonly BindableProperty PromotionsProperty =
+            BindableProperty.Create(nameof(Promotions), typeof(IEnumerable<ProductPromotionModel>), typeof(SubscriptionPackTemplate));
+
+        /// <summary>
+        /// The light card (dark text on a light stroke) marks the popular product.
+        /// </summary>
+        public static readonly BindableProperty IsLightProperty =
+            BindableProperty.Create(nameof(IsLight), typeof(bool), typeof(SubscriptionPackTemplate), false);
+
+        public static readonly BindableProperty IsSelectedProperty =
+            BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(SubscriptionPackTemplate), false);
+
+        public ICommand Command {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public object CommandParameter {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
+        public string TitleText {
+            get => (string)GetValue(TitleTextProperty);
+            set => SetValue(TitleTextProperty, value);
+        }
+
+        public string Price {
+            get => (string)GetValue(PriceProperty);
+            set => SetValue(PriceProperty, value);
+        }
+
+        public string PricePerMonth {
+            get => (string)GetValue(PricePerMonthProperty);
+            set => SetValue(PricePerMonthProperty, value);
+        }
+
+        public IEnumerable<ProductPromotionModel> Promotions {
+            get => (IEnumerable<ProductPromotionModel>)GetValue(PromotionsProperty);
+            set => SetValue(PromotionsProperty, value);
+        }
+
+        public bool IsLight {
+            get => (bool)GetValue(IsLightProperty);
+            set => SetValue(IsLightProperty, value);
+        }
+
+        public bool IsSelected {
+            get => (bool)GetValue(IsSelectedProperty);
+            set => SetValue(IsSelectedProperty, value);
+        }
+
+        /// <summary>
+        /// The card is the control template built by dh; its bindings all read the properties
+        /// above.
+        /// </summary>
+        public SubscriptionPackTemplate() {
+            ControlTemplate = new ControlTemplate(new dh { root = this }.LoadDataTemplate);
+        }
+
+        /// <summary>
+        /// Builds one promotion item of the card's promotions list.
+        /// </summary>
+        private sealed class di {
+
+            internal SubscriptionPackTemplate root;
+
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() {
+                return CreatePromotionView();
+            }
+        }
+
         private sealed partial class dh {
+
+            internal SubscriptionPackTemplate root;
+
+            /// <summary>
+            /// The ancestors of the built tree; null for the card itself.
+            /// </summary>
+            internal object[] parentValues;
 
             internal object LoadDataTemplate() {
                 var button = new ButtonView();

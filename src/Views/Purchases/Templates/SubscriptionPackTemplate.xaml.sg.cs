@@ -21,9 +21,9 @@ namespace velvivan.Views.Purchases.Templates {
             // The inner grid's 12-unit margin supplies the spacing instead.
             frame.SetValue(Microsoft.Maui.Controls.Compatibility.Layout.PaddingProperty, new Thickness(0));
             frame.SetValue(VisualElement.BackgroundColorProperty, FindResource("Transparent"));
-            frame.SetBinding(Frame.BorderColorProperty, nameof(ProductPromotionModel.Color));
-            frame.SetValue(Frame.CornerRadiusProperty, 18f);
-            frame.SetValue(Frame.HasShadowProperty, false);
+            frame.SetBinding(Microsoft.Maui.Controls.Frame.BorderColorProperty, nameof(ProductPromotionModel.Color));
+            frame.SetValue(Microsoft.Maui.Controls.Frame.CornerRadiusProperty, 18f);
+            frame.SetValue(Microsoft.Maui.Controls.Frame.HasShadowProperty, false);
             // Keeps the content inside the 18-unit rounded corners.
             frame.SetValue(Microsoft.Maui.Controls.Compatibility.Layout.IsClippedToBoundsProperty, true);
 

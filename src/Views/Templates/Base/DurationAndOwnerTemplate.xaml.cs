@@ -1,5 +1,4 @@
 using velvivan.Constants.Enums;
-using velvivan.ViewModels.Components;
 
 namespace velvivan.Views.Templates.Base;
 

@@ -1,0 +1,6 @@
+namespace velvivan.Libraries.Services.Timeago;
+
+public class SystemTime : ISystemTime
+{
+	public DateTime Now => DateTime.Now;
+}

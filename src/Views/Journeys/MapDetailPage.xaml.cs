@@ -1,0 +1,10 @@
+namespace velvivan.Views.Journeys;
+
+public partial class MapDetailPage : ContentPage
+{
+    public MapDetailPage()
+    {
+        // Builds the XAML; each level reaches the selection command through the MapDetail name.
+        InitializeComponent();
+    }
+}

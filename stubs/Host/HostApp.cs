@@ -1,0 +1,99 @@
+// Stand-in for the Android platform's start: MainApplication and MainActivity reduced to what the app needs here.
+using System.Reflection;
+using CommunityToolkit.Maui.Views;
+using Controls.UserDialogs.Maui;
+using Microsoft.Maui.Dispatching;
+using Prism.Navigation;
+
+namespace Host;
+
+public sealed class HostOptions
+{
+    /// <summary>The file that keeps Preferences and SecureStorage between starts.</summary>
+    public string StoreFile { get; set; } = Path.Combine(Path.GetTempPath(), "velvivan-host", "storage.json");
+    public bool Offline { get; set; }
+    /// <summary>A deep link the app is launched with, as the launcher's intent would carry it.</summary>
+    public string Link { get; set; }
+    public Action<string> Say { get; set; } = Console.WriteLine;
+    public Func<string> Ask { get; set; } = Console.ReadLine;
+}
+
+public sealed class HostApp : IPlatformApplication
+{
+    public UiThread Ui { get; } = new();
+    public Screen Screen { get; } = new();
+    public Essentials Essentials { get; private set; }
+    public MauiApp MauiApp { get; private set; }
+    public Window Window { get; private set; }
+    public IServiceProvider Services => MauiApp.Services;
+    public IApplication Application => MauiApp.Services.GetRequiredService<IApplication>();
+
+    /// <summary>Starts the app as MainApplication and MainActivity do: platform first, then CreateMauiApp and the window.</summary>
+    public static HostApp Start(HostOptions options)
+    {
+        var host = new HostApp();
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(options.StoreFile))!);
+        host.Essentials = new Essentials(options.StoreFile, options.Offline, options.Say, options.Ask);
+        host.Essentials.Install();
+        DispatcherProvider.SetCurrent(host.Ui);
+        host.Ui.Run(() =>
+        {
+            host.MauiApp = velvivan.MauiProgram.CreateMauiApp();
+            IPlatformApplication.Current = host;
+            host.Window = (Window)host.Application.CreateWindow(new ActivationState(new MauiContext(host.MauiApp.Services)));
+            ((IWindow)host.Window).Created();
+            ((IWindow)host.Window).Activated();
+            // MainActivity hands the link it was launched with on once the window exists.
+            if (options.Link != null) velvivan.Services.DynamicLinkService.HandleDynamicLink(options.Link);
+        }).GetAwaiter().GetResult();
+        host.WaitIdle();
+        return host;
+    }
+
+    /// <summary>Waits until the UI thread has nothing left to do and the screen stops changing.</summary>
+    public string WaitIdle(int timeoutMs = 15000)
+    {
+        var until = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        string last = null;
+        while (true)
+        {
+            Thread.Sleep(150);
+            if (!Ui.IsIdle) continue;
+            var now = Ui.Get(() => Screen.Render(Window));
+            if (now == last || DateTime.UtcNow > until) return now;
+            last = now;
+        }
+    }
+
+    public Page CurrentPage => Ui.Get(() => Screen.TopPage(Window.Page));
+
+    /// <summary>The back button: as Prism's NavigationPage does, through the shown page's own navigation service.</summary>
+    Task Back()
+    {
+        if (UserDialogs.Instance.CurrentAlert is { } alert) { alert.Dismiss(); return Task.CompletedTask; }
+        if (PopupExtensions.OpenPopups.LastOrDefault() is { } popup)
+            return popup.CanBeDismissedByTappingOutsideOfPopup ? popup.CloseAsync() : Task.CompletedTask;
+        var viewModel = Screen.TopPage(Window.Page)?.BindingContext;
+        var navigation = viewModel?.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(p => p.PropertyType == typeof(INavigationService))?.GetValue(viewModel) as INavigationService;
+        if (navigation != null) return navigation.GoBackAsync();
+        Window.Page?.SendBackButtonPressed();
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Runs one command of the text screen; false for quit.</summary>
+    public bool Command(string line)
+    {
+        var words = (line ?? "quit").Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (words.FirstOrDefault())
+        {
+            case null: break;
+            case "quit": return false;
+            case "tap": Ui.Run(() => Screen.Tap(int.Parse(words[1]))).GetAwaiter().GetResult(); break;
+            case "type": Ui.Run(() => Screen.Type(int.Parse(words[1]), words.Length > 2 ? words[2] : "")).GetAwaiter().GetResult(); break;
+            case "back": Ui.Run(Back).GetAwaiter().GetResult(); break;
+            default: Console.WriteLine("commands: tap N | type N text | back | quit"); break;
+        }
+        return true;
+    }
+}

@@ -1,0 +1,223 @@
+// Stand-in for the phone's screen: the current page (or the popup or alert on top of it) as numbered text lines,
+// and the taps and typing that reach its controls. No platform handler runs here, so items of CollectionView,
+// CarouselView and ListView are built from their ItemTemplate with the item as BindingContext.
+using System.Collections;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows.Input;
+using CommunityToolkit.Maui.Views;
+using Controls.UserDialogs.Maui;
+
+namespace Host;
+
+public sealed class Screen
+{
+    readonly List<Element> _targets = new();
+    readonly StringBuilder _text = new();
+    readonly ConditionalWeakTable<object, Dictionary<object, View>> _itemViews = new();
+
+    public IReadOnlyList<Element> Targets => _targets;
+
+    public static Page TopPage(Page page)
+    {
+        while (true)
+        {
+            var modal = page?.Navigation?.ModalStack?.LastOrDefault();
+            if (modal != null && modal != page) { page = modal; continue; }
+            switch (page)
+            {
+                case NavigationPage nav when nav.CurrentPage != null: page = nav.CurrentPage; continue;
+                case FlyoutPage flyout: page = flyout.Detail; continue;
+                default: return page;
+            }
+        }
+    }
+
+    public string Render(Window window)
+    {
+        _targets.Clear();
+        _text.Clear();
+        var root = window?.Page;
+        var page = TopPage(root);
+        if (UserDialogs.Instance.IsLoading) Line(0, $"(loading {UserDialogs.Instance.LoadingTitle})");
+        if (UserDialogs.Instance.CurrentAlert is { } alert)
+        {
+            Line(0, $"== alert (over {page?.GetType().Name}) ==");
+            Line(1, alert.Title);
+            Line(1, alert.Message);
+            _targets.Add(null);
+            Line(1, $"[1] button: {alert.OkText ?? "OK"}");
+            return _text.ToString();
+        }
+        if (PopupExtensions.OpenPopups.LastOrDefault() is { } popup)
+        {
+            Line(0, $"== {popup.GetType().Name} (over {page?.GetType().Name}) ==");
+            Walk(popup.Content, 1, false);
+            return _text.ToString();
+        }
+        if (page == null) return "(no page)\n";
+        Line(0, $"== {page.GetType().Name} ==");
+        if (page is TabbedPage tabs)
+        {
+            foreach (var child in tabs.Children)
+                Line(1, $"{Target(child)} tab{(child == tabs.CurrentPage ? " (current)" : "")}: {child.Title}");
+            page = tabs.CurrentPage;
+            Line(0, $"-- {page?.GetType().Name} --");
+        }
+        if (page != null) Walk(page, 1, false);
+        return _text.ToString();
+    }
+
+    void Line(int depth, string text)
+    {
+        if (!string.IsNullOrWhiteSpace(text)) _text.Append(' ', depth * 2).Append(text.Trim()).Append('\n');
+    }
+
+    string Target(Element e)
+    {
+        _targets.Add(e);
+        return $"[{_targets.Count}]";
+    }
+
+    static ICommand CommandOf(Element e) => e.GetType().GetProperty("Command", typeof(ICommand))?.GetValue(e) as ICommand;
+
+    static bool IsTappable(Element e) => e switch
+    {
+        Button or ImageButton or CheckBox or Switch or RadioButton => true,
+        View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => true,
+        _ => CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null,
+    };
+
+    void Walk(Element e, int depth, bool insideTarget)
+    {
+        if (e is VisualElement { IsVisible: false }) return;
+        switch (e)
+        {
+            case Label l:
+                Line(depth, l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text);
+                return;
+            case Entry or Editor or SearchBar:
+                var input = (InputView)e;
+                Line(depth, $"{Target(e)} input{(input.IsReadOnly ? " (read only)" : "")}: \"{input.Text}\" ({input.Placeholder})");
+                return;
+            case Picker p:
+                var names = Enumerable.Range(0, p.Items.Count).Select(i => $"{i}={p.Items[i]}");
+                Line(depth, $"{Target(e)} picker {p.Title}: \"{(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}\" of {string.Join(", ", names)}");
+                return;
+            case DatePicker d:
+                Line(depth, $"{Target(e)} date: {d.Date:yyyy-MM-dd}");
+                return;
+            case Button b:
+                Line(depth, $"{Target(e)} button: {b.Text}{(b.IsEnabled ? "" : " (disabled)")}");
+                return;
+            case CheckBox c:
+                Line(depth, $"{Target(e)} check: {(c.IsChecked ? "[x]" : "[ ]")}");
+                return;
+            case Switch s:
+                Line(depth, $"{Target(e)} switch: {(s.IsToggled ? "on" : "off")}");
+                return;
+            case RadioButton r:
+                Line(depth, $"{Target(e)} radio {(r.IsChecked ? "(o)" : "( )")} {r.Content}");
+                return;
+            case ItemsView items:
+                WalkItems(items, items.ItemsSource, items.ItemTemplate, depth, insideTarget, (items as CarouselView)?.Position);
+                return;
+            case ListView list:
+                WalkItems(list, list.ItemsSource, list.ItemTemplate, depth, insideTarget, null);
+                return;
+        }
+        if (!insideTarget && e is not Page && IsTappable(e))
+        {
+            Line(depth, $"{Target(e)} tap{(e is VisualElement { IsEnabled: false } ? " (disabled)" : "")}:");
+            insideTarget = true;
+            depth++;
+        }
+        foreach (var child in Children(e)) Walk(child, depth, insideTarget);
+    }
+
+    static IEnumerable<Element> Children(Element e) => e switch
+    {
+        ContentPage page => page.Content is { } c ? new[] { (Element)c } : Array.Empty<Element>(),
+        _ => ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>(),
+    };
+
+    void WalkItems(Element owner, IEnumerable source, DataTemplate template, int depth, bool insideTarget, int? position)
+    {
+        if (source == null || template == null) return;
+        var views = _itemViews.GetOrCreateValue(owner);
+        var list = source.Cast<object>().ToList();
+        for (var i = 0; i < list.Count; i++)
+        {
+            if (position != null && i != position) continue;
+            var item = list[i];
+            if (!views.TryGetValue(item, out var view))
+            {
+                var chosen = template is DataTemplateSelector selector ? selector.SelectTemplate(item, owner as BindableObject) : template;
+                var content = chosen?.CreateContent();
+                view = content as View ?? (content as ViewCell)?.View;
+                if (view == null) continue;
+                view.BindingContext = item;
+                views[item] = view;
+            }
+            if (position != null) Line(depth, $"(item {i + 1} of {list.Count})");
+            Walk(view, depth, insideTarget);
+        }
+    }
+
+    /// <summary>A tap on target n, as the platform would deliver it.</summary>
+    public void Tap(int n)
+    {
+        var e = _targets[n - 1];
+        switch (e)
+        {
+            case null: UserDialogs.Instance.CurrentAlert?.Dismiss(); return;
+            case Page page when page.Parent is TabbedPage tabs:
+                // No platform handler fires the tabs' lifecycle here, so the switch sends it as the platform would.
+                var old = tabs.CurrentPage;
+                tabs.CurrentPage = page;
+                if (old != page) { old?.SendDisappearing(); page.SendAppearing(); }
+                return;
+            case Button b: ((IButtonController)b).SendClicked(); return;
+            case ImageButton ib: ((IButtonController)ib).SendClicked(); return;
+            case CheckBox c: c.IsChecked = !c.IsChecked; return;
+            case Switch s: s.IsToggled = !s.IsToggled; return;
+            case RadioButton r: r.IsChecked = true; return;
+        }
+        if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is { Count: > 0 } taps)
+        {
+            foreach (var tap in taps)
+            {
+                if (tap.Command?.CanExecute(tap.CommandParameter) == true) tap.Command.Execute(tap.CommandParameter);
+                typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                    ?.Invoke(tap, new object[] { view, null });
+            }
+            return;
+        }
+        var clicked = e.GetType().GetMethod("SendClicked", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, System.Type.EmptyTypes);
+        if (clicked != null) { clicked.Invoke(e, null); return; }
+        var command = CommandOf(e);
+        var parameter = e.GetType().GetProperty("CommandParameter")?.GetValue(e);
+        if (command?.CanExecute(parameter) == true) command.Execute(parameter);
+    }
+
+    /// <summary>Typing into target n: text into an input, an index or an item into a picker, a date into a date picker.</summary>
+    public void Type(int n, string text)
+    {
+        switch (_targets[n - 1])
+        {
+            case InputView input:
+                input.Text = text;
+                (input as Entry)?.SendCompleted();
+                return;
+            case Picker p:
+                p.SelectedIndex = int.TryParse(text, out var i) ? i : p.Items.IndexOf(text);
+                return;
+            case DatePicker d:
+                d.Date = DateTime.Parse(text);
+                return;
+            default:
+                throw new InvalidOperationException($"[{n}] takes no text");
+        }
+    }
+}
