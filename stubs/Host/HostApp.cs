@@ -2,6 +2,7 @@
 using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Controls.UserDialogs.Maui;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Prism.Navigation;
 
@@ -35,6 +36,7 @@ public sealed class HostApp : IPlatformApplication
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(options.StoreFile))!);
         host.Essentials = new Essentials(options.StoreFile, options.Offline, options.Say, options.Ask);
         host.Essentials.Install();
+        DependencyService.Register<IFontNamedSizeService, NamedSizes>();
         DispatcherProvider.SetCurrent(host.Ui);
         host.Ui.Run(() =>
         {
@@ -66,6 +68,16 @@ public sealed class HostApp : IPlatformApplication
     }
 
     public Page CurrentPage => Ui.Get(() => Screen.TopPage(Window.Page));
+
+    /// <summary>Android's sizes for the named font sizes XAML uses.</summary>
+    sealed class NamedSizes : IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small or NamedSize.Header => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+            NamedSize.Body or NamedSize.Subtitle => 16, NamedSize.Title => 24, NamedSize.Caption => 12, _ => 14,
+        };
+    }
 
     /// <summary>The back button: as Prism's NavigationPage does, through the shown page's own navigation service.</summary>
     Task Back()

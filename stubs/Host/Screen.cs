@@ -109,7 +109,7 @@ public sealed class Screen
                 Line(depth, $"{Target(e)} date: {d.Date:yyyy-MM-dd}");
                 return;
             case Button b:
-                Line(depth, $"{Target(e)} button: {b.Text}{(b.IsEnabled ? "" : " (disabled)")}");
+                Line(depth, $"{(insideTarget ? "" : Target(e))} button: {b.Text}{(b.IsEnabled ? "" : " (disabled)")}");
                 return;
             case CheckBox c:
                 Line(depth, $"{Target(e)} check: {(c.IsChecked ? "[x]" : "[ ]")}");

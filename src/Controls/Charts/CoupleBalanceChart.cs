@@ -69,7 +69,7 @@ public class CoupleBalanceChart : SKCanvasView
             SKPath path = new SKPath();
             SKPaint fillPaint = new SKPaint();
             SKPaint strokePaint = new SKPaint();
-            var radius = Math.Min(info.Width / 2, info.Height / 2) - 2;
+            float radius = Math.Min(info.Width / 2, info.Height / 2) - 2;
 
             if (category.CoupleQuiz != null && !externalFrame)
             {

@@ -7,7 +7,6 @@ using Microsoft.Maui.Controls.Internals;
 namespace velvivan.Views.Templates.Stable;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Views\\Templates\\Stable\\DatingTemplate.xaml")]
 public partial class DatingTemplate : TemplatedView
 {
     /// <summary>
