@@ -1,0 +1,105 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Host;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using velvivan.Libraries.Session;
+using velvivan.Models.User;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace velvivan.Tests;
+
+/// <summary>
+/// The stand-in server for the whole run, and the app started the way the host starts it. The settings point
+/// the app at the server before anything reads the addresses.
+/// </summary>
+public sealed class AppDriver : IDisposable
+{
+    static WebApplication server;
+    readonly string store = Path.Combine(Path.GetTempPath(), "velvivan-tests", Guid.NewGuid() + ".json");
+
+    [ModuleInitializer]
+    internal static void PointAppAtServer()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+        listener.Stop();
+        Environment.SetEnvironmentVariable("APP_SERVER_URL", url);
+        Environment.SetEnvironmentVariable("HUBSPOT_URL", url);
+    }
+
+    public AppDriver(bool offline = false)
+    {
+        lock (store)
+        {
+            if (server == null)
+            {
+                server = ServerApp.Build(new[] { "--urls", Environment.GetEnvironmentVariable("APP_SERVER_URL") });
+                server.StartAsync().GetAwaiter().GetResult();
+            }
+        }
+        Restart(offline);
+    }
+
+    public HostApp Host { get; private set; }
+
+    /// <summary>What the outside apps were asked to open (browser, share sheet, clipboard …).</summary>
+    public List<string> Said { get; } = new();
+
+    /// <summary>Quits and starts the app again, with the storage it saved.</summary>
+    public void Restart(bool offline = false) =>
+        Host = HostApp.Start(new HostOptions { StoreFile = store, Offline = offline, Say = Said.Add, Ask = () => "" });
+
+    /// <summary>A user logged in through the app's own user source, then the app started again, as a returning user.</summary>
+    public static AppDriver LoggedIn(string email, string password = "Secret123")
+    {
+        var driver = new AppDriver();
+        driver.Run(() => driver.Resolve<IUserSource>().Login(email, password));
+        driver.Restart();
+        return driver;
+    }
+
+    public T Resolve<T>() => Host.Services.GetRequiredService<T>();
+
+    /// <summary>Runs an action on the UI thread and waits until the app settles.</summary>
+    public void Run(Func<Task> action)
+    {
+        Host.Ui.Run(action).GetAwaiter().GetResult();
+        Host.WaitIdle();
+    }
+
+    public Page Page => Host.CurrentPage;
+
+    /// <summary>The first page of the window's navigation stack, under whatever was pushed on it.</summary>
+    public Page Root => Host.Ui.Get(() => Host.Window.Page.Navigation.NavigationStack.FirstOrDefault() ?? Host.Window.Page);
+
+    /// <summary>The page shown inside the tabs, where the page is the tabbed MainPage.</summary>
+    public Page Shown => Host.Ui.Get(() => Page is TabbedPage tabs ? tabs.CurrentPage : Page);
+
+    public T ViewModel<T>() => (T)Host.Ui.Get(() => Shown.BindingContext);
+
+    /// <summary>A command of the text screen (tap N, type N text, back), then the screen once the app settles.</summary>
+    public string Do(string command)
+    {
+        Host.WaitIdle();
+        Host.Command(command);
+        return Host.WaitIdle();
+    }
+
+    /// <summary>The number the screen gives the first line holding the text.</summary>
+    public int Target(string text)
+    {
+        var line = Host.WaitIdle().Split('\n').First(l => l.Contains(text) && l.TrimStart().StartsWith('['));
+        return int.Parse(line.TrimStart()[1..line.TrimStart().IndexOf(']')]);
+    }
+
+    public void Dispose() => Host.Ui.Run(() =>
+    {
+        LocalEnv.Instance.CurrentSession.Clear();
+        LocalEnv.Instance.CacheManager.InvalidateAll();
+    }).GetAwaiter().GetResult();
+}
