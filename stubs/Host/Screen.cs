@@ -89,13 +89,16 @@ public sealed class Screen
         _ => CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null,
     };
 
+    static bool IsDisabled(Element e) => e is VisualElement { IsEnabled: false } || e.GetType().GetProperty("IsDisabled")?.GetValue(e) is true;
+
     void Walk(Element e, int depth, bool insideTarget)
     {
         if (e is VisualElement { IsVisible: false }) return;
         switch (e)
         {
             case Label l:
-                Line(depth, l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text);
+                var text = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
+                Line(depth, !insideTarget && IsTappable(l) ? $"{Target(e)} tap: {text}" : text);
                 return;
             case Entry or Editor or SearchBar:
                 var input = (InputView)e;
@@ -129,7 +132,7 @@ public sealed class Screen
         }
         if (!insideTarget && e is not Page && IsTappable(e))
         {
-            Line(depth, $"{Target(e)} tap{(e is VisualElement { IsEnabled: false } ? " (disabled)" : "")}:");
+            Line(depth, $"{Target(e)} tap{(IsDisabled(e) ? " (disabled)" : "")}:");
             insideTarget = true;
             depth++;
         }
@@ -169,6 +172,7 @@ public sealed class Screen
     public void Tap(int n)
     {
         var e = _targets[n - 1];
+        if (e != null && IsDisabled(e)) return;
         switch (e)
         {
             case null: UserDialogs.Instance.CurrentAlert?.Dismiss(); return;
