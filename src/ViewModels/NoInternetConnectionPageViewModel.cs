@@ -98,7 +98,7 @@ namespace velvivan.ViewModels
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 LocalEnv.Instance.Log.Info("The user has no internet access. Opening NoInternetConnectionView...");
-                await NavigationService.NavigateAsync("/NavigationPage/NoInternetConnectionPage");
+                await NavigationService.NavigateAsync("/NavigationPage/NoInternetConnectionPage", new NavigationParameters { { "ErrorType", "NoInternet" } });
                 return;
             }
             if (string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token))

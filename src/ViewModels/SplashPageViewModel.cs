@@ -94,7 +94,7 @@ namespace velvivan.ViewModels
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
                     LocalEnv.Instance.Log.Info("The user has no internet access. Opening NoInternetConnectionView...");
-                    await NavigationService.NavigateAsync("NavigationPage/NoInternetConnectionPage");
+                    await NavigationService.NavigateAsync("NavigationPage/NoInternetConnectionPage", new NavigationParameters { { "ErrorType", "NoInternet" } });
                     return;
                 }
 

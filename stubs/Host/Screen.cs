@@ -85,6 +85,7 @@ public sealed class Screen
     static bool IsTappable(Element e) => e switch
     {
         Button or ImageButton or CheckBox or Switch or RadioButton => true,
+        RefreshView => false, // its Command is the pull to refresh, not a tap
         View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => true,
         _ => CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null,
     };

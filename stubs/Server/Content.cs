@@ -93,6 +93,13 @@ public static class Content
             db["iq_answers"].RemoveAll(a => (int)a["user"] == Id(Me(c)));
             db.Add("iq_answers", new JObject { ["user"] = Me(c)["id"], ["answers"] = answers });
             Me(c)["iq_available"] = false;
+            // Once both partners answered, the couple's lowest-scoring area becomes the one to reinforce.
+            if (db.CoupleOf(Me(c)) is { } couple && db.Partner(Me(c)) is { } partner
+                && db["iq_answers"].FirstOrDefault(a => (int)a["user"] == Id(partner)) is { } theirs)
+                couple["category_to_reinforce"] = db["categories"].Where(x => (int)x["category_type"] == 1 && !(bool)x["is_initial"])
+                    .OrderBy(x => Score(db["initial_quiz"].Where(q => (int)q["category"] == Id(x)), answers)
+                                  + Score(db["initial_quiz"].Where(q => (int)q["category"] == Id(x)), (JObject)theirs["answers"]))
+                    .First()["id"];
             return J(new JObject(), 201);
         });
 
@@ -118,8 +125,10 @@ public static class Content
             });
         });
 
+        // The caller reads their own user activity or the partner's (a reminder or a shared answer points to it).
         auth.MapGet("/user-activities/{id:int}", (HttpContext c, int id) =>
-            Mine(db, "user_activities", id, c) is { } ua ? J(UserActivityView(db, ua, Me(c))) : NotFound());
+            (Mine(db, "user_activities", id, c) ?? (db.Partner(Me(c)) is { } partner && db.Find("user_activities", id) is { } x && (int)x["user"] == Id(partner) ? x : null)) is { } ua
+                ? J(UserActivityView(db, ua, db.Find("users", (int)ua["user"]))) : NotFound());
 
         auth.MapPatch("/user-activities/{id:int}", async (HttpContext c, int id) =>
         {
@@ -132,18 +141,20 @@ public static class Content
                 Answer(ua).Merge(answer);
                 if (!(bool?)answer["postponed"] ?? true) ua["is_answered"] = true;
             }
+            // The partner's daily digest gets this answered activity once.
             if (db.Partner(Me(c)) is { } partner && (bool)ua["is_answered"])
             {
-                var theirs = UserActivity(db, partner, (int)ua["activity"], (int?)ua["step_topic"], null);
-                if (!db["daily"].Any(d => (int)d["user_activity"] == Id(theirs)))
-                    db.Add("daily", new JObject { ["user"] = partner["id"], ["user_activity"] = theirs["id"], ["seen"] = false });
+                if (!db["daily"].Any(d => (int)d["user"] == Id(partner) && (int)d["user_activity"] == Id(ua)))
+                    db.Add("daily", new JObject { ["user"] = partner["id"], ["user_activity"] = ua["id"], ["seen"] = false });
             }
             return J(UserActivityView(db, ua, Me(c)));
         });
 
         auth.MapGet("/user-activities/{id:int}/like", (HttpContext c, int id) =>
         {
-            var ua = Mine(db, "user_activities", id, c);
+            // The caller likes the partner's answer (or their own).
+            var ua = Mine(db, "user_activities", id, c)
+                     ?? (db.Partner(Me(c)) is { } partner && db.Find("user_activities", id) is { } x && (int)x["user"] == Id(partner) ? x : null);
             if (ua == null) return NotFound();
             Answer(ua)["like"] = !((bool?)ua["answer"]["like"] ?? false);
             return J(UserActivityView(db, ua, Me(c)));
@@ -201,6 +212,21 @@ public static class Content
             v["category"] = db.Find("categories", (int?)card["category"]) is { } cat ? CategoryView(db, cat, me) : null;
             v["post"] = db.Find("posts", (int?)card["post"]) is { } post ? Learning.PostView(db, post, me) : null;
             v["topic"] = db.Find("topics", (int?)card["topic"]);
+            // A dating card carries the couple's two user activities for its activity.
+            v.Remove("activity");
+            if (card["activity"] != null)
+            {
+                if (db.Partner(me) is { } partner) UserActivity(db, partner, (int)card["activity"], null, null);
+                var ua = UserActivityView(db, UserActivity(db, me, (int)card["activity"], null, null), me);
+                v["user_activity"] = ua;
+                v["couple_user_activity"] = ua["couple_user_activity"];
+                v["topic"] = ua["activity"]["topic"];
+                // Once either partner answered, the card shows where the couple stands instead of its play button.
+                v["show_dialog_to_complete"] = (bool)ua["is_answered"] || (bool)ua["is_couple_answered"];
+            }
+            // The daily card counts the partner's answers not seen yet.
+            if ((string)card["resourcetype"] == "DailyCoupleUserActivityCardModel")
+                v["count"] = db["daily"].Count(d => (int)d["user"] == Id(me) && !(bool)d["seen"]);
             if (card["map"] != null)
             {
                 var um = UserMapView(db, UserMap(db, me, (int)card["map"]), me);
@@ -216,7 +242,8 @@ public static class Content
 
     static JObject DailyView(Db db, JObject d) => new()
     {
-        ["seen"] = d["seen"], ["user_activity"] = UserActivityView(db, db.Find("user_activities", (int)d["user_activity"]), db.Find("users", (int)d["user"])),
+        ["seen"] = d["seen"], ["user_activity"] = UserActivityView(db, db.Find("user_activities", (int)d["user_activity"]),
+            db.Find("users", (int)db.Find("user_activities", (int)d["user_activity"])["user"])),
     };
 
     public static JObject CategoryView(Db db, JObject cat, JObject me)
@@ -310,10 +337,18 @@ public static class Content
         var theirs = partner == null ? null : db["user_activities"].FirstOrDefault(u =>
             (int)u["user"] == Id(partner) && (int)u["activity"] == (int)ua["activity"] && (int?)u["step_topic"] == (int?)ua["step_topic"]);
         var activity = ActivityView(db, (int)ua["activity"]);
+        var answer = ua["answer"] as JObject;
+        // Once both chose options, each side sees the partner's choice and how far the two match.
+        if (answer?["selected_options"] is JArray mine && theirs?["answer"]?["selected_options"] is JArray chosen)
+        {
+            answer = (JObject)answer.DeepClone();
+            answer["couple_selected_options"] = chosen.DeepClone();
+            answer["match_percentage"] = mine.Count == 0 ? 0 : (double)mine.Select(x => (int)x).Intersect(chosen.Select(x => (int)x)).Count() / mine.Count;
+        }
         return new JObject
         {
             ["id"] = ua["id"], ["step_topic"] = ua["step_topic"], ["is_available"] = ua["is_available"], ["purchased"] = ua["purchased"],
-            ["is_answered"] = ua["is_answered"], ["skipped"] = ua["skipped"], ["answer"] = ua["answer"], ["activity"] = activity,
+            ["is_answered"] = ua["is_answered"], ["skipped"] = ua["skipped"], ["answer"] = answer, ["activity"] = activity,
             ["show_history"] = ua["show_history"],
             ["couple_answer"] = theirs?["is_answered"], ["is_couple_answered"] = (bool?)theirs?["is_answered"] ?? false,
             ["is_couple_skipped"] = (bool?)theirs?["skipped"] ?? false,
@@ -327,7 +362,9 @@ public static class Content
 
     public static JObject PremiumView(Db db, JObject t, JObject me)
     {
-        var topics = (t["topics"] ?? new JArray()).Select(x => (int)x).Prepend((int)t["topic"]).Distinct().ToList();
+        // The choices shown (truth, dare) are the topic's own topics; a topic without any offers itself.
+        var choices = (t["topics"] ?? new JArray()).Select(x => (int)x).DefaultIfEmpty((int)t["topic"]).ToList();
+        var topics = choices.Prepend((int)t["topic"]).Distinct().ToList();
         var uas = db["user_activities"].Where(u => (int)u["user"] == Id(me)
                                                    && topics.Contains((int)db.Find("activities", (int)u["activity"])["topic"])).ToList();
         var unlocked = IsPremium(db, me) || db["premium_unlocks"].Any(u => (int)u["user"] == Id(me) && (int)u["premium_topic"] == Id(t));
@@ -337,7 +374,7 @@ public static class Content
         return new JObject
         {
             ["id"] = t["id"], ["category"] = t["category"], ["topic"] = Topic((int)t["topic"]),
-            ["topics"] = new JArray(topics.Select(Topic)), ["new"] = t["new"], ["active"] = t["active"], ["feels"] = t["feels"],
+            ["topics"] = new JArray(choices.Select(Topic)), ["new"] = t["new"], ["active"] = t["active"], ["feels"] = t["feels"],
             ["locked"] = !unlocked, ["available"] = unlocked,
             ["user_activities"] = new JArray(uas.Select(u => u["id"])), ["user_activity_id"] = uas.FirstOrDefault()?["id"],
         };

@@ -139,7 +139,9 @@ public static class Learning
             var stats = new JArray(quiz["quiz_results"].Select(r => new JObject
             {
                 ["id_quiz_result"] = r["id"],
-                ["progress"] = chosen.Count == 0 ? 0 : 100 * chosen.Count(a => (int)a["quiz_result"] == (int)r["id"]) / chosen.Count,
+                ["progress"] = chosen.Count(a => (int)a["quiz_result"] == (int)r["id"]),
+                // The app reads this one under its member name (UserQuizStatModel has no JsonProperty on it).
+                ["ProgressPercentage"] = chosen.Count == 0 ? 0 : 100 * chosen.Count(a => (int)a["quiz_result"] == (int)r["id"]) / chosen.Count,
             }));
             var best = quiz["quiz_results"].OrderByDescending(r => chosen.Count(a => (int)a["quiz_result"] == (int)r["id"])).First();
             return (done, done ? best : null, stats);

@@ -384,7 +384,7 @@ namespace velvivan.ViewModels.Card
                 // The five seconds leave the sent answer on screen before returning.
                 // IsAnswerActivity is always true here, so this never routes to the home page.
                 await Task.Delay(5_000);
-                await GoBack(showAnimation: false, navigateToHomePage: !IsAnswerActivity);
+                await GoBack(displayError: false, showAnimation: false, navigateToHomePage: !IsAnswerActivity);
             }
             else
             {
@@ -417,7 +417,7 @@ namespace velvivan.ViewModels.Card
                         LinkCouple = true;
                     }
 
-                    await GoBack(showAnimation: false);
+                    await GoBack(displayError: false, showAnimation: false);
                 }
             }
         }

@@ -241,12 +241,12 @@ namespace velvivan.ViewModels.InitialQuiz
         {
             NavigationMode mode = parameters.GetNavigationMode();
 
-            // Nothing loads on a New navigation. Questions are fetched only when the navigation
-            // mode is Back.
-            if (mode == NavigationMode.New)
+            // Nothing loads on a Back navigation. Questions are fetched only when the navigation
+            // mode is New.
+            if (mode == NavigationMode.Back)
             {
             }
-            else if (mode == NavigationMode.Back)
+            else if (mode == NavigationMode.New)
             {
                 await RunSafe(LoadPage());
             }

@@ -156,11 +156,11 @@ namespace velvivan.ViewModels.InitialQuiz
         {
             NavigationMode mode = parameters.GetNavigationMode();
 
-            // As on the quiz page, the data loads only when the navigation mode is Back.
-            if (mode == NavigationMode.New)
+            // As on the quiz page, the data loads only when the navigation mode is New.
+            if (mode == NavigationMode.Back)
             {
             }
-            else if (mode == NavigationMode.Back)
+            else if (mode == NavigationMode.New)
             {
                 await RunSafe(LoadPage(parameters));
             }

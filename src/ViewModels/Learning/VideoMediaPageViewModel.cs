@@ -209,7 +209,7 @@ namespace velvivan.ViewModels.Learning
             IsPodcast = Type == PostTypeEnum.Podcast;
           }
 
-          Image = NavigationUtil.GetValueNavigation<string>("Title", parameters);
+          Image = NavigationUtil.GetValueNavigation<string>("Image", parameters);
 
           // A saved position resumes playback from that point. Without it, Position stays at zero.
           if (parameters.ContainsKey("SessionTime"))

@@ -118,7 +118,7 @@ public class LoginPageViewModel : ViewModelBase
     {
         try
         {
-            await UserSource.Login(email, password);
+            await UserSource.Login(email, password, true);
             return null;
         }
         catch (BadRequestException)

@@ -46,13 +46,15 @@ internal class PageNavigationService : INavigationService
             }
             var pushed = segments.Where(s => s != nameof(NavigationPage)).Select(s => Create(s, created)).ToList();
 
-            Notify(root == null ? navigationPage.CurrentPage : _window.Page, parameters, NavigationMode.New, from: true);
+            // One parameters object goes to the page left and the pages reached, so what OnNavigatedFrom adds is handed on.
+            var shared = new NavigationParameters(parameters, NavigationMode.New);
+            Notify(root == null ? navigationPage.CurrentPage : _window.Page, shared, from: true);
             if (root != null) _window.Page = root;
             foreach (var page in pushed)
                 await navigationPage.PushAsync(page);
 
             foreach (var page in created)
-                Notify(page, parameters, NavigationMode.New, from: false);
+                Notify(page, shared, from: false);
             return new NavigationResult();
         }
         catch (Exception e)
@@ -69,9 +71,10 @@ internal class PageNavigationService : INavigationService
             if (navigationPage == null || navigationPage.Navigation.NavigationStack.Count < 2)
                 throw new InvalidOperationException("There is no page to go back to.");
 
-            Notify(navigationPage.CurrentPage, parameters, NavigationMode.Back, from: true);
+            var shared = new NavigationParameters(parameters, NavigationMode.Back);
+            Notify(navigationPage.CurrentPage, shared, from: true);
             await navigationPage.PopAsync();
-            Notify(navigationPage.CurrentPage, parameters, NavigationMode.Back, from: false);
+            Notify(navigationPage.CurrentPage, shared, from: false);
             return new NavigationResult();
         }
         catch (Exception e)
@@ -107,14 +110,13 @@ internal class PageNavigationService : INavigationService
     }
 
     /// <summary>Calls the view models of the page and of the pages it shows (a NavigationPage's or TabbedPage's current page).</summary>
-    private static void Notify(Page page, INavigationParameters parameters, NavigationMode mode, bool from)
+    private static void Notify(Page page, NavigationParameters parameters, bool from)
     {
         for (; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
         {
             if (page is NavigationPage || page.BindingContext is not INavigationAware aware) continue;
-            var copy = new NavigationParameters(parameters, mode);
-            if (from) aware.OnNavigatedFrom(copy);
-            else aware.OnNavigatedTo(copy);
+            if (from) aware.OnNavigatedFrom(parameters);
+            else aware.OnNavigatedTo(parameters);
         }
     }
 

@@ -1,0 +1,279 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using velvivan.Libraries.Session;
+using velvivan.Models.User;
+using velvivan.Views;
+using velvivan.Views.Home;
+using velvivan.Views.LoginRegister;
+using velvivan.Views.Me;
+using Xunit;
+
+namespace velvivan.Tests;
+
+/// <summary>Section A: access and account — sign up, log in, recover the password, complete the profile,
+/// retry after no internet, log out, delete the account.</summary>
+public class JobsATests
+{
+    const string Password = "Secret123";
+    static readonly HttpClient Http = new();
+
+    static string NewEmail(string name) => $"{name}-{Guid.NewGuid():N}@example.com";
+
+    /// <summary>Taps the tappable line that holds the text, or whose tappable block holds it.</summary>
+    static string Tap(AppDriver app, string text)
+    {
+        var lines = app.Host.WaitIdle().Split('\n');
+        var i = Array.FindIndex(lines, l => l.Contains(text));
+        Assert.True(i >= 0, $"'{text}' not on screen:\n{string.Join('\n', lines)}");
+        while (!lines[i].TrimStart().StartsWith('[')) i--;
+        var line = lines[i].TrimStart();
+        return app.Do("tap " + line[1..line.IndexOf(']')]);
+    }
+
+    /// <summary>Types into the n-th input (1-based) of the screen.</summary>
+    static string Type(AppDriver app, int nth, string text)
+    {
+        var screen = app.Host.WaitIdle();
+        var inputs = screen.Split('\n').Select(l => l.TrimStart())
+            .Where(l => l.StartsWith('[') && (l.Contains("] input:") || l.Contains("] picker"))).ToList();
+        Assert.True(inputs.Count >= nth, $"no input {nth} on screen:\n{screen}");
+        var line = inputs[nth - 1];
+        return app.Do($"type {line[1..line.IndexOf(']')]} {text}");
+    }
+
+    /// <summary>Closes the information popup on top (its first tappable is the close mark).</summary>
+    static void Dismiss(AppDriver app)
+    {
+        Assert.Contains("== InformationPopup", app.Host.WaitIdle());
+        app.Do("tap 1");
+    }
+
+    /// <summary>Waits out the app's own delays (a 500 ms debounce), then the screen.</summary>
+    static string Settle(AppDriver app)
+    {
+        Thread.Sleep(800);
+        return app.Do("");
+    }
+
+    /// <summary>A new account with a complete profile, made through the app's user source; the app restarted as it.</summary>
+    static AppDriver NewUserLoggedIn(string name, out string email)
+    {
+        var mail = email = NewEmail(name);
+        var app = new AppDriver();
+        app.Run(async () =>
+        {
+            var users = app.Resolve<IUserSource>();
+            await users.RegisterUser(mail, Password);
+            await users.Login(mail, Password, true);
+            await users.Updated(new Dictionary<string, object> { { "first_name", name } });
+        });
+        app.Restart();
+        // The first-run walkthrough over the tabs.
+        if (app.Host.WaitIdle().Contains("== WalkthroughPage")) Tap(app, "button: Start");
+        return app;
+    }
+
+    /// <summary>Logs in at the server as the app does, then the response of GET path with that token.</summary>
+    static async Task<(HttpStatusCode Status, JToken Body)> AsUser(string email, string path)
+    {
+        var url = Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/";
+        var login = await Http.PostAsync(url + "auth/login/", new StringContent(
+            new JObject { ["email"] = email, ["password"] = Password }.ToString(), Encoding.UTF8, "application/json"));
+        if (!login.IsSuccessStatusCode) return (login.StatusCode, null);
+        var key = (string)JObject.Parse(await login.Content.ReadAsStringAsync())["key"];
+        return await Get(path, key);
+    }
+
+    static async Task<(HttpStatusCode Status, JToken Body)> Get(string path, string key)
+    {
+        var request = new HttpRequestMessage(HttpMethod.Get, Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path);
+        request.Headers.Authorization = new AuthenticationHeaderValue("Token", key);
+        var response = await Http.SendAsync(request);
+        var text = await response.Content.ReadAsStringAsync();
+        return (response.StatusCode, string.IsNullOrEmpty(text) ? null : JToken.Parse(text));
+    }
+
+    [Fact]
+    public async Task SignUpWithEmailAndPassword()
+    {
+        using var app = new AppDriver();
+        var email = NewEmail("signup");
+        Tap(app, "button: Create your account");
+        Tap(app, "Continue with email");
+        Assert.IsType<RegisterPage>(app.Page);
+        Type(app, 1, email);
+        Type(app, 2, Password);
+        Type(app, 3, Password);
+        Tap(app, "button: Sign up");
+
+        Assert.IsType<CreatedAccountPage>(app.Page);
+        var (status, user) = await AsUser(email, "auth/user/");
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(email, (string)user["email"]);
+    }
+
+    [Fact]
+    public async Task SignUpErrors()
+    {
+        using var app = new AppDriver();
+        Tap(app, "button: Create your account");
+        Tap(app, "Continue with email");
+        // A confirmation that differs only in case.
+        Type(app, 1, NewEmail("mismatch"));
+        Type(app, 2, Password);
+        Type(app, 3, Password.ToLowerInvariant());
+        Assert.Contains("passwords don't match", Tap(app, "button: Sign up"), StringComparison.OrdinalIgnoreCase);
+        Dismiss(app);
+        // An address already registered: offered the way back to sign in.
+        Type(app, 1, "ana@example.com");
+        Type(app, 3, Password);
+        var screen = Tap(app, "button: Sign up");
+        Assert.Contains("Already registered", screen);
+        Dismiss(app);
+        Assert.IsType<RegisterPage>(app.Page);
+        Assert.Equal(HttpStatusCode.OK, (await AsUser("ana@example.com", "auth/user/")).Status);
+    }
+
+    [Fact]
+    public async Task LogInWithEmailAndPassword()
+    {
+        string email;
+        using (var _ = NewUserLoggedIn("Lia", out email)) { }
+        using var app = new AppDriver();
+        Tap(app, "button: Sign in");
+        Tap(app, "Continue with email");
+        Assert.IsType<LoginPage>(app.Page);
+        Type(app, 1, email);
+        Type(app, 2, "Wrong-" + Password);
+        var screen = Tap(app, "button: Sign in");
+        Assert.Contains("Wrong email or password", screen);
+        Assert.IsType<LoginPage>(app.Page);
+        Assert.True(string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token));
+
+        Dismiss(app);
+        Type(app, 2, Password);
+        Tap(app, "button: Sign in");
+        Assert.IsType<MainPage>(app.Root);
+        var key = LocalEnv.Instance.CurrentSession.Token;
+        var (status, user) = await Get("auth/user/", key);
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(email, (string)user["email"]);
+    }
+
+    [Fact]
+    public void RecoverPassword()
+    {
+        using var app = new AppDriver();
+        Tap(app, "button: Sign in");
+        Tap(app, "Continue with email");
+        app.Host.Ui.Get(() => { var l = app.Page.GetVisualTreeDescendants().OfType<Label>().First(x => x.Text == "Recover password"); var b = (CommunityToolkit.Maui.Behaviors.AnimationBehavior)l.Behaviors[0]; throw new Exception($"bc={b.BindingContext} cmd={b.Command} labelbc={l.BindingContext} taps={l.GestureRecognizers.Count} tapcmd={((TapGestureRecognizer)l.GestureRecognizers[0]).Command}"); return 0; });
+        Tap(app, "Recover password");
+        Assert.IsType<RecoverPasswordPage>(app.Page);
+        // An address nobody registered: the server refuses it.
+        Type(app, 1, NewEmail("nobody"));
+        Assert.Contains("Invalid email", Tap(app, "button: Send"));
+        Dismiss(app);
+        Assert.DoesNotContain("Email sent", app.Host.WaitIdle());
+
+        Type(app, 1, "ana@example.com");
+        var screen = Tap(app, "button: Send");
+        Assert.Contains("Email sent", screen);
+        Assert.Contains("button: Didn't get the email?", screen);
+    }
+
+    [Fact]
+    public async Task CompleteProfileAfterSignUp()
+    {
+        var email = NewEmail("profile");
+        using var app = new AppDriver();
+        app.Run(async () =>
+        {
+            var users = app.Resolve<IUserSource>();
+            await users.RegisterUser(email, Password);
+            await users.Login(email, Password, true);
+        });
+        app.Restart();
+        Assert.IsType<RegisterUpdateProfilePage>(app.Root);
+
+        // A one-letter name keeps Continue disabled.
+        Type(app, 1, "Z");
+        Assert.Contains("button: Continue (disabled)", Settle(app));
+        Type(app, 1, "Zia");
+        Assert.Contains("button: Continue", Settle(app));
+        Tap(app, "button: Continue");
+        Tap(app, "button: Continue");              // the avatar is optional
+        Type(app, 1, "1990");
+        Settle(app);
+        Tap(app, "button: Continue");
+        Tap(app, "Female");
+        Tap(app, "button: Continue");
+        Tap(app, "Link your partner");             // no partner (-1)
+        Tap(app, "button: Done!");
+
+        Assert.IsType<MainPage>(app.Root);
+        var (_, user) = await AsUser(email, "auth/user/");
+        Assert.Equal("Zia", (string)user["first_name"]);
+        Assert.Equal(1990, ((DateTime)user["date_of_birth"]).Year);
+        Assert.Equal(1, (int)user["gender"]);
+        Assert.True((bool)user["is_send_notifications"]);
+        Assert.Equal(JTokenType.Null, user["couple_state"].Type);
+    }
+
+    [Fact]
+    public void RetryAfterNoInternet()
+    {
+        using var app = NewUserLoggedIn("Noa", out _);
+        app.Restart(offline: true);
+        Assert.IsType<NoInternetConnectionPage>(app.Page);
+        Assert.Contains("No internet connection", app.Host.WaitIdle());
+        // Still offline: the same page again.
+        Tap(app, "button: Try again");
+        Assert.IsType<NoInternetConnectionPage>(app.Page);
+
+        app.Host.Essentials.Offline = false;
+        Tap(app, "button: Try again");
+        Assert.IsType<MainPage>(app.Root);
+    }
+
+    [Fact]
+    public async Task LogOut()
+    {
+        using var app = NewUserLoggedIn("Leo", out _);
+        var key = LocalEnv.Instance.CurrentSession.Token;
+        Tap(app, "tab: Me");
+        Tap(app, "button: Log out");
+
+        Assert.IsType<WelcomePage>(app.Page);
+        Assert.True(string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token));
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Get("auth/user/", key)).Status);
+    }
+
+    [Fact]
+    public async Task DeleteAccount()
+    {
+        using var app = NewUserLoggedIn("Dee", out var email);
+        Tap(app, "tab: Me");
+        Tap(app, "button: Delete account");
+        Assert.IsType<UnsubscribeFormPage>(app.Page);
+        Tap(app, "radio ( ) No");
+        // "Other" with no text: asked to complete the form.
+        Type(app, 1, "4");
+        Assert.Contains("Complete the form", Tap(app, "button: Send"));
+        Dismiss(app);
+        Type(app, 1, "0");
+        var confirm = Tap(app, "button: Send");
+        // Cancel keeps the account.
+        Assert.Contains("button: Cancel", confirm);
+        Tap(app, "button: Cancel");
+        Assert.IsType<UnsubscribeFormPage>(app.Page);
+        Assert.Equal(HttpStatusCode.OK, (await AsUser(email, "auth/user/")).Status);
+
+        Tap(app, "button: Send");
+        Assert.Contains("Your account has been deleted", Tap(app, "button: Yes, delete my account"));
+        Tap(app, "button: Ok");
+        Assert.IsType<WelcomePage>(app.Page);
+        Assert.Equal(HttpStatusCode.BadRequest, (await AsUser(email, "auth/user/")).Status);
+    }
+}

@@ -1,0 +1,126 @@
+using Newtonsoft.Json.Linq;
+using velvivan.Libraries.Session;
+using velvivan.Models.User;
+using velvivan.ViewModels.Home;
+using velvivan.ViewModels.Learning;
+using velvivan.Views.Learning;
+using Xunit;
+
+namespace velvivan.Tests;
+
+/// <summary>Section F: learning in the Explore tab — posts, their quizzes and saved posts.</summary>
+public class JobsFTests
+{
+    /// <summary>A new user with a complete profile, logged in through the app and started again on the tabs.</summary>
+    static AppDriver NewUser(bool premium = false)
+    {
+        var email = $"f{Guid.NewGuid():N}@example.com";
+        var app = new AppDriver();
+        app.Run(async () =>
+        {
+            var users = app.Resolve<IUserSource>();
+            await users.RegisterUser(email, "Secret123");
+            await users.Login(email, "Secret123");
+            var data = new Dictionary<string, object> { { "first_name", "Flo" }, { "language", "en" } };
+            if (premium) data.Add("premium", true);
+            await users.Updated(data);
+        });
+        app.Restart();
+        return app;
+    }
+
+    /// <summary>The Explore tab, past the walkthrough and the tab's own notice.</summary>
+    static string OpenExplore(AppDriver app)
+    {
+        app.Do("back");
+        var screen = app.Do("tap 3");
+        return screen.Contains("MainDialogPopup") ? app.Do("tap 1") : screen;
+    }
+
+    /// <summary>Taps the target that holds the first line with the text (an item's texts sit under its "[n] tap:" line).</summary>
+    static string Tap(AppDriver app, string text)
+    {
+        var lines = app.Host.WaitIdle().Split('\n');
+        var at = Array.FindIndex(lines, l => l.Contains(text));
+        if (at < 0) throw new Exception(text + " not on\n" + string.Join("\n", lines));
+        var target = lines.Take(at + 1).Last(l => l.TrimStart().StartsWith('[')).TrimStart();
+        return app.Do($"tap {target[1..target.IndexOf(']')]}");
+    }
+
+    /// <summary>What the server holds for the logged-in user.</summary>
+    static JToken Server(string path)
+    {
+        using var http = new HttpClient();
+        http.DefaultRequestHeaders.Add("Authorization", "Token " + LocalEnv.Instance.CurrentSession.Token);
+        return JToken.Parse(http.GetStringAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path).Result);
+    }
+
+    static void OnUi(AppDriver app, Action action) => app.Run(() => { action(); return Task.CompletedTask; });
+
+    [Fact]
+    public void ExploreAPostByCategoryRateItAndPlayItsVideo()
+    {
+        using var app = NewUser();
+        OpenExplore(app);
+        var list = Tap(app, "Communication");
+        Assert.IsType<PostListPage>(app.Page);
+        Assert.Contains("Five ways to listen", list);
+        Assert.DoesNotContain("Small gestures", list);
+
+        Tap(app, "Talking after a fight");
+        var post = Assert.IsType<PostPageViewModel>(app.Page.BindingContext);
+        OnUi(app, () => post.LikeCommand.Execute(true));
+        Assert.True((bool)Server("events/post-0002/")["like"]);
+
+        Tap(app, "Watch the video");
+        var video = Assert.IsType<VideoMediaPageViewModel>(app.Page.BindingContext);
+        Assert.Equal(("https://media.example/posts/talking-after-a-fight.mp4", null), (video.Resource, video.Image));
+        OnUi(app, () => video.Position = TimeSpan.FromSeconds(42));
+        app.Do("back");
+        // The player's position comes back to the post, for the next play.
+        Assert.Equal(TimeSpan.FromSeconds(42), post.Position);
+    }
+
+    [Fact]
+    public void TakeAPostsQuizAndSeeTheResults()
+    {
+        using var app = NewUser();
+        OpenExplore(app);
+        Tap(app, "What is your love style?");
+        Tap(app, "Take the quiz");
+        Assert.IsType<PostQuizInstructionsPage>(app.Page);
+        Tap(app, "Let's go");
+        Assert.IsType<PostQuizPage>(app.Page);
+        Tap(app, "Talk");
+        var results = Tap(app, "A letter");
+
+        Assert.IsType<PostQuizResultsPage>(app.Page);
+        Assert.Contains("Say it often.", results);
+        Assert.Contains("100 %", results);
+        Assert.Equal(new[] { 1, 4 }, Server("quiz/user-answer/")["results"].Select(a => (int)a["answer"]).OrderBy(a => a));
+    }
+
+    [Fact]
+    public void SavePostsAndSeeTheSavedList()
+    {
+        using var app = NewUser(premium: true);
+        OpenExplore(app);
+        var discover = app.ViewModel<DiscoverPageViewModel>();
+        var listen = discover.ListPost.Single(p => p.Title == "Five ways to listen");
+        OnUi(app, () => discover.SavePostCommand.Execute(listen));
+        Assert.Equal("post-0001", (string)Server("posts/saved/")["results"].Single()["guid"]);
+
+        var saved = Tap(app, "Saved content");
+        Assert.IsType<SavedPostsPage>(app.Page);
+        Assert.Contains("Five ways to listen", saved);
+
+        // Unsaving from the list removes it there and on the server; Explore reloads its posts on return.
+        var savedList = Assert.IsType<SavedPostsPageViewModel>(app.Page.BindingContext);
+        OnUi(app, () => savedList.SavePostCommand.Execute(savedList.SavedPostsList.Single()));
+        Assert.Contains("You have no saved content yet", app.Host.WaitIdle());
+        Assert.Empty(Server("posts/saved/")["results"]);
+        app.Do("back");
+        Assert.False(app.ViewModel<DiscoverPageViewModel>().ListPost.Single(p => p.Title == "Five ways to listen").IsSaved);
+        Assert.NotSame(listen, app.ViewModel<DiscoverPageViewModel>().ListPost.Single(p => p.Title == "Five ways to listen"));
+    }
+}
