@@ -50,9 +50,12 @@ public sealed class AppDriver : IDisposable
     /// <summary>What the outside apps were asked to open (browser, share sheet, clipboard …).</summary>
     public List<string> Said { get; } = new();
 
+    /// <summary>The file path the user gives the media picker ("" cancels).</summary>
+    public string PickedFile { get; set; } = "";
+
     /// <summary>Quits and starts the app again, with the storage it saved.</summary>
     public void Restart(bool offline = false) =>
-        Host = HostApp.Start(new HostOptions { StoreFile = store, Offline = offline, Say = Said.Add, Ask = () => "" });
+        Host = HostApp.Start(new HostOptions { StoreFile = store, Offline = offline, Say = Said.Add, Ask = () => PickedFile });
 
     /// <summary>A user logged in through the app's own user source, then the app started again, as a returning user.</summary>
     public static AppDriver LoggedIn(string email, string password = "Secret123")

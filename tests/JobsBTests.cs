@@ -12,6 +12,7 @@ public class JobsBTests
 {
     readonly ITestOutputHelper _out;
     public JobsBTests(ITestOutputHelper output) => _out = output;
+    static void Log(string s) => File.AppendAllText("/work/tmp/jobsB/trace.txt", s + "\n");
 
     /// <summary>Registers a new user with a complete profile through the app's user source; returns its invitation code.</summary>
     static string NewUser(AppDriver app, string email, string name)
@@ -48,6 +49,45 @@ public class JobsBTests
         return int.Parse(l[1..l.IndexOf(']')]);
     }
 
+    /// <summary>Two new users linked through the app's user source (the second enters the first one's code), in the state given.</summary>
+    static void NewCouple(AppDriver app, int state)
+    {
+        var code = NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Ada");
+        NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Bo");
+        app.Run(async () =>
+        {
+            var users = app.Resolve<IUserSource>();
+            Assert.True(await users.LinkPartner(code, state));
+            users.InvalidateUser();
+            await users.Get();
+        });
+    }
+
+    [Fact]
+    public void Explore2()
+    {
+        using var app = new AppDriver();
+        NewCouple(app, 1);
+        OnTab(app, 3);
+        var sc = app.Host.WaitIdle();
+        Log(sc);
+        Log(sc = app.Do("tap " + Button(sc, "Move to stable")));
+        Log(sc = app.Do("tap 2"));
+        Log(sc = app.Do("tap 2"));
+        Log(sc = app.Do("tap " + Button(sc, "Relationship")));
+        Log(sc = app.Do("type 4 2"));
+        Log(sc = app.Do("type 5 1"));
+        Log(sc = app.Do("tap 6"));
+        var img = Path.Combine(Path.GetTempPath(), "jobsb-partner.png");
+        File.WriteAllBytes(img, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+        app.PickedFile = img;
+        Log(sc = app.Do("tap 6"));
+        Log(sc = app.Do("tap " + Button(sc, "")));
+        Log(sc = app.Do("tap " + Button(sc, "Relationship")));
+        Log(sc = app.Do("tap 7"));
+        Log(sc = app.Do("tap " + Button(sc, "")));
+    }
+
     [Fact]
     public void Explore()
     {
@@ -56,13 +96,13 @@ public class JobsBTests
         NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Bo");
         OnTab(app, 3);
         var sc = app.Host.WaitIdle();
-        var vm = app.ViewModel<velvivan.ViewModels.Home.UsPageViewModel>();
-        app.Run(() => {
-            var t = ((IVisualTreeElement)app.Shown).GetVisualTreeDescendants().OfType<velvivan.Views.Templates.Stable.DatingTemplate>().First();
-            _out.WriteLine($"stable={t.StableCommand == vm.GoToStableCommand} link={t.StableCommand == vm.LinkPartnerCommand} vmlink={vm.LinkPartnerCommand==vm.GoToStableCommand} {t.ButtonText}");
-            return Task.CompletedTask; });
-        _out.WriteLine(sc = app.Do("tap " + 13));
-        _out.WriteLine(sc = app.Do("tap 2"));
-        _out.WriteLine(sc = app.Do("tap " + Button(sc, "Copy")));
+        Log(sc = app.Do("tap " + 13));
+        Log(sc = app.Do("tap 2"));
+        Log(sc = app.Do("tap 4"));
+        Log(sc = app.Do("tap 5"));
+        Log(string.Join("\n", app.Said));
+        Log(sc = app.Do("type 3 " + code));
+        Log(sc = app.Do("tap 2"));
+        Log(sc = app.Do("tap 1"));
     }
 }

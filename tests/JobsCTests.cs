@@ -1,8 +1,16 @@
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 using velvivan.Controls.SwipeCardsView;
+using velvivan.Controls.SwipeCardsView.Core;
 using velvivan.Libraries.Session;
 using velvivan.Models.Cards;
+using velvivan.ViewModels.Base;
+using velvivan.ViewModels.Card;
+using velvivan.Views.Base;
+using velvivan.Views.Cards;
+using velvivan.Views.Home;
+using velvivan.Views.Journeys;
+using velvivan.Views.Walkthrough;
 using velvivan.Models.User;
 using Xunit;
 using Xunit.Abstractions;
@@ -86,19 +94,142 @@ public class JobsCTests
         return app.Host.WaitIdle();
     }
 
+    static void Log(string text) => File.AppendAllText("/work/tmp/jobsC-trace.txt", text + "\n");
+
+    /// <summary>The number of the tappable line holding the text, or of the tappable line it sits under.</summary>
+    static int Tap(AppDriver app, string text)
+    {
+        var number = 0;
+        foreach (var line in app.Host.WaitIdle().Split('\n').Select(l => l.TrimStart()))
+        {
+            if (line.StartsWith('[')) number = int.Parse(line[1..line.IndexOf(']')]);
+            if (line.Contains(text)) return number;
+        }
+        throw new InvalidOperationException($"no \"{text}\" on the screen");
+    }
+
+    /// <summary>Bo's feed opened from Home (the walkthrough closed first).</summary>
+    static void OpenCards(AppDriver app)
+    {
+        if (app.Page is WalkthroughPage) app.Do($"tap {Tap(app, "Start")}");
+        app.Do($"tap {Tap(app, "Cards")}");
+        Assert.IsType<CardsPage>(app.Page);
+    }
+
+    /// <summary>A dating card of the user with the token, as the server lists it.</summary>
+    static JToken DatingCard(string title, string token = null) =>
+        Server("cards/dating/", token)["results"].First(x => (string)x["title"] == title);
+
     [Fact]
-    public void Explore()
+    public void ClosingTheWalkthroughMarksItReadAndItDoesNotComeBack()
+    {
+        using var app = NewUsers(false);
+        Assert.IsType<WalkthroughPage>(app.Page);
+        app.Do($"tap {Tap(app, "Start")}");
+        Assert.IsType<HomePage>(app.Shown);
+        Assert.Empty(Server("walkthrough/")["results"]);
+
+        app.Restart();
+        Assert.IsType<HomePage>(app.Shown);
+    }
+
+    [Fact]
+    public void AModalNoticeDismissedWithoutItsButtonStaysAndTheRateDialogFollows()
+    {
+        using var app = AppDriver.LoggedIn("ana@example.com");
+        Assert.Contains("Hello Ana", WaitFor(app, "Hello Ana"));
+        Log(app.Host.WaitIdle());
+        Log(app.Do("tap 1"));
+        Assert.Single(Server("user-modal-notifications/")["results"]);
+        Assert.Contains("Do you like the app?", WaitFor(app, "Do you like the app?", 45));
+    }
+
+    [Fact]
+    public void SwipingCardsRecordsQuotesAsSeenAndOthersAsDiscarded()
+    {
+        using var app = NewUsers(false);
+        OpenCards(app);
+        Assert.Contains("Anon", app.Host.WaitIdle());
+        var page = app.Page;
+        app.Run(() => { Stack(page).Swipe(SwipeCardDirection.Left); return Task.CompletedTask; });
+        app.Run(() => { Stack(page).Swipe(SwipeCardDirection.Right); return Task.CompletedTask; });
+        Assert.Equal(1, (int)Server("events/card-0001/")["card_state"]);
+        Assert.Equal(2, (int)Server("events/card-0002/")["card_state"]);
+    }
+
+    [Fact]
+    public void TheDailyDigestShowsThePartnersAnswerAndLikesIt()
     {
         using var app = NewUsers(true, out var ada);
         var adaToken = LoginToken(ada);
-        app.Do("tap 1");
-        app.Do($"tap {app.Target("Cards")}");
-        var card = app.ViewModel<velvivan.ViewModels.Card.CardsPageViewModel>().Cards.First(x => x.Title == "Share a smile");
-        Server($"user-activities/{card.CoupleUserActivity.Id}/", adaToken, HttpMethod.Patch, "{\"answer\":{\"response\":\"Ada's smile\"}}");
+        var adaActivity = (int)DatingCard("Share a smile", adaToken)["user_activity"]["id"];
+        Server($"user-activities/{adaActivity}/", adaToken, HttpMethod.Patch, "{\"answer\":{\"response\":\"The rain\"}}");
+
+        OpenCards(app);
+        Show(app, "Your partner's answers");
+        app.Do($"tap {Tap(app, "See answers")}");
+        Assert.IsType<DailyCardPage>(app.Page);
+        Log(app.Host.WaitIdle());
+        Assert.Contains("The rain", app.Host.WaitIdle());
+        app.Run(() => { app.ViewModel<DailyCardPageViewModel>().LikeCommand.Execute(); return Task.CompletedTask; });
+        Assert.True((bool)Server($"user-activities/{adaActivity}/")["answer"]["like"]);
+    }
+
+    [Fact]
+    public void ASharedOpenQuestionIsAnsweredChatStyle()
+    {
+        using var app = NewUsers(true);
+        OpenCards(app);
+        Show(app, "Share a smile");
+        app.Do($"tap {Tap(app, "Play")}");
+        Assert.IsType<SharedActivityPage>(app.Page);
+        Log(app.Host.WaitIdle());
+        app.Do($"type {Tap(app, "input")} Your laugh");
+        Log(app.Do($"tap {Tap(app, "Send")}"));
+        Log(app.Do("tap 1"));
+        Assert.IsType<CardsPage>(app.Page);
+        var mine = DatingCard("Share a smile")["user_activity"];
+        Assert.Equal("Your laugh", (string)mine["answer"]["response"]);
+    }
+
+    [Fact]
+    public void AnActivityIsAnsweredByPickingAnOption()
+    {
+        using var app = NewUsers(true);
+        OpenCards(app);
+        Show(app, "How you talk");
+        app.Do($"tap {Tap(app, "Play")}");
+        Assert.IsType<UserActivitiesPage>(app.Page);
+        Log(app.Host.WaitIdle());
+        app.Do($"tap {Tap(app, "By message")}");
+        Log(app.Do($"tap {Tap(app, "Send")}"));
+        Log(app.Do("tap 1"));
+        Log(app.Host.WaitIdle());
+        Assert.Equal(12, (int)DatingCard("How you talk")["user_activity"]["answer"]["selected_option"]);
+    }
+
+    [Fact]
+    public void ThePartnerIsRemindedThenTheirAnswerIsSeenAndLiked()
+    {
+        using var app = NewUsers(true, out var ada);
+        var adaToken = LoginToken(ada);
+        var mine = (int)DatingCard("How you talk")["user_activity"]["id"];
+        Server($"user-activities/{mine}/", null, HttpMethod.Patch, "{\"answer\":{\"selected_option\":11}}");
+
+        OpenCards(app);
+        Log(Show(app, "How you talk"));
+        Log(app.Do($"tap {Tap(app, "Notify")}"));
+        Assert.Contains(Server("user-in-app-notifications/", adaToken)["results"], n => (string)n["in_app_notification"]["code"] == "010I");
+
+        var theirs = (int)DatingCard("How you talk", adaToken)["user_activity"]["id"];
+        Server($"user-activities/{theirs}/", adaToken, HttpMethod.Patch, "{\"answer\":{\"selected_option\":13}}");
         app.Do("back");
-        app.Do($"tap {app.Target("Cards")}");
-        _out.WriteLine(Show(app, "Share a smile"));
-        _out.WriteLine(Show(app, "How you talk"));
-        _out.WriteLine(app.Do("tap 2"));
+        OpenCards(app);
+        Log(Show(app, "How you talk"));
+        app.Do($"tap {Tap(app, "Show results")}");
+        Assert.IsType<AnswerPage>(app.Page);
+        Log(app.Host.WaitIdle());
+        app.Run(() => { app.ViewModel<AnswerPageViewModel>().LikeCommand.Execute(); return Task.CompletedTask; });
+        Assert.True((bool)Server($"user-activities/{theirs}/", adaToken)["answer"]["like"]);
     }
 }

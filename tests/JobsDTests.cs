@@ -2,7 +2,13 @@ using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 using Prism.Navigation;
 using velvivan.Libraries.Session;
+using Plugin.InAppBilling;
+using velvivan.Constants.Enums;
+using velvivan.Libraries.i18n;
+using velvivan.Models.ActivitiesTopic;
 using velvivan.Models.User;
+using velvivan.ViewModels.ActivityPremium;
+using velvivan.ViewModels.FeelU;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -12,16 +18,20 @@ namespace velvivan.Tests;
 public class JobsDTests
 {
     readonly ITestOutputHelper _out;
-    public JobsDTests(ITestOutputHelper output) => _out = output;
+    public JobsDTests(ITestOutputHelper output)
+    {
+        _out = output;
+        token = null;
+    }
 
     /// <summary>Two new users linked through the app (the second one enters the first one's code); the app restarts as the second one.</summary>
-    static AppDriver NewCouple(int coupleState = 0)
+    static AppDriver NewCouple(out string partner)
     {
         var app = new AppDriver();
+        var first = partner = $"d{Guid.NewGuid():N}@example.com";
         app.Run(async () =>
         {
             var users = app.Resolve<IUserSource>();
-            var first = $"d{Guid.NewGuid():N}@example.com";
             await users.RegisterUser(first, "Secret123");
             await users.Login(first, "Secret123");
             await users.Updated(new Dictionary<string, object> { { "first_name", "Ada" }, { "language", "en" } });
@@ -30,18 +40,39 @@ public class JobsDTests
             await users.RegisterUser(second, "Secret123");
             await users.Login(second, "Secret123");
             await users.Updated(new Dictionary<string, object> { { "first_name", "Bo" }, { "language", "en" } });
-            Assert.True(await users.LinkPartner(code, coupleState));
+            Assert.True(await users.LinkPartner(code, 0));
         });
         app.Restart();
         return app;
     }
 
-    /// <summary>GET on the stand-in server as the app's logged-in user.</summary>
+    static string token;
+
+    /// <summary>Taps the target holding the text, or the one the text's line sits under.</summary>
+    static string Tap(AppDriver app, string text)
+    {
+        var screen = app.Host.WaitIdle();
+        var lines = screen.Split('\n').Select(l => l.TrimStart()).ToList();
+        var at = lines.FindIndex(l => l.Contains(text));
+        if (at < 0) throw new InvalidOperationException($"No \"{text}\" on\n{screen}");
+        var line = lines.Take(at + 1).Last(l => l.StartsWith('['));
+        return app.Do($"tap {line[1..line.IndexOf(']')]}");
+    }
+
+    /// <summary>GET on the stand-in server as the app's logged-in user (or the one logged in with Login).</summary>
     static JObject Server(string path)
     {
         using var http = new HttpClient();
-        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", LocalEnv.Instance.CurrentSession.Token);
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", token ?? LocalEnv.Instance.CurrentSession.Token);
         return JObject.Parse(http.GetStringAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path).GetAwaiter().GetResult());
+    }
+
+    static void Login(string email)
+    {
+        using var http = new HttpClient();
+        var body = new StringContent(new JObject { ["email"] = email, ["username"] = email, ["password"] = "Secret123" }.ToString(), System.Text.Encoding.UTF8, "application/json");
+        var response = http.PostAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/auth/login/", body).GetAwaiter().GetResult();
+        token = (string)JObject.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult())["key"];
     }
 
     /// <summary>The screen once it holds the text (timed animations and delays run off the UI queue).</summary>
@@ -63,19 +94,188 @@ public class JobsDTests
             ? nav.NavigateAsync(page, parameters ?? new NavigationParameters())
             : Task.CompletedTask);
 
-    [Fact]
-    public void Explore()
+    /// <summary>A new couple, then a paid subscription bought through the Me tab's paywall, the store holding the purchase.</summary>
+    static (AppDriver app, string partner) PremiumCouple()
     {
-        using var app = NewCouple();
-        _out.WriteLine(app.Host.WaitIdle());
-        app.Do("back");
-        _out.WriteLine(app.Do($"tap {app.Target("Roulette")}"));
-        var vm = app.ViewModel<velvivan.ViewModels.Roulette.RoulettePageViewModel>();
-        _out.WriteLine($"user {vm.User?.Id} couple {vm.User?.IsCouple} spins {vm.User?.SpinsRemaining} busy {vm.IsBusy} en {vm.SpinButtonEnable}");
-        _out.WriteLine(app.Do("tap 2"));
-        _out.WriteLine($"user {vm.User?.Id} couple {vm.User?.IsCouple} spins {vm.User?.SpinsRemaining} busy {vm.IsBusy} en {vm.SpinButtonEnable} spin {vm.Spin}");
-        _out.WriteLine(WaitFor(app, "InformationPopup"));
-        _out.WriteLine(app.Do($"tap {app.Target("Play")}"));
-        _out.WriteLine(WaitFor(app, "xx", 3));
+        var app = NewCouple(out var partner);
+        Dismiss(app);
+        if (app.Host.WaitIdle().Contains("== WalkthroughPage ==")) app.Do("tap 1");
+        Tap(app, "tab: Me");
+        Tap(app, "Start your free trial");
+        InAppBillingStandIn.SetPurchase(new InAppBillingPurchase { ProductId = "sub_month", PurchaseToken = "tok-" + Guid.NewGuid(), TransactionDateUtc = DateTime.UtcNow });
+        try { Tap(app, "Start Monthly"); }
+        finally { InAppBillingStandIn.SetPurchase(null); }
+        Assert.True((bool)Server("auth/user/")["premium"]);
+        return (app, partner);
+    }
+
+    /// <summary>Opens a premium game as the roulette's Play does for an award of that topic type.</summary>
+    static void OpenAward(AppDriver app, string page, ActivityTypeEnum type)
+    {
+        ActivityTopicPremium topic = null;
+        app.Run(async () =>
+        {
+            var topics = app.Resolve<IActivityTopicPremiumSources>();
+            topic = await topics.Detail((await topics.Get()).First(t => t.Topic.ActivityType == type));
+        });
+        var parameters = new NavigationParameters { { "RoulettePage", true } };
+        if (type == ActivityTypeEnum.ActivityTruthOrDare) parameters.Add("ObjectForDialog", topic);
+        else parameters.Add("UserActivityId", topic.UserActivityId);
+        Open(app, page, parameters);
+    }
+
+    static JObject Answer(int userActivityId) => Server($"user-activities/{userActivityId}/")["answer"] as JObject;
+
+    /// <summary>Closes the information popups left on screen (a game's close shows one even after a good send).</summary>
+    static string Dismiss(AppDriver app)
+    {
+        var screen = app.Host.WaitIdle();
+        for (var i = 0; i < 3 && screen.Contains("== InformationPopup"); i++) screen = app.Do("tap 1");
+        return screen;
+    }
+
+    static void Run(AppDriver app, Action action) => app.Run(() => { action(); return Task.CompletedTask; });
+
+    [Fact]
+    public void Job22_SendAFeelUAndTheReceiverSeesIt()
+    {
+        var (app, partner) = PremiumCouple();
+        using var _ = app;
+        Open(app, "FeelUListPage");
+        var vm = app.ViewModel<FeelUListPageViewModel>();
+        Assert.False(vm.IsSelectedOption);                       // Next stays disabled until an emotion is picked
+        var thanks = vm.FeelUActivity[0].Options.Single(o => o.Value == "Thank you");
+        Run(app, () => vm.SelectedOptionCommand.Execute(thanks));
+        Run(app, () => vm.NextPageCommand.Execute());
+        Run(app, () => vm.SelectedOptionCommand.Execute(vm.FeelUActivity[1].Options[1]));
+        Run(app, () => vm.NextPageCommand.Execute());
+        Run(app, () => vm.NextPageCommand.Execute());
+        Assert.NotEqual("FeelUListPage", app.Page.GetType().Name);
+
+        Login(partner);
+        var sent = Server("user-in-app-notifications/")["results"].First();
+        Assert.Equal(thanks.Id, (int)sent["instance_id"]);
+        Assert.Equal("feelu_thank_you_2.gif", (string)sent["url"]);
+        Open(app, "FeelUDetailPage", new NavigationParameters { { "ObjectId", (int)sent["instance_id"] }, { "Url", (string)sent["url"] } });
+        Assert.Contains("Thank you", app.Host.WaitIdle());
+    }
+
+    [Fact]
+    public void Job23_TakeTheDare()
+    {
+        var (app, _) = PremiumCouple();
+        using var __ = app;
+        OpenAward(app, "ActivityTruthOrDarePage", ActivityTypeEnum.ActivityTruthOrDare);
+        var screen = app.Host.WaitIdle();
+        _out.WriteLine(screen);
+        Assert.Contains("Truth", screen);
+        Tap(app, "Dare");
+        Assert.Equal("DarePage", app.Page.GetType().Name);
+        var dare = app.ViewModel<DarePageViewModel>().UserActivity.Id;
+        Tap(app, Translate.Text("AcceptDare"));
+        var after = Dismiss(app);
+        Assert.True((bool)Answer(dare)["accepted"]);
+        Assert.DoesNotContain("DarePage", after);
+        Assert.DoesNotContain("ActivityTruthOrDarePage", after);
+    }
+
+    [Fact]
+    public void Job24_PlaySpeedCall()
+    {
+        var (app, _) = PremiumCouple();
+        using var __ = app;
+        OpenAward(app, "ActivitySpeedCallPage", ActivityTypeEnum.ActivitySpeedCall);
+        WaitFor(app, "InformationPopup");
+        Tap(app, Translate.Text("Start"));
+        var vm = app.ViewModel<ActivitySpeedCallPageViewModel>();
+        var id = vm.UserActivity.Id;
+        var chosen = new List<int>();
+        for (var i = 0; i < 3; i++)
+        {
+            var option = vm.CurrentSpeedCallOption[0];
+            chosen.Add(option.Id!.Value);
+            Run(app, () => vm.SelectedAnswerCommand.Execute(option));
+        }
+        Assert.Contains(Translate.Text("Congratulations"), WaitFor(app, "InformationPopup"));
+        Assert.Equal(chosen, Answer(id)["selected_options"].Select(x => (int)x));
+    }
+
+    [Fact]
+    public void Job25_SendACoupon()
+    {
+        var (app, _) = PremiumCouple();
+        using var __ = app;
+        OpenAward(app, "ActivitySelectRandomCouponPage", ActivityTypeEnum.ActivitySelectRandomCoupon);
+        var vm = app.ViewModel<ActivitySelectRandomCouponPageViewModel>();
+        var id = vm.UserActivity.Id;
+        _out.WriteLine($"id {id} me {Server("auth/user/")["id"]} screen {app.Host.WaitIdle()}");
+        Run(app, () => vm.NextPageCommand.Execute());             // nothing chosen: nothing is sent
+        _out.WriteLine($"id {id} me {Server("auth/user/")["id"]} screen {app.Host.WaitIdle()}");
+        Assert.Null(Answer(id));
+        Run(app, () => vm.SelectedOptionCommand.Execute(vm.CouponActivity[0].Options[1]));
+        Run(app, () => vm.NextPageCommand.Execute());
+        Run(app, () => vm.NextPageCommand.Execute());
+        Dismiss(app);
+        var answer = Answer(id);
+        Assert.Equal(212, (int)answer["selected_option"]);
+        Assert.Contains((int)answer["selected_option_resource"], new[] { 1, 2, 3 });
+    }
+
+    [Fact]
+    public void Job26_PickWishesFlatAndByCategory()
+    {
+        var (app, _) = PremiumCouple();
+        using var __ = app;
+        OpenAward(app, "ActivitySelectMultiplePage", ActivityTypeEnum.ActivitySelectMultipleRandom);
+        var vm = app.ViewModel<ActivitySelectMultiplePageViewModel>();
+        var id = vm.UserActivity.Id;
+        foreach (var option in vm.UserActivity.Activity.Options.Take(4).ToList())
+            Run(app, () => vm.SelectedOptionCommand.Execute(option));
+        Assert.Contains(string.Format(Translate.Text("YouCanOnlyMaximumOptions"), 3), app.Host.WaitIdle());
+        app.Do("tap 1");
+        Run(app, () => vm.SendActivityCommand.Execute());
+        Assert.Equal("ActivityMultipleCategorizedPreviewPage", app.Page.GetType().Name);
+        Run(app, () => app.ViewModel<ActivityMultipleCategorizedPreviewPageViewModel>().SendActivityCommand.Execute());
+        app.Do("tap 1");                                           // the preview's GoBack(false) shows its information popup first
+        Assert.Equal(new[] { 201, 202, 203 }, Answer(id)["selected_options"].Select(x => (int)x));
+
+        OpenAward(app, "ActivitySelectMultipleCategorizedPage", ActivityTypeEnum.ActivitySelectMultipleCategorized);
+        var byCategory = app.ViewModel<ActivitySelectMultipleCategorizedPageViewModel>();
+        id = byCategory.UserActivity.Id;
+        Run(app, () => byCategory.SelectedOptionCommand.Execute(byCategory.CurrentPageOption.Options[1]));
+        Run(app, () => byCategory.NextPageCommand.Execute());
+        Run(app, () => byCategory.SelectedOptionCommand.Execute(byCategory.CurrentPageOption.Options[0]));
+        Run(app, () => byCategory.NextPageCommand.Execute());
+        Assert.Equal("ActivityMultipleCategorizedPreviewPage", app.Page.GetType().Name);
+        Run(app, () => app.ViewModel<ActivityMultipleCategorizedPreviewPageViewModel>().SendActivityCommand.Execute());
+        Dismiss(app);
+        Assert.Equal(new[] { 222, 223 }, Answer(id)["selected_options"].Select(x => (int)x));
+    }
+
+    [Fact]
+    public void Job27_PickOneOrWriteACustomOption()
+    {
+        var (app, _) = PremiumCouple();
+        using var __ = app;
+        OpenAward(app, "ActivitySelectRandomOrCreateCustomOptionPage", ActivityTypeEnum.ActivitySelectRandomOrCreateCustomOption);
+        var vm = app.ViewModel<ActivitySelectRandomOrCreateCustomOptionPageViewModel>();
+        var id = vm.UserActivity.Id;
+        Run(app, () => vm.SelectedOptionCommand.Execute(vm.OptionsList.Single(o => o.Id == -1)));
+        Run(app, () => vm.SendActivityCommand.Execute());
+        Assert.Contains(Translate.Text("CannotSendActivity"), app.Host.WaitIdle());
+        app.Do("tap 1");
+        Assert.Null(Answer(id));
+        Run(app, () => vm.Answer = "A picnic");
+        Run(app, () => vm.SendActivityCommand.Execute());
+        Dismiss(app);
+        Assert.Equal("A picnic", (string)Answer(id)["custom_option"]);
+
+        OpenAward(app, "ActivitySelectRandomPage", ActivityTypeEnum.ActivitySelectRandom);
+        var pick = app.ViewModel<ActivitySelectRandomPageViewModel>();
+        id = pick.UserActivity.Id;
+        Run(app, () => { pick.SelectedOptionKamasutra = pick.UserActivity.Activity.Options[2]; pick.OptionKamasutraCommand.Execute(); });
+        Tap(app, Translate.Text("Send"));
+        Dismiss(app);
+        Assert.Equal(233, (int)Answer(id)["selected_option"]);
     }
 }

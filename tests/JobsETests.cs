@@ -1,20 +1,15 @@
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
-using Prism.Navigation;
 using velvivan.Libraries.Session;
 using velvivan.Models.Quiz.InitialQuiz;
 using velvivan.Models.User;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace velvivan.Tests;
 
 /// <summary>Section E: journeys (maps).</summary>
 public class JobsETests
 {
-    readonly ITestOutputHelper _out;
-    public JobsETests(ITestOutputHelper output) => _out = output;
-
     /// <summary>Two new users linked as a stable couple; the app restarts as the second one. With balanced, both
     /// took the balance quiz (the app's own source), so the couple has a journey to reinforce.</summary>
     static AppDriver NewCouple(bool balanced = false)
@@ -62,12 +57,12 @@ public class JobsETests
         Assert.True(call(http).GetAwaiter().GetResult().IsSuccessStatusCode);
     }
 
-
+    /// <summary>GET on the stand-in server as the app's logged-in user.</summary>
     static JObject Server(string path)
     {
         using var http = new HttpClient();
         http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", LocalEnv.Instance.CurrentSession.Token);
-        return JObject.Parse(http.GetStringAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path).GetAwaiter().GetResult());
+        return JObject.Parse(http.GetStringAsync(Url(path)).GetAwaiter().GetResult());
     }
 
     /// <summary>From the first start to the journey to reinforce (Intimacy), through the Maps tab.</summary>
@@ -111,7 +106,8 @@ public class JobsETests
         Partner(http => http.PostAsync(Url("initial-quiz/answer/"), Json("{\"1\":5,\"2\":1,\"3\":2,\"4\":5,\"5\":4}")));
         Tap(app, "Start");
         Tap(app, "Maps");
-        Tap(app, "Take the quiz");
+        WaitFor(app, "Take the quiz");
+        Tap(app, "OK");
         Assert.Contains("5 Questions", WaitFor(app, "Start the test"));
         Tap(app, "Start the test");
         Assert.Contains("We solve arguments by talking.", WaitFor(app, "1 / 5"));
@@ -125,7 +121,7 @@ public class JobsETests
 
         WaitFor(app, "== MainPage");
         Tap(app, "Us");
-        Tap(app, "See results");
+        Tap(app, "Show results");
         Assert.Contains("Intimacy", WaitFor(app, "== BalanceRelationshipResultPage"));
         var result = app.ViewModel<velvivan.ViewModels.InitialQuiz.BalanceRelationshipResultPageViewModel>();
         Assert.Equal(2, result.CategoryToReinforce.Id);

@@ -1,10 +1,11 @@
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using Plugin.InAppBilling;
+using velvivan.Libraries.Services.ChatAI;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace velvivan.Tests;
 
@@ -12,11 +13,9 @@ namespace velvivan.Tests;
 public class JobsGTests
 {
     static readonly HttpClient Http = new();
-    readonly ITestOutputHelper _out;
-    public JobsGTests(ITestOutputHelper output) => _out = output;
 
     /// <summary>A new user with a complete profile, logged in through the app and started again on the tabs.</summary>
-    static AppDriver NewUser(string name = "Tess", Dictionary<string, object> more = null)
+    static AppDriver NewUser(string name, Dictionary<string, object> more = null)
     {
         var email = $"g{Guid.NewGuid():N}@example.com";
         var app = new AppDriver();
@@ -30,48 +29,226 @@ public class JobsGTests
             await users.Updated(fields);
         });
         app.Restart();
+        if (!app.Host.WaitIdle().StartsWith("== MainPage")) app.Do("back"); // the first-run walkthrough
         return app;
     }
 
-    /// <summary>A request to the server as the user whose token is given (default: the app's session).</summary>
+    /// <summary>A request to the server with the given token (default: the app's session).</summary>
     static JToken Call(HttpMethod method, string path, object body = null, string token = null)
     {
         var request = new HttpRequestMessage(method, Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path);
         request.Headers.Authorization = new AuthenticationHeaderValue("Token", token ?? LocalEnv.Instance.CurrentSession.Token);
         if (body != null) request.Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
-        var response = Http.Send(request);
-        var text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+        var text = Http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
         return string.IsNullOrEmpty(text) ? null : JToken.Parse(text);
     }
 
     static JObject ServerUser() => (JObject)Call(HttpMethod.Get, "auth/user/");
-
-    /// <summary>Closes the first-run walkthrough and opens the Me tab.</summary>
-    static string OpenMe(AppDriver app)
-    {
-        app.Do("back");
-        return app.Do($"tap {app.Target("tab: Me")}");
-    }
 
     /// <summary>The number of the tappable block that holds the first line with the text.</summary>
     static int TargetOf(AppDriver app, string text)
     {
         var lines = app.Host.WaitIdle().Split('\n');
         var at = Array.FindIndex(lines, l => l.Contains(text));
+        if (at < 0) throw new InvalidOperationException($"No \"{text}\" on the screen:\n{string.Join('\n', lines)}");
         var line = lines.Take(at + 1).Last(l => l.TrimStart().StartsWith('[')).TrimStart();
         return int.Parse(line[1..line.IndexOf(']')]);
     }
 
-    [Fact]
-    public void Explore()
+    static string Tap(AppDriver app, string text) => app.Do($"tap {TargetOf(app, text)}");
+
+    /// <summary>Waits until the screen shows the text (the app polls or delays on its own).</summary>
+    static string WaitFor(AppDriver app, string text)
     {
-        System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Console.Out));
+        var until = DateTime.UtcNow.AddSeconds(15);
+        var screen = app.Host.WaitIdle();
+        while (!screen.Contains(text) && DateTime.UtcNow < until) { Thread.Sleep(300); screen = app.Host.WaitIdle(); }
+        return screen;
+    }
+
+    static string OpenMe(AppDriver app) => Tap(app, "tab: Me");
+
+    [Fact]
+    public void Job36_OpeningANotificationMarksItReadAndDeletingRemovesIt()
+    {
+        using var app = NewUser("Nia");
+        var me = (int)ServerUser()["id"];
+        var sender = (string)Call(HttpMethod.Post, "auth/registration/",
+            new { email = $"s{Guid.NewGuid():N}@example.com", password1 = "x", password2 = "x", first_name = "Sam" }, "none")["key"];
+        Call(HttpMethod.Post, "notification/send/", new { code = "001A", user_id_to_send_notification = me }, sender);
+        Call(HttpMethod.Post, "notification/send/", new { code = "006B", user_id_to_send_notification = me }, sender);
+        JToken Held(string code) => Call(HttpMethod.Get, "user-in-app-notifications/")["results"]
+            .FirstOrDefault(n => (string)n["in_app_notification"]["code"] == code);
+
+        app.Do($"tap {app.Target("Notifications")}");
+        Assert.Contains("Sam took the balance quiz.", WaitFor(app, "Welcome, Sam!"));
+
+        Tap(app, "Sam took the balance quiz.");
+        Assert.Equal("BalanceRelationshipQuizPage", app.Page.GetType().Name);
+        Assert.False((bool)Held("006B")["new"]);
+
+        app.Do("back");
+        app.Do($"tap {TargetOf(app, "Welcome, Sam!") - 1}"); // the row's Delete
+        Assert.Null(Held("001A"));
+        Assert.DoesNotContain("Welcome, Sam!", app.Host.WaitIdle());
+    }
+
+    [Fact]
+    public void Job37_TheAssistantChatIsGreetedAndSendsWhatTheUserTypes()
+    {
+        using var app = NewUser("Noe", new() { { "premium", true }, { "is_noa_available", true }, { "gender", 1 }, { "date_of_birth", "1990-05-05T00:00:00" } });
+        Tap(app, "button: Chat");
+        Tap(app, "Go to");
+        Assert.Equal("ChatNoaPage", app.Page.GetType().Name);
+        WaitFor(app, "input");
+
+        app.Do($"type {TargetOf(app, "input")} How do we talk more?");
+        app.Do($"tap {TargetOf(app, "input") + 1}");
+        Assert.Contains("How do we talk more?", WaitFor(app, "How do we talk more?"));
+
+        // The server keeps the user's chat identity and thread; the thread opens with the greeting.
+        var chat = Call(HttpMethod.Get, "users-chat-ai/identity/");
+        var messages = new List<Azure.Communication.Chat.ChatMessage>();
+        app.Run(async () =>
+        {
+            var client = app.Resolve<IChatClient>();
+            var identity = await client.InitializeAndGetIdentity();
+            Assert.Equal((string)chat["identity"], identity);
+            messages = await client.GetMessages(await client.CreateThread("Noe", identity));
+        });
+        var texts = messages.Where(m => m.Type == Azure.Communication.Chat.ChatMessageType.Text).OrderBy(m => m.Id).Select(m => m.Content.Message).ToList();
+        Assert.Equal(new[] { $"Hi, I'm Noe, Female, {DateTime.Now.Year - 1990} years old.", "How do we talk more?" }, texts);
+    }
+
+    [Fact]
+    public void Job38_BuyingASubscription()
+    {
+        using var app = NewUser("Paz");
+        OpenMe(app);
+        Tap(app, "Start your free trial");
+        Assert.Equal("SubscriptionPackPage", app.Page.GetType().Name);
+
+        // The store answers unpaid: the purchase ends as a cancel, silently, and nothing is bought.
+        var subscribe = TargetOf(app, "Start Monthly");
+        app.Do($"tap {subscribe}");
+        Assert.Equal("SubscriptionPackPage", app.Page.GetType().Name);
+        Assert.False((bool)ServerUser()["premium"]);
+        Assert.Empty(Call(HttpMethod.Get, "purchases/")["results"]);
+
+        // Paid in the store: the purchase is posted, the user turns premium and the success page shows.
+        InAppBillingStandIn.SetPurchase(new InAppBillingPurchase { ProductId = "sub_month", PurchaseToken = "tok-" + Guid.NewGuid(), TransactionDateUtc = DateTime.UtcNow, IsAcknowledged = false });
+        try
+        {
+            app.Do($"tap {subscribe}");
+            Assert.Equal("SuccessGoPremiumPage", app.Page.GetType().Name);
+            Assert.True((bool)ServerUser()["premium"]);
+            Assert.Equal("sub_month", (string)Call(HttpMethod.Get, "purchases/")["results"].Single()["product_id"]);
+        }
+        finally
+        {
+            InAppBillingStandIn.SetPurchase(null);
+        }
+    }
+
+    [Fact]
+    public void Job39_RestoringWithoutAPurchaseSaysNoneWasFound()
+    {
+        using var app = NewUser("Rut");
+        OpenMe(app);
+        Assert.Contains("We found no Premium purchase to restore.", Tap(app, "Restore purchase"));
+        Assert.Contains("-- MePage --", app.Do("tap 1"));
+        Assert.False((bool)ServerUser()["premium"]);
+    }
+
+    [Fact]
+    public void Job40_EditingMyDataSavesItOnTheServer()
+    {
         using var app = NewUser("Ida");
         OpenMe(app);
-        Console.WriteLine("=====LANG");
-        var vm = app.ViewModel<object>();
-        var nav = (Prism.Navigation.INavigationService)vm.GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).First(p => p.PropertyType == typeof(Prism.Navigation.INavigationService)).GetValue(vm);
-        app.Run(async () => { var r = await nav.NavigateAsync("SelectLanguagePage"); Console.WriteLine("RESULT " + r.Success + " " + r.Exception); });
-        _out.WriteLine(app.Do($"tap {TargetOf(app, "Language")}"));
+        Tap(app, "My information");
+        Assert.Equal("MyDataPage", app.Page.GetType().Name);
+
+        app.Do($"type {TargetOf(app, "input: \"Ida\"")} ");
+        Assert.Contains("Invalid name", Tap(app, "button: Save"));
+        app.Do("tap 1");
+
+        app.Do($"type {TargetOf(app, "input: \"\"")} Ivy");
+        app.Do($"type {TargetOf(app, "Year of birth") + 1} 1991");
+        app.Do($"type {TargetOf(app, "picker Gender")} 1");
+        app.Do($"type {TargetOf(app, "picker Country")} Spain");
+        var me = Tap(app, "button: Save");
+
+        Assert.Equal("MainPage", app.Page.GetType().Name);
+        Assert.Contains("Ivy", me);
+        var user = ServerUser();
+        Assert.Equal("Ivy", (string)user["first_name"]);
+        Assert.Equal(1, (int)user["gender"]);
+        Assert.Equal("Spain", (string)user["country"]);
+        Assert.Equal(1991, ((DateTime)user["date_of_birth"]).Year);
+    }
+
+    [Fact]
+    public void Job41_ChangingMyAvatarUploadsThePickedPhoto()
+    {
+        using var app = NewUser("Ava");
+        OpenMe(app);
+        var photo = Path.Combine(Path.GetTempPath(), $"avatar-{Guid.NewGuid():N}.png");
+        File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+        app.PickedFile = photo;
+        app.Do($"tap {TargetOf(app, "Ava")}"); // the edit button on the avatar
+
+        // MAUI's Permissions have no implementation off the phone, so the gallery is refused here
+        // and the avatar stays as it was.
+        Assert.Contains("Necesita permisos de la galeria", Tap(app, "Choose from gallery"));
+        app.Do("tap 1");
+        Assert.Equal(JTokenType.Null, ServerUser()["avatar"].Type);
+
+        // The rest of the job, with the path the picker gives: the upload, then the new avatar.
+        app.Run(async () => Assert.True(await app.Resolve<IUserSource>().UpdateUserAvatar(photo, await app.Resolve<IUserSource>().Get())));
+        var avatar = ServerUser()["avatar"];
+        Assert.Equal(File.ReadAllBytes(photo), Http.GetByteArrayAsync((string)avatar["image"]).GetAwaiter().GetResult());
+    }
+
+    [Fact]
+    public void Job42_TheNotificationSwitchTurnsPushOnAndOff()
+    {
+        using var app = NewUser("Pia");
+        OpenMe(app);
+        Assert.Contains("switch: on", app.Do($"tap {TargetOf(app, "switch: off")}"));
+        Assert.True((bool)ServerUser()["is_send_notifications"]);
+        Assert.Contains("switch: off", app.Do($"tap {TargetOf(app, "switch: on")}"));
+        Assert.False((bool)ServerUser()["is_send_notifications"]);
+    }
+
+    [Fact]
+    public void Job43_ChangingTheLanguageSavesItAndTheTextsFollow()
+    {
+        using var app = NewUser("Leo");
+        OpenMe(app);
+        Tap(app, "Language");
+        Assert.Equal("SelectLanguagePage", app.Page.GetType().Name);
+        Tap(app, "Español");
+        var home = Tap(app, "Save");
+
+        Assert.Equal("es", (string)ServerUser()["language"]);
+        Assert.Equal("MainPage", app.Root.GetType().Name);
+        if (app.Page.GetType().Name == "WalkthroughPage") home = app.Do("back"); // shown again: its cache was dropped
+        Assert.Contains("tab: Yo", home);
+    }
+
+    [Fact]
+    public void Job44_TheMeTabLinksOpenMailShareAndBrowser()
+    {
+        using var app = NewUser("Eva");
+        OpenMe(app);
+        foreach (var link in new[] { "Contact", "Try this app for couples!", "Do you like the app? Rate it!", "Acknowledgements", "Instagram", "Facebook", "Twitter", "TikTok" })
+            Tap(app, link);
+
+        Assert.StartsWith("email to info@company.example", app.Said[0]);
+        Assert.StartsWith("share: ", app.Said[1]);
+        Assert.All(app.Said.Skip(2), said => Assert.StartsWith("browser: ", said));
+        Assert.Contains("/acknowledgements", app.Said[3]);
+        Assert.Equal(8, app.Said.Count);
+        Assert.Equal("MePage", app.Shown.GetType().Name);
     }
 }

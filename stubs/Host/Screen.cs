@@ -191,9 +191,9 @@ public sealed class Screen
         }
         if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is { Count: > 0 } taps)
         {
+            // SendTapped runs the recognizer's Command itself, then raises Tapped.
             foreach (var tap in taps)
             {
-                if (tap.Command?.CanExecute(tap.CommandParameter) == true) tap.Command.Execute(tap.CommandParameter);
                 typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                     ?.Invoke(tap, new object[] { view, null });
             }

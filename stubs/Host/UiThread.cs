@@ -51,6 +51,8 @@ public sealed class UiThread : SynchronizationContext, IDispatcherProvider, IDis
 
     public T Get<T>(Func<T> read)
     {
+        // Already on the UI thread (a read inside a read): waiting on the queue would wait on itself.
+        if (!IsDispatchRequired) return read();
         T value = default;
         Run(() => { value = read(); }).GetAwaiter().GetResult();
         return value;

@@ -221,8 +221,8 @@ public static class Content
                 v["user_activity"] = ua;
                 v["couple_user_activity"] = ua["couple_user_activity"];
                 v["topic"] = ua["activity"]["topic"];
-                // Once either partner answered, the card shows where the couple stands instead of its play button.
-                v["show_dialog_to_complete"] = (bool)ua["is_answered"] || (bool)ua["is_couple_answered"];
+                // Once answered, the card shows where the couple stands (remind or see results) instead of its play button.
+                v["show_dialog_to_complete"] = ua["is_answered"];
             }
             // The daily card counts the partner's answers not seen yet.
             if ((string)card["resourcetype"] == "DailyCoupleUserActivityCardModel")

@@ -246,7 +246,7 @@ public class FeelUListPageViewModel : ViewModelBase {
         var result = await _notificationSource.SendNotificationAsync(new NotificationModel {
             Code = "027A",
             UserIdToSendNotification = User.CoupleInfo?.Id ?? 0,
-            InstanceId = FeelUActivity[2].Id,
+            InstanceId = FeelUActivity[2].Value,
             Color = "#FFFFFF",
             Url = FeelUSelected.Value
         });

@@ -292,7 +292,7 @@ public class LinkPartnerPageViewModel:ViewModelBase
     {
         if (!IsFromRegister)
         {
-            await GoBack();
+            await GoBack(false, false);
             return;
         }
 

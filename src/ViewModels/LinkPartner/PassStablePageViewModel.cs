@@ -153,7 +153,7 @@ public class PassStablePageViewModel : ViewModelBase
     private async Task PassStableAction()
     {
         if (!IsConnectionInternet()) return;
-        if (IsPassStableVersion) await GoBack(false);
+        if (IsPassStableVersion) await GoBack(false, false);
         else
         {
             // Success is judged by the refreshed user rather than by the call itself, so a failed

@@ -98,8 +98,13 @@ public class LoginPageViewModel : ViewModelBase
             return;
         }
 
-        // Runs only after a successful login; the absolute navigation then clears the login pages
-        // from the stack.
+        // Runs only after a successful login (a failed one leaves no token); the absolute
+        // navigation then clears the login pages from the stack.
+        if (string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token))
+        {
+            return;
+        }
+
         await UpdateUser();
 
         await NavigationService.NavigateAsync("/NavigationPage/MainPage");

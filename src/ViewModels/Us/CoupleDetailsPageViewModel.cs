@@ -321,7 +321,7 @@ public class CoupleDetailsPageViewModel : MainBaseViewModel
         {
             await RunSafe(UpdateUserCoupleData());
             IsReloaded = true;
-            await GoBack();
+            await GoBack(false, false);
         }
         else
             await DisplayAlertPopup(Translate.Text("Save"), Translate.Text("NoDataToSave"));

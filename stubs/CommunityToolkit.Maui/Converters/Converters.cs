@@ -9,8 +9,8 @@ public abstract class OneWayConverter : IValueConverter
 {
     public abstract object Convert(object value, Type targetType, object parameter, CultureInfo culture);
 
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
-        throw new NotSupportedException($"{GetType().Name} converts one way only.");
+    // A two-way binding (the app's templates default to TwoWay) writes back through here: nothing goes back.
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => Binding.DoNothing;
 }
 
 public class InvertedBoolConverter : IValueConverter
