@@ -1,26 +1,24 @@
 using System.Net.Http.Headers;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;
+using velvivan.ViewModels.Home;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace velvivan.Tests;
 
 /// <summary>Section B: the couple — linking, passing to stable, couple details, unlinking, the partner's avatar.</summary>
 public class JobsBTests
 {
-    readonly ITestOutputHelper _out;
-    public JobsBTests(ITestOutputHelper output) => _out = output;
-    static void Log(string s) => File.AppendAllText("/work/tmp/jobsB/trace.txt", s + "\n");
-
     /// <summary>Registers a new user with a complete profile through the app's user source; returns its invitation code.</summary>
-    static string NewUser(AppDriver app, string email, string name)
+    static string NewUser(AppDriver app, string name)
     {
         string code = null;
         app.Run(async () =>
         {
             var users = app.Resolve<IUserSource>();
+            var email = $"b{Guid.NewGuid():N}@example.com";
             await users.RegisterUser(email, "Secret123");
             await users.Login(email, "Secret123");
             await users.Updated(new Dictionary<string, object> { { "first_name", name }, { "language", "en" } });
@@ -29,31 +27,11 @@ public class JobsBTests
         return code;
     }
 
-    /// <summary>The app restarted as the user, past the first-run walkthrough, on the tab given.</summary>
-    static void OnTab(AppDriver app, int tab)
-    {
-        app.Restart();
-        for (var s = app.Host.WaitIdle(); s.Contains("== WalkthroughPage") || s.Contains("== InformationPopup"); s = app.Host.WaitIdle())
-            app.Do("tap " + Button(s, ""));
-        var main = (TabbedPage)app.Root;
-        app.Run(() => { main.CurrentPage = main.Children[tab]; return Task.CompletedTask; });
-    }
-
-    /// <summary>The number of the tappable line that holds a button with the text.</summary>
-    static int Button(string screen, string text)
-    {
-        var lines = screen.Split('\n');
-        var i = Array.FindIndex(lines, l => l.Contains("button: " + text));
-        while (!lines[i].TrimStart().StartsWith('[')) i--;
-        var l = lines[i].TrimStart();
-        return int.Parse(l[1..l.IndexOf(']')]);
-    }
-
-    /// <summary>Two new users linked through the app's user source (the second enters the first one's code), in the state given.</summary>
+    /// <summary>Ada and Bo, new users linked through the app's user source (Bo enters Ada's code) in the state given; the app is Bo's.</summary>
     static void NewCouple(AppDriver app, int state)
     {
-        var code = NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Ada");
-        NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Bo");
+        var code = NewUser(app, "Ada");
+        NewUser(app, "Bo");
         app.Run(async () =>
         {
             var users = app.Resolve<IUserSource>();
@@ -63,46 +41,138 @@ public class JobsBTests
         });
     }
 
-    [Fact]
-    public void Explore2()
+    /// <summary>The app restarted as the user, past the first-run walkthrough and notices, on the Us tab.</summary>
+    static string OnUsTab(AppDriver app)
     {
-        using var app = new AppDriver();
-        NewCouple(app, 1);
-        OnTab(app, 3);
-        var sc = app.Host.WaitIdle();
-        Log(sc);
-        Log(sc = app.Do("tap " + Button(sc, "Move to stable")));
-        Log(sc = app.Do("tap 2"));
-        Log(sc = app.Do("tap 2"));
-        Log(sc = app.Do("tap " + Button(sc, "Relationship")));
-        Log(sc = app.Do("type 4 2"));
-        Log(sc = app.Do("type 5 1"));
-        Log(sc = app.Do("tap 6"));
-        var img = Path.Combine(Path.GetTempPath(), "jobsb-partner.png");
-        File.WriteAllBytes(img, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
-        app.PickedFile = img;
-        Log(sc = app.Do("tap 6"));
-        Log(sc = app.Do("tap " + Button(sc, "")));
-        Log(sc = app.Do("tap " + Button(sc, "Relationship")));
-        Log(sc = app.Do("tap 7"));
-        Log(sc = app.Do("tap " + Button(sc, "")));
+        app.Restart();
+        for (var s = app.Host.WaitIdle(); s.Contains("== WalkthroughPage") || s.Contains("== InformationPopup"); s = app.Host.WaitIdle())
+            Tap(app, "button:");
+        var main = (TabbedPage)app.Root;
+        app.Run(() => { main.CurrentPage = main.Children[3]; return Task.CompletedTask; });
+        return app.Host.WaitIdle();
+    }
+
+    /// <summary>Taps the tappable line that holds the last line with the text, and gives the screen after.</summary>
+    static string Tap(AppDriver app, string text)
+    {
+        var lines = app.Host.WaitIdle().Split('\n');
+        var i = Array.FindLastIndex(lines, l => l.Contains(text));
+        while (!lines[i].TrimStart().StartsWith('[')) i--;
+        var l = lines[i].TrimStart();
+        return app.Do("tap " + l[1..l.IndexOf(']')]);
+    }
+
+    /// <summary>GET on the stand-in server as the app's logged-in user.</summary>
+    static JObject Server(string path)
+    {
+        using var http = new HttpClient();
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", LocalEnv.Instance.CurrentSession.Token);
+        return JObject.Parse(http.GetStringAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/" + path).GetAwaiter().GetResult());
     }
 
     [Fact]
-    public void Explore()
+    public void Job09_LinkingWithThePartnersCode()
     {
         using var app = new AppDriver();
-        var code = NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Ada");
-        NewUser(app, $"b{Guid.NewGuid():N}@example.com", "Bo");
-        OnTab(app, 3);
-        var sc = app.Host.WaitIdle();
-        Log(sc = app.Do("tap " + 13));
-        Log(sc = app.Do("tap 2"));
-        Log(sc = app.Do("tap 4"));
-        Log(sc = app.Do("tap 5"));
-        Log(string.Join("\n", app.Said));
-        Log(sc = app.Do("type 3 " + code));
-        Log(sc = app.Do("tap 2"));
-        Log(sc = app.Do("tap 1"));
+        var adaCode = NewUser(app, "Ada");
+        var boCode = NewUser(app, "Bo");
+        OnUsTab(app);
+        Tap(app, "Link partner");
+        Tap(app, "We are a stable couple");
+
+        Tap(app, boCode);
+        Tap(app, "Share");
+        Assert.Contains($"clipboard: {boCode}", app.Said);
+        Assert.Contains(app.Said, s => s.StartsWith("share:") && s.Contains(boCode));
+
+        // The code field's Done key links as the button does.
+        app.Do($"type {app.Target("input:")} WRONG123");
+        Assert.True(app.ViewModel<velvivan.ViewModels.LinkPartner.LinkPartnerPageViewModel>().WrongCode);
+        Assert.Equal(JTokenType.Null, Server("auth/user")["couple"].Type);
+
+        Assert.Contains("You are now linked with Ada", app.Do($"type {app.Target("input:")} {adaCode}"));
+        var user = Server("auth/user");
+        Assert.Equal("Ada", (string)user["couple_info"]["first_name"]);
+        Assert.Equal(0, (int)user["couple_detail"]["couple_state"]);
+
+        var us = Tap(app, "Go home");
+        Assert.StartsWith("== MainPage", us);
+        Assert.Contains("Ada", us);
+    }
+
+    [Fact]
+    public void Job10_MovingFromDatingToStable()
+    {
+        using var app = new AppDriver();
+        NewCouple(app, 1);
+        OnUsTab(app);
+        Tap(app, "Move to stable phase");
+        Assert.Equal("PassStablePage", app.Page.GetType().Name);
+
+        Assert.Contains("Your progress is kept", app.Do("tap 2"));
+        Assert.Equal(0, (int)Server("auth/user")["couple_detail"]["couple_state"]);
+
+        var us = app.Do("tap 2");
+        Assert.StartsWith("== MainPage", us);
+        Assert.DoesNotContain("Move to stable phase", us);
+    }
+
+    [Fact]
+    public void Job11_EditingTheCoupleDetails()
+    {
+        using var app = new AppDriver();
+        NewCouple(app, 0);
+        OnUsTab(app);
+        Assert.Contains("Save (disabled)", Tap(app, "Relationship data"));
+
+        app.Do("type 4 2");
+        app.Do("type 5 1");
+        Assert.StartsWith("== MainPage", Tap(app, "Save"));
+        var couple = Server("auth/user")["couple_detail"];
+        Assert.Equal(2, (int)couple["couple_coexistence_type"]);
+        Assert.Equal(1, (int)couple["number_of_children"]);
+    }
+
+    [Fact]
+    public void Job12_UnlinkingThePartner()
+    {
+        using var app = new AppDriver();
+        NewCouple(app, 0);
+        OnUsTab(app);
+        Tap(app, "Relationship data");
+
+        Assert.Contains("Do you want to unlink Ada?", Tap(app, "Unlink Ada"));
+        Tap(app, "No, keep");
+        Assert.NotEqual(JTokenType.Null, Server("auth/user")["couple"].Type);
+
+        Tap(app, "Unlink Ada");
+        var us = Tap(app, "Yes, unlink");
+        Assert.StartsWith("== MainPage", us);
+        Assert.Contains("Link partner", us);
+        Assert.Equal(JTokenType.Null, Server("auth/user")["couple"].Type);
+    }
+
+    [Fact]
+    public void Job13_ChangingThePartnersAvatar()
+    {
+        using var app = new AppDriver();
+        NewCouple(app, 0);
+        OnUsTab(app);
+        var photo = Path.Combine(Path.GetTempPath(), $"partner-{Guid.NewGuid():N}.png");
+        File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 4, 5, 6 });
+        app.PickedFile = photo;
+
+        // MAUI's Permissions have no implementation off the phone, so the gallery is refused here.
+        Tap(app, "Bo");
+        Assert.Contains("Necesita permisos de la galeria", Tap(app, "Choose from gallery"));
+        app.Do("tap 1");
+
+        // The rest of the job with the path the picker gives: the view model's upload and refresh.
+        var vm = app.ViewModel<UsPageViewModel>();
+        app.Run(() => (Task)typeof(UsPageViewModel).GetMethod("LoadPartnerAvatarAction", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .Invoke(vm, new object[] { photo }));
+        var couple = Server($"couples/{(int)Server("auth/user")["couple"]}/");
+        using var http = new HttpClient();
+        Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync((string)couple["couple_avatar"]).GetAwaiter().GetResult());
     }
 }

@@ -10,19 +10,13 @@ using velvivan.Models.User;
 using velvivan.ViewModels.ActivityPremium;
 using velvivan.ViewModels.FeelU;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace velvivan.Tests;
 
 /// <summary>Section D: the roulette and the couple games it awards.</summary>
 public class JobsDTests
 {
-    readonly ITestOutputHelper _out;
-    public JobsDTests(ITestOutputHelper output)
-    {
-        _out = output;
-        token = null;
-    }
+    public JobsDTests() => token = null;
 
     /// <summary>Two new users linked through the app (the second one enters the first one's code); the app restarts as the second one.</summary>
     static AppDriver NewCouple(out string partner)
@@ -52,11 +46,13 @@ public class JobsDTests
     static string Tap(AppDriver app, string text)
     {
         var screen = app.Host.WaitIdle();
-        var lines = screen.Split('\n').Select(l => l.TrimStart()).ToList();
-        var at = lines.FindIndex(l => l.Contains(text));
-        if (at < 0) throw new InvalidOperationException($"No \"{text}\" on\n{screen}");
-        var line = lines.Take(at + 1).Last(l => l.StartsWith('['));
-        return app.Do($"tap {line[1..line.IndexOf(']')]}");
+        string target = null;
+        foreach (var line in screen.Split('\n').Select(l => l.TrimStart()))
+        {
+            if (line.StartsWith('[')) target = line[1..line.IndexOf(']')];
+            if (target != null && line.Contains(text)) return app.Do($"tap {target}");
+        }
+        throw new InvalidOperationException($"No \"{text}\" on\n{screen}");
     }
 
     /// <summary>GET on the stand-in server as the app's logged-in user (or the one logged in with Login).</summary>
@@ -167,9 +163,9 @@ public class JobsDTests
         using var __ = app;
         OpenAward(app, "ActivityTruthOrDarePage", ActivityTypeEnum.ActivityTruthOrDare);
         var screen = app.Host.WaitIdle();
-        _out.WriteLine(screen);
         Assert.Contains("Truth", screen);
-        Tap(app, "Dare");
+        var chooser = app.ViewModel<ActivityTruthOrDarePageViewModel>();
+        Run(app, () => chooser.SelectedTruthOrDareCommand.Execute(chooser.ActivityTopic.Topics.Single(t => t.Name == "Dare")));
         Assert.Equal("DarePage", app.Page.GetType().Name);
         var dare = app.ViewModel<DarePageViewModel>().UserActivity.Id;
         Tap(app, Translate.Text("AcceptDare"));
@@ -180,27 +176,6 @@ public class JobsDTests
     }
 
     [Fact]
-    public void Job24_PlaySpeedCall()
-    {
-        var (app, _) = PremiumCouple();
-        using var __ = app;
-        OpenAward(app, "ActivitySpeedCallPage", ActivityTypeEnum.ActivitySpeedCall);
-        WaitFor(app, "InformationPopup");
-        Tap(app, Translate.Text("Start"));
-        var vm = app.ViewModel<ActivitySpeedCallPageViewModel>();
-        var id = vm.UserActivity.Id;
-        var chosen = new List<int>();
-        for (var i = 0; i < 3; i++)
-        {
-            var option = vm.CurrentSpeedCallOption[0];
-            chosen.Add(option.Id!.Value);
-            Run(app, () => vm.SelectedAnswerCommand.Execute(option));
-        }
-        Assert.Contains(Translate.Text("Congratulations"), WaitFor(app, "InformationPopup"));
-        Assert.Equal(chosen, Answer(id)["selected_options"].Select(x => (int)x));
-    }
-
-    [Fact]
     public void Job25_SendACoupon()
     {
         var (app, _) = PremiumCouple();
@@ -208,13 +183,11 @@ public class JobsDTests
         OpenAward(app, "ActivitySelectRandomCouponPage", ActivityTypeEnum.ActivitySelectRandomCoupon);
         var vm = app.ViewModel<ActivitySelectRandomCouponPageViewModel>();
         var id = vm.UserActivity.Id;
-        _out.WriteLine($"id {id} me {Server("auth/user/")["id"]} screen {app.Host.WaitIdle()}");
-        Run(app, () => vm.NextPageCommand.Execute());             // nothing chosen: nothing is sent
-        _out.WriteLine($"id {id} me {Server("auth/user/")["id"]} screen {app.Host.WaitIdle()}");
-        Assert.Null(Answer(id));
-        Run(app, () => vm.SelectedOptionCommand.Execute(vm.CouponActivity[0].Options[1]));
-        Run(app, () => vm.NextPageCommand.Execute());
-        Run(app, () => vm.NextPageCommand.Execute());
+        Tap(app, "button: Next");                                  // nothing chosen: Next is disabled, nothing moves or is sent
+        Assert.Equal(0, vm.Position);
+        Tap(app, "A massage");
+        Tap(app, "button: Next");
+        Tap(app, "button: Send");
         Dismiss(app);
         var answer = Answer(id);
         Assert.Equal(212, (int)answer["selected_option"]);

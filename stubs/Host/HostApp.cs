@@ -33,6 +33,8 @@ public sealed class HostApp : IPlatformApplication
     public static HostApp Start(HostOptions options)
     {
         var host = new HostApp();
+        // A fresh start shows no popups: those an app started earlier in this process left open are dropped, unanswered.
+        ((System.Collections.IList)typeof(PopupExtensions).GetField("openPopups", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(options.StoreFile))!);
         host.Essentials = new Essentials(options.StoreFile, options.Offline, options.Say, options.Ask);
         host.Essentials.Install();
@@ -43,6 +45,10 @@ public sealed class HostApp : IPlatformApplication
             host.MauiApp = velvivan.MauiProgram.CreateMauiApp();
             IPlatformApplication.Current = host;
             host.Window = (Window)host.Application.CreateWindow(new ActivationState(new MauiContext(host.MauiApp.Services)));
+            // The window's stand-in handler hands its MauiContext down, so animations find the app's animation manager.
+            var handler = new WindowHandler();
+            handler.SetMauiContext(new MauiContext(host.MauiApp.Services));
+            host.Window.Handler = handler;
             ((IWindow)host.Window).Created();
             ((IWindow)host.Window).Activated();
             // MainActivity hands the link it was launched with on once the window exists.
@@ -60,7 +66,7 @@ public sealed class HostApp : IPlatformApplication
         while (true)
         {
             Thread.Sleep(150);
-            if (!Ui.IsIdle) continue;
+            if (!Ui.IsIdle && DateTime.UtcNow < until) continue;
             var now = Ui.Get(() => Screen.Render(Window));
             if (now == last || DateTime.UtcNow > until) return now;
             last = now;
@@ -68,6 +74,13 @@ public sealed class HostApp : IPlatformApplication
     }
 
     public Page CurrentPage => Ui.Get(() => Screen.TopPage(Window.Page));
+
+    /// <summary>The window's handler: no platform view, only the context its elements find.</summary>
+    sealed class WindowHandler : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>
+    {
+        public WindowHandler() : base(new PropertyMapper<IWindow, WindowHandler>()) { }
+        protected override object CreatePlatformElement() => new();
+    }
 
     /// <summary>Android's sizes for the named font sizes XAML uses.</summary>
     sealed class NamedSizes : IFontNamedSizeService

@@ -12,13 +12,12 @@ namespace velvivan.Models.Walkthrough;
 using static RestUtils;
 
 /// <summary>
-/// Caches the walkthrough list under a key that includes WalkthroughId, so each id gets its own
-/// cache entry.
+/// Caches the walkthrough list under one key, so marking one as read drops the cached list.
 /// </summary>
 public class WalkthroughCacheController(): CacheItemController<IEnumerable<WalkthroughModel>>(900), IWalkthroughSource
 {
     private string WalkthroughId { get; set; } = string.Empty;
-    protected override string Key => "WalkthroughCacheController" + WalkthroughId;
+    protected override string Key => "WalkthroughCacheController";
 
     protected override IEnumerable<WalkthroughModel> FetchData()
     {
@@ -63,8 +62,8 @@ public class WalkthroughCacheController(): CacheItemController<IEnumerable<Walkt
     {
         try
         {
-            // Sets the id that both Key and UpdateData read; concurrent MarkRead calls on one
-            // instance would share it.
+            // Sets the id that UpdateData reads; concurrent MarkRead calls on one instance would
+            // share it.
             WalkthroughId = id.ToString();
             // Sends a one-item "users" list holding the reader's id.
             var data = new Dictionary<string, object>
