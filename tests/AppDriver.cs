@@ -42,6 +42,9 @@ public sealed class AppDriver : IDisposable
                 server.StartAsync().GetAwaiter().GetResult();
             }
         }
+        // A new app is a new process: nothing an earlier app or test left in memory carries over.
+        LocalEnv.Instance.DynamicLinkParameters = null;
+        LocalEnv.Instance.InvitationCode = null;
         Restart(offline);
     }
 
