@@ -154,7 +154,7 @@ public class JobsCTests
         Assert.Equal(2, (int)Server("events/card-0002/")["card_state"]);
     }
 
-    [Fact(Skip = "Hangs under the host: the daily digest job is not finished here (see the issue note).")]
+    [Fact]
     public void TheDailyDigestShowsThePartnersAnswerAndLikesIt()
     {
         using var app = NewUsers(true, out var ada);
@@ -171,7 +171,7 @@ public class JobsCTests
         Assert.True((bool)Server($"user-activities/{adaActivity}/")["answer"]["like"]);
     }
 
-    [Fact(Skip = "Not finished: after the answer is sent and the Great popup's button is tapped, GoBack(displayError: false, showAnimation: false) leaves the page open under the host.")]
+    [Fact]
     public void ASharedOpenQuestionIsAnsweredChatStyle()
     {
         using var app = NewUsers(true);
@@ -182,7 +182,12 @@ public class JobsCTests
         var input = Tap(app, "input");
         app.Do($"type {input} Your laugh");
         Assert.Contains("Great!", app.Do($"tap {input + 1}"));
-        app.Do($"tap {Tap(app, "Keep playing")}");
+        // A couple's popup has no button: closing it leaves the chat open with the new bubble.
+        var chat = app.Do("tap 1");
+        Assert.DoesNotContain("Great!", chat);
+        Assert.Contains("Your laugh", chat);
+        Assert.IsType<SharedActivityPage>(app.Page);
+        app.Do("back");
         Assert.IsType<CardsPage>(app.Page);
         var mine = DatingCard("Share a smile")["user_activity"];
         Assert.Equal("Your laugh", (string)mine["answer"]["response"]);
