@@ -133,6 +133,22 @@ public class JobsDTests
     static void Run(AppDriver app, Action action) => app.Run(() => { action(); return Task.CompletedTask; });
 
     [Fact]
+    public void Job21_SpinTheRoulette()
+    {
+        using var app = NewCouple(out _);
+        Dismiss(app);
+        if (app.Host.WaitIdle().Contains("== WalkthroughPage ==")) app.Do("tap 1");
+        Tap(app, "button: Roulette");
+        Assert.Equal("RoulettePage", app.Page.GetType().Name);
+        Tap(app, Translate.Text("RouletteOneThrowLeft"));
+        var award = WaitFor(app, "button: " + Translate.Text("BackToHome"));
+        Assert.Contains("button: " + Translate.Text("Play"), award);
+        Assert.Equal(0, (int)Server("auth/user/")["spins_remaining"]);
+        Tap(app, "button: " + Translate.Text("BackToHome"));
+        Assert.Equal("HomePage", app.Shown.GetType().Name);
+    }
+
+    [Fact]
     public void Job22_SendAFeelUAndTheReceiverSeesIt()
     {
         var (app, partner) = PremiumCouple();
@@ -173,6 +189,36 @@ public class JobsDTests
         Assert.True((bool)Answer(dare)["accepted"]);
         Assert.DoesNotContain("DarePage", after);
         Assert.DoesNotContain("ActivityTruthOrDarePage", after);
+    }
+
+    [Fact]
+    public void Job24_PlaySpeedCallAndSeeTheMatch()
+    {
+        var (app, partner) = PremiumCouple();
+        using var __ = app;
+        Login(partner);                                            // the partner played first: Sea, Cat, Coffee
+        var theirs = (int)Server("activity-topics-premium/6/")["user_activity_id"];
+        using (var http = new HttpClient())
+        {
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Token", token);
+            http.PatchAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + $"/api/user-activities/{theirs}/",
+                new StringContent("{\"answer\":{\"selected_options\":[241,243,246]}}", System.Text.Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
+        }
+        token = null;
+        OpenAward(app, "ActivitySpeedCallPage", ActivityTypeEnum.ActivitySpeedCall);
+        var id = app.ViewModel<ActivitySpeedCallPageViewModel>().UserActivity.Id;
+        Tap(app, "button: " + Translate.Text("Start"));
+        foreach (var pick in new[] { "Sea", "Dog", "Coffee" })
+        {
+            WaitFor(app, pick);                                    // after the 3-2-1 countdown, one pair at a time
+            Tap(app, pick);
+        }
+        Assert.Contains(Translate.Text("ShowResults"), app.Host.WaitIdle());
+        Tap(app, "button: " + Translate.Text("ShowResults"));
+        Assert.Equal(new[] { 241, 244, 246 }, Answer(id)["selected_options"].Select(x => (int)x));
+
+        Open(app, "ActivitySpeedCallAnsweredPage", new NavigationParameters { { "UserActivityId", id } });
+        Assert.Contains("66%", app.Host.WaitIdle());
     }
 
     [Fact]
