@@ -57,8 +57,11 @@ public sealed class AppDriver : IDisposable
     public string PickedFile { get; set; } = "";
 
     /// <summary>Quits and starts the app again, with the storage it saved.</summary>
-    public void Restart(bool offline = false) =>
+    public void Restart(bool offline = false)
+    {
+        Host?.Ui.Stop();
         Host = HostApp.Start(new HostOptions { StoreFile = store, Offline = offline, Say = Said.Add, Ask = () => PickedFile });
+    }
 
     /// <summary>A user logged in through the app's own user source, then the app started again, as a returning user.</summary>
     public static AppDriver LoggedIn(string email, string password = "Secret123")
@@ -103,9 +106,13 @@ public sealed class AppDriver : IDisposable
         return int.Parse(line.TrimStart()[1..line.TrimStart().IndexOf(']')]);
     }
 
-    public void Dispose() => Host.Ui.Run(() =>
+    public void Dispose()
     {
-        LocalEnv.Instance.CurrentSession.Clear();
-        LocalEnv.Instance.CacheManager.InvalidateAll();
-    }).GetAwaiter().GetResult();
+        Host.Ui.Run(() =>
+        {
+            LocalEnv.Instance.CurrentSession.Clear();
+            LocalEnv.Instance.CacheManager.InvalidateAll();
+        }).GetAwaiter().GetResult();
+        Host.Ui.Stop();
+    }
 }

@@ -31,7 +31,7 @@ public sealed class UiThread : SynchronizationContext, IDispatcherProvider, IDis
     /// <summary>True while nothing waits in the queue and nothing runs on the thread.</summary>
     public bool IsIdle => _queue.Count == 0 && Volatile.Read(ref _busy) == 0;
 
-    public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
+    public override void Post(SendOrPostCallback d, object state) => Dispatch(() => d(state));
     public override void Send(SendOrPostCallback d, object state) => Run(() => d(state)).GetAwaiter().GetResult();
 
     /// <summary>Runs an action on the UI thread and waits for it.</summary>
@@ -62,7 +62,14 @@ public sealed class UiThread : SynchronizationContext, IDispatcherProvider, IDis
 
     public bool IsDispatchRequired => Thread.CurrentThread != _thread;
 
-    public bool Dispatch(Action action) { _queue.Add(action); return true; }
+    public bool Dispatch(Action action)
+    {
+        try { _queue.Add(action); return true; }
+        catch (InvalidOperationException) { return false; }     // the app has quit
+    }
+
+    /// <summary>The app quits: what it had pending or delayed never runs.</summary>
+    public void Stop() => _queue.CompleteAdding();
 
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {
