@@ -180,8 +180,7 @@ public class JobsDTests
         OpenAward(app, "ActivityTruthOrDarePage", ActivityTypeEnum.ActivityTruthOrDare);
         var screen = app.Host.WaitIdle();
         Assert.Contains("Truth", screen);
-        var chooser = app.ViewModel<ActivityTruthOrDarePageViewModel>();
-        Run(app, () => chooser.SelectedTruthOrDareCommand.Execute(chooser.ActivityTopic.Topics.Single(t => t.Name == "Dare")));
+        Tap(app, "Dare");
         Assert.Equal("DarePage", app.Page.GetType().Name);
         var dare = app.ViewModel<DarePageViewModel>().UserActivity.Id;
         Tap(app, Translate.Text("AcceptDare"));

@@ -83,7 +83,7 @@ public class JobsGTests
         app.Do($"tap {app.Target("Notifications")}");
         Assert.Contains("Sam took the balance quiz.", WaitFor(app, "Welcome, Sam!"));
 
-        Tap(app, "Sam took the balance quiz.");
+        app.Do($"tap {TargetOf(app, "Sam took the balance quiz.") + 1}"); // the row's Open
         Assert.Equal("BalanceRelationshipQuizPage", app.Page.GetType().Name);
         Assert.False((bool)Held("006B")["new"]);
 

@@ -87,8 +87,11 @@ public sealed class Screen
         Button or ImageButton or CheckBox or Switch or RadioButton => true,
         RefreshView => false, // its Command is the pull to refresh, not a tap
         View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => true,
-        _ => CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null,
+        // A view that only holds a command (a template) is tapped through the control inside it, where there is one.
+        _ => (CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null) && !HoldsTarget(e),
     };
+
+    static bool HoldsTarget(Element e) => Children(e).Any(c => c is not VisualElement { IsVisible: false } && (IsTappable(c) || HoldsTarget(c)));
 
     static bool IsDisabled(Element e) => e is VisualElement { IsEnabled: false } || e.GetType().GetProperty("IsDisabled")?.GetValue(e) is true;
 
