@@ -169,6 +169,10 @@ public class JobsCTests
         Assert.Contains("The rain", app.Host.WaitIdle());
         app.Run(() => { app.ViewModel<DailyCardPageViewModel>().LikeCommand.Execute(); return Task.CompletedTask; });
         Assert.True((bool)Server($"user-activities/{adaActivity}/")["answer"]["like"]);
+        // Past the last card the digest closes, with no error on the way.
+        app.Run(() => { app.ViewModel<DailyCardPageViewModel>().NextPageCommand.Execute(); return Task.CompletedTask; });
+        Assert.IsType<CardsPage>(app.Page);
+        Assert.DoesNotContain("InformationPopup", app.Host.WaitIdle());
     }
 
     [Fact]

@@ -198,7 +198,7 @@ public class DailyCardPageViewModel : ViewModelBase {
             // Moving forward from the last page leaves the screen instead of wrapping; moving back
             // from page 0 only resets the values and restarts the timer.
             if (Position == TotalPages - 1) {
-                await GoBack();
+                await GoBack(displayError: false);
                 return;
             }
             if (Position != TotalPages - 1) {
