@@ -155,6 +155,16 @@ public class JobsCTests
     }
 
     [Fact]
+    public void ACardsJourneyButtonGoesBackToTheJourneysTab()
+    {
+        using var app = NewUsers(false);
+        OpenCards(app);
+        app.Run(() => { app.ViewModel<CardsPageViewModel>().SelectJourneyCommand.Execute(); return Task.CompletedTask; });
+        Assert.IsType<JourneyPage>(app.Shown);
+        Assert.DoesNotContain("InformationPopup", app.Host.WaitIdle());
+    }
+
+    [Fact]
     public void TheDailyDigestShowsThePartnersAnswerAndLikesIt()
     {
         using var app = NewUsers(true, out var ada);
@@ -207,7 +217,9 @@ public class JobsCTests
         Assert.IsType<UserActivitiesPage>(app.Page);
         app.Do($"tap {Tap(app, "By message")}");
         Assert.Contains("Great!", app.Do($"tap {Tap(app, "Send")}"));
-        app.Do($"tap {Tap(app, "Keep playing")}");
+        var cards = app.Do($"tap {Tap(app, "Keep playing")}");
+        Assert.IsType<CardsPage>(app.Page);
+        Assert.DoesNotContain("InformationPopup", cards);
         Assert.Equal(12, (int)DatingCard("How you talk")["user_activity"]["answer"]["selected_option"]);
     }
 

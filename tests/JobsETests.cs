@@ -198,9 +198,7 @@ public class JobsETests
         WaitFor(app, "== UserActivitiesPage");
         app.Do($"type {app.Target("input")} The trip to the sea");
         Tap(app, "Send");
-        // Leaving the activity page may show a notice first.
-        if (WaitFor(app, "== MapActivitiesPage", 5).Contains("Popup (over")) app.Do("tap 1");
-        WaitFor(app, "== MapActivitiesPage");
+        Assert.DoesNotContain("Popup (over", WaitFor(app, "== MapActivitiesPage"));
 
         var first = Server($"usermaps/{UserMapId(app)}/")["user_activities"][0];
         Assert.True((bool)first["is_answered"]);

@@ -432,7 +432,7 @@ namespace velvivan.ViewModels.Card
         private async Task SelectJourneyAction()
         {
             IsNavigateToJourney = true;
-            await GoBack();
+            await GoBack(displayError: false);
         }
 
         private async Task LinkPartnerAction()

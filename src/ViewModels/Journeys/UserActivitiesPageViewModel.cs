@@ -401,7 +401,7 @@ public class UserActivitiesPageViewModel : ViewModelBase
                 // FinishDatingActivity may itself navigate back before the GoBack here.
                 await CheckOptionMatchIndividual( UserActivity, answer );
                 await FinishDatingActivity();
-                await GoBack();
+                await GoBack(displayError: false);
             }
         }
         else
@@ -650,7 +650,7 @@ public class UserActivitiesPageViewModel : ViewModelBase
         // A dismissed popup with no result still leaves the page.
         if ( response == null )
         {
-            await GoBack();
+            await GoBack(displayError: false);
             return;
         }
 
@@ -663,9 +663,9 @@ public class UserActivitiesPageViewModel : ViewModelBase
                 LinkCouple = true;
             }
 
-            await GoBack();
+            await GoBack(displayError: false);
         }
 
-        await GoBack();
+        await GoBack(displayError: false);
     }
 }
