@@ -122,7 +122,7 @@ public class JobsDTests
 
     static JObject Answer(int userActivityId) => Server($"user-activities/{userActivityId}/")["answer"] as JObject;
 
-    /// <summary>Closes the information popups left on screen (a game's close shows one even after a good send).</summary>
+    /// <summary>Closes the information popups left on screen (the home page's notices, a game's message).</summary>
     static string Dismiss(AppDriver app)
     {
         var screen = app.Host.WaitIdle();
@@ -233,7 +233,7 @@ public class JobsDTests
         Tap(app, "A massage");
         Tap(app, "button: Next");
         Tap(app, "button: Send");
-        Dismiss(app);
+        Assert.DoesNotContain("== InformationPopup", app.Host.WaitIdle());
         var answer = Answer(id);
         Assert.Equal(212, (int)answer["selected_option"]);
         Assert.Contains((int)answer["selected_option_resource"], new[] { 1, 2, 3 });
@@ -254,7 +254,6 @@ public class JobsDTests
         Run(app, () => vm.SendActivityCommand.Execute());
         Assert.Equal("ActivityMultipleCategorizedPreviewPage", app.Page.GetType().Name);
         Run(app, () => app.ViewModel<ActivityMultipleCategorizedPreviewPageViewModel>().SendActivityCommand.Execute());
-        app.Do("tap 1");                                           // the preview's GoBack(false) shows its information popup first
         Assert.Equal(new[] { 201, 202, 203 }, Answer(id)["selected_options"].Select(x => (int)x));
 
         OpenAward(app, "ActivitySelectMultipleCategorizedPage", ActivityTypeEnum.ActivitySelectMultipleCategorized);

@@ -184,12 +184,12 @@ namespace velvivan.ViewModels.ActivityPremium
             // This is set before GoBack so that OnNavigatedFrom, which runs during the navigation,
             // adds "Send".
             IsSendActivity = true;
-            await GoBack(false);
+            await GoBack(false, false);
         }
 
         private async Task CloseDialog()
         {
-            await GoBack(false);
+            await GoBack(false, false);
         }
 
         #endregion

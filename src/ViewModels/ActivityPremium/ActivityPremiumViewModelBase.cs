@@ -276,7 +276,7 @@ namespace velvivan.ViewModels.ActivityPremium
         
         internal async Task CloseAction()
         {
-            await GoBack(false);
+            await GoBack(false, false);
         }
         
         internal async Task<bool> SendActivityToBack(Dictionary<string, object> answer)
