@@ -82,16 +82,17 @@ public sealed class Screen
 
     static ICommand CommandOf(Element e) => e.GetType().GetProperty("Command", typeof(ICommand))?.GetValue(e) as ICommand;
 
-    static bool IsTappable(Element e) => e switch
+    /// <summary>deep false leaves out the look inside a command holder (HoldsTarget looks at every level itself).</summary>
+    static bool IsTappable(Element e, bool deep = true) => e switch
     {
         Button or ImageButton or CheckBox or Switch or RadioButton => true,
         RefreshView => false, // its Command is the pull to refresh, not a tap
         View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => true,
         // A view that only holds a command (a template) is tapped through the control inside it, where there is one.
-        _ => (CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null) && !HoldsTarget(e),
+        _ => (CommandOf(e) != null || e.GetType().GetEvent("Clicked") != null) && !(deep && HoldsTarget(e)),
     };
 
-    static bool HoldsTarget(Element e) => Children(e).Any(c => c is not VisualElement { IsVisible: false } && (IsTappable(c) || HoldsTarget(c)));
+    static bool HoldsTarget(Element e) => Children(e).Any(c => c is not VisualElement { IsVisible: false } && (IsTappable(c, deep: false) || HoldsTarget(c)));
 
     static bool IsDisabled(Element e) => e is VisualElement { IsEnabled: false } || e.GetType().GetProperty("IsDisabled")?.GetValue(e) is true;
 
