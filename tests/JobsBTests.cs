@@ -86,8 +86,7 @@ public class JobsBTests
         Assert.Contains(app.Said, s => s.StartsWith("share:") && s.Contains(boCode));
 
         // The code field's Done key links as the button does.
-        app.Do($"type {app.Target("input:")} WRONG123");
-        Assert.True(app.ViewModel<velvivan.ViewModels.LinkPartner.LinkPartnerPageViewModel>().WrongCode);
+        Assert.Contains("Wrong invitation code", app.Do($"type {app.Target("input:")} WRONG123"));
         Assert.Equal(JTokenType.Null, Server("auth/user")["couple"].Type);
 
         Assert.Contains("You are now linked with Ada", app.Do($"type {app.Target("input:")} {adaCode}"));
@@ -127,10 +126,12 @@ public class JobsBTests
 
         app.Do("type 4 2");
         app.Do("type 5 1");
+        // The children set back as they were: the living arrangement still waits to be saved.
+        Assert.DoesNotContain("Save (disabled)", app.Do("type 5 0"));
         Assert.StartsWith("== MainPage", Tap(app, "Save"));
         var couple = Server("auth/user")["couple_detail"];
         Assert.Equal(2, (int)couple["couple_coexistence_type"]);
-        Assert.Equal(1, (int)couple["number_of_children"]);
+        Assert.Equal(0, (int)couple["number_of_children"]);
     }
 
     [Fact]

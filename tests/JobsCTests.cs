@@ -177,7 +177,7 @@ public class JobsCTests
         app.Do($"tap {Tap(app, "See answers")}");
         Assert.IsType<DailyCardPage>(app.Page);
         Assert.Contains("The rain", app.Host.WaitIdle());
-        app.Run(() => { app.ViewModel<DailyCardPageViewModel>().LikeCommand.Execute(); return Task.CompletedTask; });
+        Assert.Contains("button: ❤", app.Do($"tap {Tap(app, "button: ♡")}"));
         Assert.True((bool)Server($"user-activities/{adaActivity}/")["answer"]["like"]);
         // Past the last card the digest closes, with no error on the way.
         app.Run(() => { app.ViewModel<DailyCardPageViewModel>().NextPageCommand.Execute(); return Task.CompletedTask; });

@@ -204,6 +204,8 @@ public class JobsDTests
                 new StringContent("{\"answer\":{\"selected_options\":[241,243,246]}}", System.Text.Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
         }
         token = null;
+        Tap(app, "button: Start!");                                // back Home
+        Tap(app, "button: Roulette");                              // the game opened from the roulette, as its Play does
         OpenAward(app, "ActivitySpeedCallPage", ActivityTypeEnum.ActivitySpeedCall);
         var id = app.ViewModel<ActivitySpeedCallPageViewModel>().UserActivity.Id;
         Tap(app, "button: " + Translate.Text("Start"));
@@ -215,8 +217,7 @@ public class JobsDTests
         Assert.Contains(Translate.Text("ShowResults"), app.Host.WaitIdle());
         Tap(app, "button: " + Translate.Text("ShowResults"));
         Assert.Equal(new[] { 241, 244, 246 }, Answer(id)["selected_options"].Select(x => (int)x));
-
-        Open(app, "ActivitySpeedCallAnsweredPage", new NavigationParameters { { "UserActivityId", id } });
+        Assert.Equal("ActivitySpeedCallAnsweredPage", app.Page.GetType().Name);
         Assert.Contains("66%", app.Host.WaitIdle());
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using Newtonsoft.Json;
 using velvivan.Libraries.Session;
 
@@ -8,7 +9,7 @@ namespace velvivan.Models.Activities;
 /// Answer payload; single and multiple selections have separate fields, for the user and for the
 /// partner.
 /// </summary>
-public class AnswerModel
+public class AnswerModel : INotifyPropertyChanged
 {
     [JsonProperty("response")]
     public string Response { get; set; }
@@ -37,8 +38,15 @@ public class AnswerModel
     [JsonProperty("accepted")]
     public bool? Accepted { get; set; }
 
+    private bool? _like;
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
+    /// Notifies, so a heart bound to it shows the like once the server has taken it.
+    /// </summary>
     [JsonProperty("like")]
-    public bool? Like { get; set; }
+    public bool? Like { get => _like; set { _like = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Like))); } }
     
     [JsonProperty("rating")]
     public int? Rating { get; set; }

@@ -118,10 +118,13 @@ namespace velvivan.ViewModels.Roulette
         }
 
         /// <summary>
-        /// A "LinkAction" key in the returning parameters reopens the partner-link page.
+        /// A "SpeedCallShowResults" key in the returning parameters opens the Speed Call results
+        /// with them; a "LinkAction" key reopens the partner-link page.
         /// </summary>
         private async Task EvaluateParameters(INavigationParameters parameters)
         {
+            if (parameters.ContainsKey("SpeedCallShowResults"))
+                await NavigationService.NavigateAsync("ActivitySpeedCallAnsweredPage", parameters);
             if (!parameters.ContainsKey("LinkAction")) return;
             await NavigationService.NavigateAsync("LinkPartnerPage");
         }

@@ -295,20 +295,22 @@ public class CoupleDetailsPageViewModel : MainBaseViewModel
     }
 
     /// <summary>
-    /// Compares only against the stored coexistence type. Changing the other picker afterwards
-    /// overwrites SaveChanges, so the flag reflects only the most recent picker change.
+    /// Save is enabled while either picker differs from the stored value: the new coexistence type
+    /// or the children count picked before.
     /// </summary>
     private void CoexistenceChangedAction(GenericModel optionSelected)
     {
-        SaveChanges = optionSelected.Id != User?.CoupleDetail?.CoupleCoexistenceType;
+        SaveChanges = optionSelected.Id != User?.CoupleDetail?.CoupleCoexistenceType
+                      || NumberOfChildren?.Id != User?.CoupleDetail?.NumberOfChildren;
     }
 
     /// <summary>
-    /// Same rule as CoexistenceChangedAction, applied to the children count.
+    /// Same rule as CoexistenceChangedAction, from the children picker's side.
     /// </summary>
     private void NumberOfChildrenChangedAction(GenericModel optionSelected)
     {
-        SaveChanges = optionSelected.Id != User?.CoupleDetail?.NumberOfChildren;
+        SaveChanges = optionSelected.Id != User?.CoupleDetail?.NumberOfChildren
+                      || CoexistenceType?.Id != User?.CoupleDetail?.CoupleCoexistenceType;
     }
 
     /// <summary>
