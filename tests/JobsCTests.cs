@@ -152,6 +152,25 @@ public class JobsCTests
         app.Run(() => { Stack(page).Swipe(SwipeCardDirection.Right); return Task.CompletedTask; });
         Assert.Equal(1, (int)Server("events/card-0001/")["card_state"]);
         Assert.Equal(2, (int)Server("events/card-0002/")["card_state"]);
+
+        // Each kind of card shows its text and opens its page.
+        Assert.Contains("Five ways to listen", Show(app, "Five ways to listen"));
+        app.Do($"tap {Tap(app, "Read the article")}");
+        Assert.Equal("Five ways to listen", Assert.IsType<velvivan.ViewModels.Learning.PostPageViewModel>(app.Page.BindingContext).Post.Title);
+        app.Do("back");
+        Assert.Contains("Love is a verb: it lives", Show(app, "Love is a verb"));
+        foreach (var (title, button, text) in new[] { ("Say thank you for small things", "See advice", "Thank your partner"),
+                     ("Two at the table", "See recommendation", "A short book"), ("A night in the old town", "See recommendation", "Two strangers"),
+                     ("Bid for connection", "What is it?", "A small attempt") })
+        {
+            Show(app, title);
+            Assert.Contains(text, app.Do($"tap {Tap(app, button)}"));
+            Assert.IsType<CardDetailPage>(app.Page);
+            app.Do("back");
+        }
+        Assert.Contains("Welcome, Cy!", Show(app, "Welcome, {0}!"));
+        app.Do($"tap {Tap(app, "Welcome, Cy!") + 1}");                // its play button
+        Assert.IsType<velvivan.Views.Learning.VideoMediaPage>(app.Page);
     }
 
     [Fact]
