@@ -195,8 +195,9 @@ public class JobsATests
         using var app = NewUserLoggedIn("Noa", out _);
         app.Restart(offline: true);
         Assert.IsType<NoInternetConnectionPage>(app.Page);
-        Assert.Contains("No internet connection", app.Host.WaitIdle());
-        app.Host.Essentials.Offline = false;
+        Assert.Contains("No internet connection", Tap(app, "button: Try again"));
+        Assert.IsType<NoInternetConnectionPage>(app.Page);
+        app.Do("online");
         Tap(app, "button: Try again");
         Assert.IsType<MainPage>(app.Root);
     }

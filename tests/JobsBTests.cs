@@ -1,9 +1,7 @@
 using System.Net.Http.Headers;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;
-using velvivan.ViewModels.Home;
 using Xunit;
 
 namespace velvivan.Tests;
@@ -108,6 +106,10 @@ public class JobsBTests
         OnUsTab(app);
         Tap(app, "Move to stable phase");
         Assert.Equal("PassStablePage", app.Page.GetType().Name);
+        app.Do("offline");
+        Assert.Contains("No internet connection", app.Do("tap 2"));
+        app.Do("tap 1");
+        app.Do("online");
 
         Assert.Contains("Your progress is kept", app.Do("tap 2"));
         Assert.Equal(0, (int)Server("auth/user")["couple_detail"]["couple_state"]);
@@ -162,17 +164,11 @@ public class JobsBTests
         File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 4, 5, 6 });
         app.PickedFile = photo;
 
-        // MAUI's Permissions have no implementation off the phone, so the gallery is refused here.
         Tap(app, "Bo");
-        Assert.Contains("Necesita permisos de la galeria", Tap(app, "Choose from gallery"));
-        app.Do("tap 1");
-
-        // The rest of the job with the path the picker gives: the view model's upload and refresh.
-        var vm = app.ViewModel<UsPageViewModel>();
-        app.Run(() => (Task)typeof(UsPageViewModel).GetMethod("LoadPartnerAvatarAction", BindingFlags.Instance | BindingFlags.NonPublic)!
-            .Invoke(vm, new object[] { photo }));
+        var us = Tap(app, "Choose from gallery");
         var couple = Server($"couples/{(int)Server("auth/user")["couple"]}/");
         using var http = new HttpClient();
         Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync((string)couple["couple_avatar"]).GetAwaiter().GetResult());
+        Assert.Contains($"image: {couple["couple_avatar"]}", us);
     }
 }

@@ -1,7 +1,6 @@
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 using velvivan.Controls.SwipeCardsView;
-using velvivan.Controls.SwipeCardsView.Core;
 using velvivan.Libraries.Session;
 using velvivan.Models.Cards;
 using velvivan.ViewModels.Base;
@@ -147,9 +146,8 @@ public class JobsCTests
         using var app = NewUsers(false);
         OpenCards(app);
         Assert.Contains("Anon", app.Host.WaitIdle());
-        var page = app.Page;
-        app.Run(() => { Stack(page).Swipe(SwipeCardDirection.Left); return Task.CompletedTask; });
-        app.Run(() => { Stack(page).Swipe(SwipeCardDirection.Right); return Task.CompletedTask; });
+        app.Do("swipe left");
+        app.Do("swipe right");
         Assert.Equal(1, (int)Server("events/card-0001/")["card_state"]);
         Assert.Equal(2, (int)Server("events/card-0002/")["card_state"]);
     }

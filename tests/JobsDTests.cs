@@ -264,7 +264,12 @@ public class JobsDTests
         Run(app, () => byCategory.SelectedOptionCommand.Execute(byCategory.CurrentPageOption.Options[0]));
         Run(app, () => byCategory.NextPageCommand.Execute());
         Assert.Equal("ActivityMultipleCategorizedPreviewPage", app.Page.GetType().Name);
-        Run(app, () => app.ViewModel<ActivityMultipleCategorizedPreviewPageViewModel>().SendActivityCommand.Execute());
+        var preview = app.ViewModel<ActivityMultipleCategorizedPreviewPageViewModel>();
+        var screen = app.Host.WaitIdle();
+        Assert.Equal(2, preview.OptionsCategoriesSelected.Count);
+        foreach (var group in preview.OptionsCategoriesSelected)
+            Assert.Matches($"{group.Name}\n +• {group.Single().Name}\n", screen);
+        Run(app, () => preview.SendActivityCommand.Execute());
         Dismiss(app);
         Assert.Equal(new[] { 222, 223 }, Answer(id)["selected_options"].Select(x => (int)x));
     }
@@ -290,7 +295,7 @@ public class JobsDTests
         OpenAward(app, "ActivitySelectRandomPage", ActivityTypeEnum.ActivitySelectRandom);
         var pick = app.ViewModel<ActivitySelectRandomPageViewModel>();
         id = pick.UserActivity.Id;
-        Run(app, () => { pick.SelectedOptionKamasutra = pick.UserActivity.Activity.Options[2]; pick.OptionKamasutraCommand.Execute(); });
+        Tap(app, pick.UserActivity.Activity.Options[2].OptionText);
         Tap(app, Translate.Text("Send"));
         Dismiss(app);
         Assert.Equal(233, (int)Answer(id)["selected_option"]);

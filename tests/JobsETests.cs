@@ -119,10 +119,9 @@ public class JobsETests
         // Both answered: Intimacy scored lowest, so it is the couple's journey to reinforce.
         Assert.Equal(2, (int)Server("auth/user")["couple_detail"]["category_to_reinforce"]);
 
-        WaitFor(app, "== MainPage");
-        Tap(app, "Us");
-        Tap(app, "Show results");
-        Assert.Contains("Intimacy", WaitFor(app, "== BalanceRelationshipResultPage"));
+        // The second answer shows the results once the popup's bar is full.
+        Assert.Contains("We are calculating your results", WaitFor(app, "== LoadingAndFinishQuizPopup"));
+        Assert.Contains("Intimacy", WaitFor(app, "== BalanceRelationshipResultPage", 15));
         var result = app.ViewModel<velvivan.ViewModels.InitialQuiz.BalanceRelationshipResultPageViewModel>();
         Assert.Equal(2, result.CategoryToReinforce.Id);
         Assert.Equal(2, result.Categories.Count);

@@ -196,17 +196,11 @@ public class JobsGTests
         File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
         app.PickedFile = photo;
         app.Do($"tap {TargetOf(app, "Ava")}"); // the edit button on the avatar
+        Tap(app, "Choose from gallery");
 
-        // MAUI's Permissions have no implementation off the phone, so the gallery is refused here
-        // and the avatar stays as it was.
-        Assert.Contains("Necesita permisos de la galeria", Tap(app, "Choose from gallery"));
-        app.Do("tap 1");
-        Assert.Equal(JTokenType.Null, ServerUser()["avatar"].Type);
-
-        // The rest of the job, with the path the picker gives: the upload, then the new avatar.
-        app.Run(async () => Assert.True(await app.Resolve<IUserSource>().UpdateUserAvatar(photo, await app.Resolve<IUserSource>().Get())));
         var avatar = ServerUser()["avatar"];
         Assert.Equal(File.ReadAllBytes(photo), Http.GetByteArrayAsync((string)avatar["image"]).GetAwaiter().GetResult());
+        Assert.Contains($"image: {avatar["image"]}", WaitFor(app, "image:"));
     }
 
     [Fact]

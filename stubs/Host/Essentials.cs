@@ -82,8 +82,17 @@ public sealed class Essentials : IPreferences, ISecureStorage, IConnectivity, ID
     public bool Remove(string key) { var had = ContainsKey(key, Secure); Remove(key, Secure); return had; }
     public void RemoveAll() => Clear(Secure);
 
-    // Network: what this machine has, unless started offline.
-    public bool Offline { get; set; }
+    // Network: what this machine has, unless offline (at start, or switched while the app runs).
+    bool _offline;
+    public bool Offline
+    {
+        get => _offline;
+        set
+        {
+            _offline = value;
+            ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
+        }
+    }
     public NetworkAccess NetworkAccess => !Offline && NetworkInterface.GetIsNetworkAvailable() ? NetworkAccess.Internet : NetworkAccess.None;
     public IEnumerable<ConnectionProfile> ConnectionProfiles => Offline ? Array.Empty<ConnectionProfile>() : new[] { ConnectionProfile.Ethernet };
     public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;

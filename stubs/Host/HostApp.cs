@@ -5,6 +5,7 @@ using Controls.UserDialogs.Maui;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Prism.Navigation;
+using velvivan.Libraries.Services.AppPermissions;
 
 namespace Host;
 
@@ -42,13 +43,15 @@ public sealed class HostApp : IPlatformApplication
         DispatcherProvider.SetCurrent(host.Ui);
         host.Ui.Run(() =>
         {
+            // The user answers the permission prompts with Allow.
+            Prism.Ioc.PrismAppBuilder.PlatformTypes = registry => registry.Register<IPermissionsService, AllowedPermissions>();
             host.MauiApp = velvivan.MauiProgram.CreateMauiApp();
             IPlatformApplication.Current = host;
+            // The stand-in handlers hand their MauiContext down, so animations find the app's animation manager,
+            // also on a popup that animates before it has a parent.
+            ((Application)host.Application).Handler = new ContextHandler<IApplication>(host.MauiApp.Services);
             host.Window = (Window)host.Application.CreateWindow(new ActivationState(new MauiContext(host.MauiApp.Services)));
-            // The window's stand-in handler hands its MauiContext down, so animations find the app's animation manager.
-            var handler = new WindowHandler();
-            handler.SetMauiContext(new MauiContext(host.MauiApp.Services));
-            host.Window.Handler = handler;
+            host.Window.Handler = new ContextHandler<IWindow>(host.MauiApp.Services);
             ((IWindow)host.Window).Created();
             ((IWindow)host.Window).Activated();
             // MainActivity hands the link it was launched with on once the window exists.
@@ -75,10 +78,10 @@ public sealed class HostApp : IPlatformApplication
 
     public Page CurrentPage => Ui.Get(() => Screen.TopPage(Window.Page));
 
-    /// <summary>The window's handler: no platform view, only the context its elements find.</summary>
-    sealed class WindowHandler : Microsoft.Maui.Handlers.ElementHandler<IWindow, object>
+    /// <summary>The application's or window's handler: no platform view, only the context its elements find.</summary>
+    sealed class ContextHandler<T> : Microsoft.Maui.Handlers.ElementHandler<T, object> where T : class, IElement
     {
-        public WindowHandler() : base(new PropertyMapper<IWindow, WindowHandler>()) { }
+        public ContextHandler(IServiceProvider services) : base(new PropertyMapper<T, ContextHandler<T>>()) => SetMauiContext(new MauiContext(services));
         protected override object CreatePlatformElement() => new();
     }
 
@@ -117,7 +120,9 @@ public sealed class HostApp : IPlatformApplication
             case "tap": Ui.Run(() => Screen.Tap(int.Parse(words[1]))).GetAwaiter().GetResult(); break;
             case "type": Ui.Run(() => Screen.Type(int.Parse(words[1]), words.Length > 2 ? words[2] : "")).GetAwaiter().GetResult(); break;
             case "back": Ui.Run(Back).GetAwaiter().GetResult(); break;
-            default: Console.WriteLine("commands: tap N | type N text | back | quit"); break;
+            case "swipe": Ui.Run(() => Screen.Swipe(words[1] == "left" ? -200 : 200)).GetAwaiter().GetResult(); break;
+            case "offline" or "online": Ui.Run(() => Essentials.Offline = words[0] == "offline").GetAwaiter().GetResult(); break;
+            default: Console.WriteLine("commands: tap N | type N text | swipe left|right | offline | online | back | quit"); break;
         }
         return true;
     }

@@ -16,6 +16,8 @@ public sealed class Screen
     readonly List<Element> _targets = new();
     readonly StringBuilder _text = new();
     readonly ConditionalWeakTable<object, Dictionary<object, View>> _itemViews = new();
+    readonly Dictionary<Element, (SelectableItemsView List, object Item)> _rows = new();
+    Element _shown;
 
     public IReadOnlyList<Element> Targets => _targets;
 
@@ -37,7 +39,9 @@ public sealed class Screen
     public string Render(Window window)
     {
         _targets.Clear();
+        _rows.Clear();
         _text.Clear();
+        _shown = null;
         var root = window?.Page;
         var page = TopPage(root);
         if (UserDialogs.Instance.IsLoading) Line(0, $"(loading {UserDialogs.Instance.LoadingTitle})");
@@ -53,7 +57,7 @@ public sealed class Screen
         if (PopupExtensions.OpenPopups.LastOrDefault() is { } popup)
         {
             Line(0, $"== {popup.GetType().Name} (over {page?.GetType().Name}) ==");
-            Walk(popup.Content, 1, false);
+            Walk(_shown = popup.Content, 1, false);
             return _text.ToString();
         }
         if (page == null) return "(no page)\n";
@@ -65,7 +69,7 @@ public sealed class Screen
             page = tabs.CurrentPage;
             Line(0, $"-- {page?.GetType().Name} --");
         }
-        if (page != null) Walk(page, 1, false);
+        if (page != null) Walk(_shown = page, 1, false);
         return _text.ToString();
     }
 
@@ -128,6 +132,13 @@ public sealed class Screen
             case RadioButton r:
                 Line(depth, $"{Target(e)} radio {(r.IsChecked ? "(o)" : "( )")} {r.Content}");
                 return;
+            case GroupableItemsView { IsGrouped: true } grouped:
+                foreach (var group in grouped.ItemsSource?.Cast<IEnumerable>() ?? [])
+                {
+                    WalkItems(grouped, new[] { group }, grouped.GroupHeaderTemplate, depth, true, null);
+                    WalkItems(grouped, group, grouped.ItemTemplate, depth + 1, insideTarget, null);
+                }
+                return;
             case ItemsView items:
                 WalkItems(items, items.ItemsSource, items.ItemTemplate, depth, insideTarget, (items as CarouselView)?.Position);
                 return;
@@ -141,14 +152,12 @@ public sealed class Screen
             insideTarget = true;
             depth++;
         }
+        // A picture from the network shows by its address.
+        if (e is Image { Source: UriImageSource picture }) Line(depth, $"image: {picture.Uri}");
         foreach (var child in Children(e)) Walk(child, depth, insideTarget);
     }
 
-    static IEnumerable<Element> Children(Element e) => e switch
-    {
-        ContentPage page => page.Content is { } c ? new[] { (Element)c } : Array.Empty<Element>(),
-        _ => ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>(),
-    };
+    static IEnumerable<Element> Children(Element e) => ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
 
     void WalkItems(Element owner, IEnumerable source, DataTemplate template, int depth, bool insideTarget, int? position)
     {
@@ -169,6 +178,15 @@ public sealed class Screen
                 views[item] = view;
             }
             if (position != null) Line(depth, $"(item {i + 1} of {list.Count})");
+            // A row of a list that picks by selection is tapped as a whole, as a finger selects it.
+            if (!insideTarget && owner is SelectableItemsView { SelectionMode: not SelectionMode.None } picker)
+            {
+                var selected = picker.SelectionMode == SelectionMode.Single ? Equals(picker.SelectedItem, item) : picker.SelectedItems.Contains(item);
+                Line(depth, $"{Target(view)} row{(selected ? " (selected)" : "")}:");
+                _rows[view] = (picker, item);
+                Walk(view, depth + 1, true);
+                continue;
+            }
             Walk(view, depth, insideTarget);
         }
     }
@@ -193,6 +211,12 @@ public sealed class Screen
             case Switch s: s.IsToggled = !s.IsToggled; return;
             case RadioButton r: r.IsChecked = true; return;
         }
+        if (_rows.TryGetValue(e, out var row))
+        {
+            if (row.List.SelectionMode == SelectionMode.Single) row.List.SelectedItem = row.Item;
+            else if (!row.List.SelectedItems.Remove(row.Item)) row.List.SelectedItems.Add(row.Item);
+            return;
+        }
         if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is { Count: > 0 } taps)
         {
             // SendTapped runs the recognizer's Command itself, then raises Tapped.
@@ -208,6 +232,20 @@ public sealed class Screen
         var command = CommandOf(e);
         var parameter = e.GetType().GetProperty("CommandParameter")?.GetValue(e);
         if (command?.CanExecute(parameter) == true) command.Execute(parameter);
+    }
+
+    /// <summary>A finger drawn sideways across the first view of the shown page or popup that follows one (a card stack), as the platform delivers the pan.</summary>
+    public void Swipe(double x)
+    {
+        var view = ((IVisualTreeElement)_shown)?.GetVisualTreeDescendants().OfType<View>()
+            .FirstOrDefault(v => v.IsVisible && v.GestureRecognizers.OfType<PanGestureRecognizer>().Any())
+            ?? throw new InvalidOperationException("nothing on the screen follows a swipe");
+        foreach (IPanGestureController pan in view.GestureRecognizers.OfType<PanGestureRecognizer>())
+        {
+            pan.SendPanStarted(view, 1);
+            pan.SendPan(view, x, 0, 1);
+            pan.SendPanCompleted(view, 1);
+        }
     }
 
     /// <summary>Typing into target n: text into an input, an index or an item into a picker, a date into a date picker.</summary>

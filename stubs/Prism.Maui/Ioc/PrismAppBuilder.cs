@@ -49,9 +49,13 @@ public class PrismAppBuilder
         builder.Services.AddSingleton<IWindowCreator>(services => new WindowCreator(services, _registry));
     }
 
+    /// <summary>What the platform registers after the app's own types, as Prism's platform initializer does; the last registration wins.</summary>
+    public static Action<IContainerRegistry> PlatformTypes { get; set; }
+
     public PrismAppBuilder RegisterTypes(Action<IContainerRegistry> registerTypes)
     {
         registerTypes(_registry);
+        PlatformTypes?.Invoke(_registry);
         return this;
     }
 
