@@ -19,7 +19,7 @@ namespace velvivan.Tests;
 public sealed class AppDriver : IDisposable
 {
     static WebApplication server;
-    readonly string store = Path.Combine(Path.GetTempPath(), "velvivan-tests", Guid.NewGuid() + ".json");
+    readonly string store = Path.Combine(Path.GetTempPath(), "couples-tests", Guid.NewGuid() + ".json");
 
     [ModuleInitializer]
     internal static void PointAppAtServer()

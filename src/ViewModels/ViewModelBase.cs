@@ -23,6 +23,7 @@ using velvivan.Models.Product;
 using velvivan.Models.Purchases;
 using velvivan.Models.Quiz.InitialQuiz;
 using velvivan.Models.User;
+using velvivan.Services;
 using velvivan.Utils;
 using velvivan.ViewModels.Home.Journey;
 using velvivan.Views.Dialogs;

@@ -108,8 +108,8 @@ public sealed class Essentials : IPreferences, ISecureStorage, IConnectivity, ID
     public DeviceType DeviceType => DeviceType.Virtual;
 
     // The app.
-    public string PackageName => "com.velvivan.host";
-    string IAppInfo.Name => "velvivan";
+    public string PackageName => "com.example.couples";
+    string IAppInfo.Name => "Couples";
     string IAppInfo.VersionString => "1.0.0";
     Version IAppInfo.Version => new(1, 0, 0);
     public string BuildString => "1";
@@ -160,8 +160,8 @@ public sealed class Essentials : IPreferences, ISecureStorage, IConnectivity, ID
     public async Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => new[] { await Pick("video gallery") }.Where(f => f != null).ToList();
 
     // Files.
-    public string CacheDirectory => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "velvivan-host", "cache")).FullName;
-    public string AppDataDirectory => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "velvivan-host", "data")).FullName;
+    public string CacheDirectory => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "couples-host", "cache")).FullName;
+    public string AppDataDirectory => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "couples-host", "data")).FullName;
     public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(filename));
     public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(filename));
 

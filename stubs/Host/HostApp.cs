@@ -12,7 +12,7 @@ namespace Host;
 public sealed class HostOptions
 {
     /// <summary>The file that keeps Preferences and SecureStorage between starts.</summary>
-    public string StoreFile { get; set; } = Path.Combine(Path.GetTempPath(), "velvivan-host", "storage.json");
+    public string StoreFile { get; set; } = Path.Combine(Path.GetTempPath(), "couples-host", "storage.json");
     public bool Offline { get; set; }
     /// <summary>A deep link the app is launched with, as the launcher's intent would carry it.</summary>
     public string Link { get; set; }
