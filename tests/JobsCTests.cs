@@ -132,13 +132,19 @@ public class JobsCTests
     }
 
     [Fact]
-    public void AModalNoticeClosedWithoutItsButtonStaysForNextTime()
+    public void AModalNoticeClosedWithoutItsButtonStaysForNextTimeAndTheRateDialogFollows()
     {
         using var app = AppDriver.LoggedIn("ana@example.com");
         Assert.Contains("Hello Ana", WaitFor(app, "Hello Ana"));
         app.Do("tap 1");
         Assert.DoesNotContain("Hello Ana", app.Host.WaitIdle());
         Assert.Single(Server("user-modal-notifications/")["results"]);
+
+        // 30 s after Home loads, the rate dialog: its secondary button opens the screen it names, and it is marked done.
+        WaitFor(app, "Send feedback", 40);
+        app.Do($"tap {Tap(app, "Send feedback")}");
+        Assert.StartsWith("email to info@company.example: App feedback", Assert.Single(app.Said));
+        Assert.Empty(Server("rate_dialogs/")["results"]);
     }
 
     [Fact]
