@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;
@@ -58,7 +59,7 @@ public class JobsFTests
     static void OnUi(AppDriver app, Action action) => app.Run(() => { action(); return Task.CompletedTask; });
 
     [Fact]
-    public void ExploreAPostByCategoryRateItAndPlayItsVideo()
+    public void ExploreAPostByCategoryRateItAndPlayItsVideoThenAPodcast()
     {
         using var app = NewUser();
         OpenExplore(app);
@@ -79,6 +80,23 @@ public class JobsFTests
         app.Do("back");
         // The player's position comes back to the post, for the next play.
         Assert.Equal(TimeSpan.FromSeconds(42), post.Position);
+
+        // A podcast plays in its post: the time left runs down while it plays and stands still once paused.
+        app.Do("back");
+        app.Do("back");
+        Tap(app, "Small gestures");
+        var timeLeft = new Regex(@"^\s*-\d\d:\d\d$");
+        string[] Screen() => app.Host.WaitIdle().Split('\n');
+        string Left() => Screen().First(timeLeft.IsMatch);
+        var start = Left();
+        var play = int.Parse(Regex.Match(Screen().SkipWhile(l => !timeLeft.IsMatch(l)).First(l => l.TrimStart().StartsWith('[')), @"\d+").Value);
+        app.Do($"tap {play}");
+        Thread.Sleep(2500);
+        Assert.NotEqual(start, Left());
+        app.Do($"tap {play + 1}"); // pause: the rewind button shows before it now
+        var paused = Left();
+        Thread.Sleep(2000);
+        Assert.Equal(paused, Left());
     }
 
     [Fact]

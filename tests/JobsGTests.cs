@@ -5,6 +5,7 @@ using Plugin.InAppBilling;
 using velvivan.Libraries.Services.ChatAI;
 using velvivan.Libraries.Session;
 using velvivan.Models.User;
+using velvivan.ViewModels.Chat;
 using Xunit;
 
 namespace velvivan.Tests;
@@ -93,18 +94,43 @@ public class JobsGTests
         Assert.DoesNotContain("Welcome, Sam!", app.Host.WaitIdle());
     }
 
-    [Fact]
-    public void Job37_TheAssistantChatIsGreetedAndSendsWhatTheUserTypes()
+    /// <summary>The assistant's chat, opened from Home.</summary>
+    static void OpenChat(AppDriver app)
     {
-        using var app = NewUser("Noe", new() { { "premium", true }, { "is_noa_available", true }, { "gender", 1 }, { "date_of_birth", "1990-05-05T00:00:00" } });
         Tap(app, "button: Chat");
         Tap(app, "Go to");
         Assert.Equal("ChatNoaPage", app.Page.GetType().Name);
         WaitFor(app, "input");
+    }
 
-        app.Do($"type {TargetOf(app, "input")} How do we talk more?");
+    static void Send(AppDriver app, string text)
+    {
+        app.Do($"type {TargetOf(app, "input")} {text}");
         app.Do($"tap {TargetOf(app, "input") + 1}");
-        Assert.Contains("How do we talk more?", WaitFor(app, "How do we talk more?"));
+    }
+
+    /// <summary>The chat page's bubbles once it shows that many (it polls): the user's messages, and "Noa" for each answer.</summary>
+    static string[] Bubbles(AppDriver app, int count)
+    {
+        string[] Shown() => app.Host.Ui.Get(() => app.ViewModel<ChatNoaPageViewModel>().ChatMessageList
+            .Select(m => m.SenderDisplayName == "Noa" ? "Noa" : m.Content.Message).ToArray());
+        var until = DateTime.UtcNow.AddSeconds(15);
+        while (Shown().Length < count && DateTime.UtcNow < until) Thread.Sleep(300);
+        return Shown();
+    }
+
+    [Fact]
+    public void Job37_TheAssistantChatIsGreetedAndAnswersWhatTheUserTypesAcrossARestart()
+    {
+        using var app = NewUser("Noe", new() { { "premium", true }, { "is_noa_available", true }, { "gender", 1 }, { "date_of_birth", "1990-05-05T00:00:00" } });
+        OpenChat(app);
+        // The greeting is sent, not shown; the assistant's answer to it is, and each message the user sends is answered.
+        Assert.Equal(new[] { "Noa" }, Bubbles(app, 1));
+        Send(app, "How do we talk more?");
+        Assert.Equal(new[] { "Noa", "How do we talk more?", "Noa" }, Bubbles(app, 3));
+        Send(app, "And listen?");
+        var shown = Bubbles(app, 5);
+        Assert.Equal(new[] { "Noa", "How do we talk more?", "Noa", "And listen?", "Noa" }, shown);
 
         // The server keeps the user's chat identity and thread; the thread opens with the greeting.
         var chat = Call(HttpMethod.Get, "users-chat-ai/identity/");
@@ -116,8 +142,16 @@ public class JobsGTests
             Assert.Equal((string)chat["identity"], identity);
             messages = await client.GetMessages(await client.CreateThread("Noe", identity));
         });
-        var texts = messages.Where(m => m.Type == Azure.Communication.Chat.ChatMessageType.Text).OrderBy(m => m.Id).Select(m => m.Content.Message).ToList();
-        Assert.Equal(new[] { $"Hi, I'm Noe, Female, {DateTime.Now.Year - 1990} years old.", "How do we talk more?" }, texts);
+        var texts = messages.Where(m => m.Type == Azure.Communication.Chat.ChatMessageType.Text && m.SenderDisplayName != "Noa").OrderBy(m => m.Id).Select(m => m.Content.Message).ToList();
+        Assert.Equal(new[] { $"Hi, I'm Noe, Female, {DateTime.Now.Year - 1990} years old.", "How do we talk more?", "And listen?" }, texts);
+
+        // After a restart the chat goes on: the earlier messages show, and a new one is answered.
+        app.Restart();
+        app.Do("back"); // the walkthrough, closed without its button, shows again
+        OpenChat(app);
+        Assert.Equal(shown, Bubbles(app, 5));
+        Send(app, "Anything else?");
+        Assert.Equal(shown.Append("Anything else?").Append("Noa"), Bubbles(app, 7));
     }
 
     [Fact]

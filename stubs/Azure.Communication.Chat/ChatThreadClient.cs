@@ -21,7 +21,7 @@ public class ChatThreadClient
 
     public Task<Response<SendChatMessageResult>> SendMessageAsync(string content, CancellationToken cancellationToken = default)
     {
-        var message = ChatService.SendMessage(Id, CommunicationService.Authenticate(_credential), content);
-        return Task.FromResult(StandInResponse.FromValue(new SendChatMessageResult(message.Id), 201));
+        var id = ChatService.SendMessage(Id, CommunicationService.Authenticate(_credential), content);
+        return Task.FromResult(StandInResponse.FromValue(new SendChatMessageResult(id), 201));
     }
 }

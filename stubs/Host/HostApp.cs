@@ -36,6 +36,7 @@ public sealed class HostApp : IPlatformApplication
         // A fresh start shows no popups: those an app started earlier in this process left open are dropped, unanswered.
         ((System.Collections.IList)typeof(PopupExtensions).GetField("openPopups", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(options.StoreFile))!);
+        AppContext.SetData("Azure.Communication.StoreFile", Path.ChangeExtension(Path.GetFullPath(options.StoreFile), ".chat.json"));
         host.Essentials = new Essentials(options.StoreFile, options.Offline, options.Say, options.Ask);
         host.Essentials.Install();
         DependencyService.Register<IFontNamedSizeService, NamedSizes>();

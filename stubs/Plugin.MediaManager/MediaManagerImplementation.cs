@@ -1,5 +1,7 @@
 // Stand-in for Plugin.MediaManager: plays no sound, but keeps the item, state, position and duration a player keeps
-// and raises StateChanged and PositionChanged as they change. Nothing plays to an end, so MediaItemFinished never fires.
+// and raises StateChanged and PositionChanged as they change. Nothing is decoded, so the duration is not the media's:
+// every loaded item is taken to last ten minutes. While it plays, its position moves on a second each second; at the
+// end MediaItemFinished fires.
 using MediaManager.Library;
 using MediaManager.Media;
 using MediaManager.Playback;
@@ -9,16 +11,22 @@ namespace MediaManager;
 
 public class MediaManagerImplementation : IMediaManager
 {
+    private static readonly TimeSpan ItemLength = TimeSpan.FromMinutes(10);
     private IMediaItem _mediaItem;
+    private readonly Timer _clock;
+
+    public MediaManagerImplementation()
+    {
+        _clock = new Timer(_ => Tick(), null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+    }
 
     public event EventHandler<StateChangedEventArgs> StateChanged;
     public event EventHandler<PositionChangedEventArgs> PositionChanged;
-    public event EventHandler<MediaItemEventArgs> MediaItemFinished { add { } remove { } }
+    public event EventHandler<MediaItemEventArgs> MediaItemFinished;
 
     public MediaPlayerState State { get; private set; } = MediaPlayerState.Stopped;
     public TimeSpan Position { get; private set; }
-    /// <summary>Zero while the length of the item is unknown; nothing is decoded here, so it stays unknown.</summary>
-    public TimeSpan Duration => TimeSpan.Zero;
+    public TimeSpan Duration => _mediaItem == null ? TimeSpan.Zero : ItemLength;
     public TimeSpan StepSizeForward { get; set; } = TimeSpan.FromSeconds(10);
     public TimeSpan StepSizeBackward { get; set; } = TimeSpan.FromSeconds(10);
     public RepeatMode RepeatMode { get; set; }
@@ -63,8 +71,15 @@ public class MediaManagerImplementation : IMediaManager
     public Task SeekTo(TimeSpan position)
     {
         if (_mediaItem == null) return Task.CompletedTask;
-        SetPosition(position < TimeSpan.Zero ? TimeSpan.Zero : position);
+        SetPosition(position < TimeSpan.Zero ? TimeSpan.Zero : position > Duration ? Duration : position);
         return Task.CompletedTask;
+    }
+
+    private void Tick()
+    {
+        if (State != MediaPlayerState.Playing || Position >= Duration) return;
+        SetPosition(Position + TimeSpan.FromSeconds(1) < Duration ? Position + TimeSpan.FromSeconds(1) : Duration);
+        if (Position >= Duration) MediaItemFinished?.Invoke(this, new MediaItemEventArgs(_mediaItem));
     }
 
     private void SetState(MediaPlayerState state)
