@@ -177,7 +177,7 @@ public class JobsATests
         Tap(app, "button: Continue");
         Tap(app, "Female");
         Tap(app, "button: Continue");
-        Tap(app, "Link your partner");             // no partner (-1)
+        Tap(app, "I don't have a partner");        // no partner (-1)
         Tap(app, "button: Done!");
 
         Assert.IsType<MainPage>(app.Root);
