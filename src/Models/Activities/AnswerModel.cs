@@ -29,10 +29,10 @@ public class AnswerModel
     public List<int> CoupleSelectedOptions { get; set; }
     
     /// <summary>
-    /// The partner's user activity, for answers shared between the two; null otherwise.
+    /// Non-nullable, so it serialises as 0 when not set.
     /// </summary>
     [JsonProperty("couple_user_activity")]
-    public int? CoupleUserActivity { get; set; }
+    public int CoupleUserActivity { get; set; }
     
     [JsonProperty("accepted")]
     public bool? Accepted { get; set; }

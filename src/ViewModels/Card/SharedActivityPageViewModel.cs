@@ -272,9 +272,9 @@ namespace velvivan.ViewModels.Card
                 // When the partner's answer is a completed shared answer that points at another
                 // activity, that id replaces UserActivity, so the Get below loads the activity it
                 // names instead of the one passed in.
-                if (CoupleUserActivity.Answer is { ResourceType: "AnswerCompleteShared", CoupleUserActivity: not null })
+                if (CoupleUserActivity.Answer is { ResourceType: "AnswerCompleteShared", CoupleUserActivity: not 0 })
                 {
-                    UserActivity = new UserActivityModel { Id = CoupleUserActivity.Answer.CoupleUserActivity.Value };
+                    UserActivity = new UserActivityModel { Id = CoupleUserActivity.Answer.CoupleUserActivity };
                 }
                 
                 AddResponseInList(CoupleUserActivity.Answer?.Response, User.CoupleImage, User.CoupleName, Constants.Enums.ChatDirectionEnum.Left);
