@@ -99,12 +99,23 @@ public sealed class AppDriver : IDisposable
         return Host.WaitIdle();
     }
 
-    /// <summary>The number the screen gives the first line holding the text.</summary>
+    /// <summary>The number of the tappable line that holds the first line with the text below a tappable line, or of
+    /// the tappable block that line sits in, once the screen shows the text (the app may still be loading or waiting).</summary>
     public int Target(string text)
     {
-        var line = Host.WaitIdle().Split('\n').First(l => l.Contains(text) && l.TrimStart().StartsWith('['));
-        return int.Parse(line.TrimStart()[1..line.TrimStart().IndexOf(']')]);
+        var screen = Host.WaitIdle();
+        for (var until = DateTime.UtcNow.AddSeconds(10); !screen.Contains(text) && DateTime.UtcNow < until; screen = Host.WaitIdle()) Thread.Sleep(100);
+        string target = null;
+        foreach (var line in screen.Split('\n').Select(l => l.TrimStart()))
+        {
+            if (line.StartsWith('[')) target = line[1..line.IndexOf(']')];
+            if (target != null && line.Contains(text)) return int.Parse(target);
+        }
+        throw new InvalidOperationException($"No \"{text}\" on the screen:\n{screen}");
     }
+
+    /// <summary>Taps the target that holds the text, then the screen once the app settles.</summary>
+    public string Tap(string text) => Do($"tap {Target(text)}");
 
     public void Dispose()
     {

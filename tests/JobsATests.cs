@@ -21,17 +21,6 @@ public class JobsATests
 
     static string NewEmail(string name) => $"{name}-{Guid.NewGuid():N}@example.com";
 
-    /// <summary>Taps the tappable line that holds the text, or whose tappable block holds it.</summary>
-    static string Tap(AppDriver app, string text)
-    {
-        var lines = app.Host.WaitIdle().Split('\n');
-        var i = Array.FindIndex(lines, l => l.Contains(text));
-        Assert.True(i >= 0, $"'{text}' not on screen:\n{string.Join('\n', lines)}");
-        while (!lines[i].TrimStart().StartsWith('[')) i--;
-        var line = lines[i].TrimStart();
-        return app.Do("tap " + line[1..line.IndexOf(']')]);
-    }
-
     /// <summary>Types into the n-th input (1-based) of the screen.</summary>
     static string Type(AppDriver app, int nth, string text)
     {
@@ -71,7 +60,7 @@ public class JobsATests
         });
         app.Restart();
         // The first-run walkthrough over the tabs.
-        if (app.Host.WaitIdle().Contains("== WalkthroughPage")) Tap(app, "button: Start");
+        if (app.Host.WaitIdle().Contains("== WalkthroughPage")) app.Tap("button: Start");
         return app;
     }
 
@@ -100,13 +89,13 @@ public class JobsATests
     {
         using var app = new AppDriver();
         var email = NewEmail("signup");
-        Tap(app, "button: Create your account");
-        Tap(app, "Continue with email");
+        app.Tap("button: Create your account");
+        app.Tap("Continue with email");
         Assert.IsType<RegisterPage>(app.Page);
         Type(app, 1, email);
         Type(app, 2, Password);
         Type(app, 3, Password);
-        Tap(app, "button: Sign up");
+        app.Tap("button: Sign up");
 
         Assert.IsType<CreatedAccountPage>(app.Page);
         var (status, user) = await AsUser(email, "auth/user/");
@@ -120,19 +109,19 @@ public class JobsATests
         var email = NewEmail("login");
         using var app = new AppDriver();
         app.Run(() => app.Resolve<IUserSource>().RegisterUser(email, Password));
-        Tap(app, "button: Sign in");
-        Tap(app, "Continue with email");
+        app.Tap("button: Sign in");
+        app.Tap("Continue with email");
         Assert.IsType<LoginPage>(app.Page);
         Type(app, 1, email);
         Type(app, 2, "Wrong-" + Password);
-        var screen = Tap(app, "button: Sign in");
+        var screen = app.Tap("button: Sign in");
         Assert.Contains("Wrong email or password", screen);
         Assert.IsType<LoginPage>(app.Page);
         Assert.True(string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token));
 
         Dismiss(app);
         Type(app, 2, Password);
-        Tap(app, "button: Sign in");
+        app.Tap("button: Sign in");
         Assert.IsType<MainPage>(app.Root);
         var key = LocalEnv.Instance.CurrentSession.Token;
         var (status, user) = await Get("auth/user/", key);
@@ -144,12 +133,12 @@ public class JobsATests
     public void RecoverPassword()
     {
         using var app = new AppDriver();
-        Tap(app, "button: Sign in");
-        Tap(app, "Continue with email");
-        Tap(app, "Recover password");
+        app.Tap("button: Sign in");
+        app.Tap("Continue with email");
+        app.Tap("Recover password");
         Assert.IsType<RecoverPasswordPage>(app.Page);
         Type(app, 1, "ana@example.com");
-        var screen = Tap(app, "button: Send");
+        var screen = app.Tap("button: Send");
         Assert.Contains("Email sent", screen);
         Assert.Contains("button: Didn't get the email?", screen);
     }
@@ -170,15 +159,15 @@ public class JobsATests
 
         Type(app, 1, "Zia");
         Settle(app);
-        Tap(app, "button: Continue");
-        Tap(app, "button: Continue");              // the avatar is optional
+        app.Tap("button: Continue");
+        app.Tap("button: Continue");              // the avatar is optional
         Type(app, 1, "1990");
         Settle(app);
-        Tap(app, "button: Continue");
-        Tap(app, "Female");
-        Tap(app, "button: Continue");
-        Tap(app, "I don't have a partner");        // no partner (-1)
-        Tap(app, "button: Done!");
+        app.Tap("button: Continue");
+        app.Tap("Female");
+        app.Tap("button: Continue");
+        app.Tap("I don't have a partner");        // no partner (-1)
+        app.Tap("button: Done!");
 
         Assert.IsType<MainPage>(app.Root);
         var (_, user) = await AsUser(email, "auth/user/");
@@ -195,10 +184,10 @@ public class JobsATests
         using var app = NewUserLoggedIn("Noa", out _);
         app.Restart(offline: true);
         Assert.IsType<NoInternetConnectionPage>(app.Page);
-        Assert.Contains("No internet connection", Tap(app, "button: Try again"));
+        Assert.Contains("No internet connection", app.Tap("button: Try again"));
         Assert.IsType<NoInternetConnectionPage>(app.Page);
         app.Do("online");
-        Tap(app, "button: Try again");
+        app.Tap("button: Try again");
         Assert.IsType<MainPage>(app.Root);
     }
 
@@ -207,8 +196,8 @@ public class JobsATests
     {
         using var app = NewUserLoggedIn("Leo", out _);
         var key = LocalEnv.Instance.CurrentSession.Token;
-        Tap(app, "tab: Me");
-        Tap(app, "button: Log out");
+        app.Tap("tab: Me");
+        app.Tap("button: Log out");
 
         Assert.IsType<WelcomePage>(app.Page);
         Assert.True(string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token));
@@ -219,21 +208,21 @@ public class JobsATests
     public async Task DeleteAccount()
     {
         using var app = NewUserLoggedIn("Dee", out var email);
-        Tap(app, "tab: Me");
-        Tap(app, "button: Delete account");
+        app.Tap("tab: Me");
+        app.Tap("button: Delete account");
         Assert.IsType<UnsubscribeFormPage>(app.Page);
-        Tap(app, "radio ( ) No");
+        app.Tap("radio ( ) No");
         Type(app, 1, "0");
-        var confirm = Tap(app, "button: Send");
+        var confirm = app.Tap("button: Send");
         // Cancel keeps the account.
         Assert.Contains("button: Cancel", confirm);
-        Tap(app, "button: Cancel");
+        app.Tap("button: Cancel");
         Assert.IsType<UnsubscribeFormPage>(app.Page);
         Assert.Equal(HttpStatusCode.OK, (await AsUser(email, "auth/user/")).Status);
 
-        Tap(app, "button: Send");
-        Assert.Contains("Your account has been deleted", Tap(app, "button: Yes, delete my account"));
-        Tap(app, "button: Ok");
+        app.Tap("button: Send");
+        Assert.Contains("Your account has been deleted", app.Tap("button: Yes, delete my account"));
+        app.Tap("button: Ok");
         Assert.IsType<WelcomePage>(app.Page);
         Assert.Equal(HttpStatusCode.BadRequest, (await AsUser(email, "auth/user/")).Status);
     }

@@ -44,20 +44,10 @@ public class JobsBTests
     {
         app.Restart();
         for (var s = app.Host.WaitIdle(); s.Contains("== WalkthroughPage") || s.Contains("== InformationPopup"); s = app.Host.WaitIdle())
-            Tap(app, "button:");
+            app.Tap("button:");
         var main = (TabbedPage)app.Root;
         app.Run(() => { main.CurrentPage = main.Children[3]; return Task.CompletedTask; });
         return app.Host.WaitIdle();
-    }
-
-    /// <summary>Taps the tappable line that holds the last line with the text, and gives the screen after.</summary>
-    static string Tap(AppDriver app, string text)
-    {
-        var lines = app.Host.WaitIdle().Split('\n');
-        var i = Array.FindLastIndex(lines, l => l.Contains(text));
-        while (!lines[i].TrimStart().StartsWith('[')) i--;
-        var l = lines[i].TrimStart();
-        return app.Do("tap " + l[1..l.IndexOf(']')]);
     }
 
     /// <summary>GET on the stand-in server as the app's logged-in user.</summary>
@@ -75,11 +65,11 @@ public class JobsBTests
         var adaCode = NewUser(app, "Ada");
         var boCode = NewUser(app, "Bo");
         OnUsTab(app);
-        Tap(app, "Link partner");
-        Tap(app, "We are a stable couple");
+        app.Tap("Link partner");
+        app.Tap("We are a stable couple");
 
-        Tap(app, boCode);
-        Tap(app, "Share");
+        app.Tap(boCode);
+        app.Tap("Share");
         Assert.Contains($"clipboard: {boCode}", app.Said);
         Assert.Contains(app.Said, s => s.StartsWith("share:") && s.Contains(boCode));
 
@@ -92,7 +82,7 @@ public class JobsBTests
         Assert.Equal("Ada", (string)user["couple_info"]["first_name"]);
         Assert.Equal(0, (int)user["couple_detail"]["couple_state"]);
 
-        var us = Tap(app, "Go home");
+        var us = app.Tap("Go home");
         Assert.StartsWith("== MainPage", us);
         Assert.Contains("Ada", us);
     }
@@ -103,7 +93,7 @@ public class JobsBTests
         using var app = new AppDriver();
         NewCouple(app, 1);
         OnUsTab(app);
-        Tap(app, "Move to stable phase");
+        app.Tap("Move to stable phase");
         Assert.Equal("PassStablePage", app.Page.GetType().Name);
         app.Do("offline");
         Assert.Contains("No internet connection", app.Do("tap 2"));
@@ -124,13 +114,13 @@ public class JobsBTests
         using var app = new AppDriver();
         NewCouple(app, 0);
         OnUsTab(app);
-        Assert.Contains("Save (disabled)", Tap(app, "Relationship data"));
+        Assert.Contains("Save (disabled)", app.Tap("Relationship data"));
 
         app.Do("type 4 2");
         app.Do("type 5 1");
         // The children set back as they were: the living arrangement still waits to be saved.
         Assert.DoesNotContain("Save (disabled)", app.Do("type 5 0"));
-        Assert.StartsWith("== MainPage", Tap(app, "Save"));
+        Assert.StartsWith("== MainPage", app.Tap("Save"));
         var couple = Server("auth/user")["couple_detail"];
         Assert.Equal(2, (int)couple["couple_coexistence_type"]);
         Assert.Equal(0, (int)couple["number_of_children"]);
@@ -142,14 +132,14 @@ public class JobsBTests
         using var app = new AppDriver();
         NewCouple(app, 0);
         OnUsTab(app);
-        Tap(app, "Relationship data");
+        app.Tap("Relationship data");
 
-        Assert.Contains("Do you want to unlink Ada?", Tap(app, "Unlink Ada"));
-        Tap(app, "No, keep");
+        Assert.Contains("Do you want to unlink Ada?", app.Tap("Unlink Ada"));
+        app.Tap("No, keep");
         Assert.NotEqual(JTokenType.Null, Server("auth/user")["couple"].Type);
 
-        Tap(app, "Unlink Ada");
-        var us = Tap(app, "Yes, unlink");
+        app.Tap("Unlink Ada");
+        var us = app.Tap("Yes, unlink");
         Assert.StartsWith("== MainPage", us);
         Assert.Contains("Link partner", us);
         Assert.Equal(JTokenType.Null, Server("auth/user")["couple"].Type);
@@ -165,8 +155,8 @@ public class JobsBTests
         File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 4, 5, 6 });
         app.PickedFile = photo;
 
-        Tap(app, "Bo");
-        var us = Tap(app, "Choose from gallery");
+        app.Tap("Bo");
+        var us = app.Tap("Choose from gallery");
         var couple = Server($"couples/{(int)Server("auth/user")["couple"]}/");
         using var http = new HttpClient();
         Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync((string)couple["couple_avatar"]).GetAwaiter().GetResult());

@@ -93,23 +93,11 @@ public class JobsCTests
         return app.Host.WaitIdle();
     }
 
-    /// <summary>The number of the tappable line holding the text, or of the tappable line it sits under.</summary>
-    static int Tap(AppDriver app, string text)
-    {
-        var number = 0;
-        foreach (var line in app.Host.WaitIdle().Split('\n').Select(l => l.TrimStart()))
-        {
-            if (line.StartsWith('[')) number = int.Parse(line[1..line.IndexOf(']')]);
-            if (line.Contains(text)) return number;
-        }
-        throw new InvalidOperationException($"no \"{text}\" on the screen");
-    }
-
     /// <summary>Bo's feed opened from Home (the walkthrough closed first).</summary>
     static void OpenCards(AppDriver app)
     {
-        if (app.Page is WalkthroughPage) app.Do($"tap {Tap(app, "Start")}");
-        app.Do($"tap {Tap(app, "Cards")}");
+        if (app.Page is WalkthroughPage) app.Tap("Start");
+        app.Tap("Cards");
         Assert.IsType<CardsPage>(app.Page);
     }
 
@@ -122,7 +110,7 @@ public class JobsCTests
     {
         using var app = NewUsers(false);
         Assert.IsType<WalkthroughPage>(app.Page);
-        app.Do($"tap {Tap(app, "Start")}");
+        app.Tap("Start");
         Assert.IsType<HomePage>(app.Shown);
         Assert.Empty(Server("walkthrough/")["results"]);
 
@@ -141,7 +129,7 @@ public class JobsCTests
 
         // 30 s after Home loads, the rate dialog: its secondary button opens the screen it names, and it is marked done.
         WaitFor(app, "Send feedback", 40);
-        app.Do($"tap {Tap(app, "Send feedback")}");
+        app.Tap("Send feedback");
         Assert.StartsWith("email to info@company.example: App feedback", Assert.Single(app.Said));
         Assert.Empty(Server("rate_dialogs/")["results"]);
     }
@@ -159,7 +147,7 @@ public class JobsCTests
 
         // Each kind of card shows its text and opens its page.
         Assert.Contains("Five ways to listen", Show(app, "Five ways to listen"));
-        app.Do($"tap {Tap(app, "Read the article")}");
+        app.Tap("Read the article");
         Assert.Equal("Five ways to listen", Assert.IsType<velvivan.ViewModels.Learning.PostPageViewModel>(app.Page.BindingContext).Post.Title);
         app.Do("back");
         Assert.Contains("Love is a verb: it lives", Show(app, "Love is a verb"));
@@ -168,12 +156,12 @@ public class JobsCTests
                      ("Bid for connection", "What is it?", "A small attempt") })
         {
             Show(app, title);
-            Assert.Contains(text, app.Do($"tap {Tap(app, button)}"));
+            Assert.Contains(text, app.Tap(button));
             Assert.IsType<CardDetailPage>(app.Page);
             app.Do("back");
         }
         Assert.Contains("Welcome, Cy!", Show(app, "Welcome, {0}!"));
-        app.Do($"tap {Tap(app, "Welcome, Cy!") + 1}");                // its play button
+        app.Do($"tap {app.Target("Welcome, Cy!") + 1}");             // its play button
         Assert.IsType<velvivan.Views.Learning.VideoMediaPage>(app.Page);
     }
 
@@ -197,10 +185,10 @@ public class JobsCTests
 
         OpenCards(app);
         Show(app, "Your partner's answers");
-        app.Do($"tap {Tap(app, "See answers")}");
+        app.Tap("See answers");
         Assert.IsType<DailyCardPage>(app.Page);
         Assert.Contains("The rain", app.Host.WaitIdle());
-        Assert.Contains("button: ❤", app.Do($"tap {Tap(app, "button: ♡")}"));
+        Assert.Contains("button: ❤", app.Tap("button: ♡"));
         Assert.True((bool)Server($"user-activities/{adaActivity}/")["answer"]["like"]);
         // Past the last card the digest closes, with no error on the way.
         app.Run(() => { app.ViewModel<DailyCardPageViewModel>().NextPageCommand.Execute(); return Task.CompletedTask; });
@@ -214,9 +202,9 @@ public class JobsCTests
         using var app = NewUsers(true);
         OpenCards(app);
         Show(app, "Share a smile");
-        app.Do($"tap {Tap(app, "Play")}");
+        app.Tap("Play");
         Assert.IsType<SharedActivityPage>(app.Page);
-        var input = Tap(app, "input");
+        var input = app.Target("input");
         app.Do($"type {input} Your laugh");
         Assert.Contains("Great!", app.Do($"tap {input + 1}"));
         // A couple's popup has no button: closing it leaves the chat open with the new bubble.
@@ -236,11 +224,11 @@ public class JobsCTests
         using var app = NewUsers(true);
         OpenCards(app);
         Show(app, "How you talk");
-        app.Do($"tap {Tap(app, "Play")}");
+        app.Tap("Play");
         Assert.IsType<UserActivitiesPage>(app.Page);
-        app.Do($"tap {Tap(app, "By message")}");
-        Assert.Contains("Great!", app.Do($"tap {Tap(app, "Send")}"));
-        var cards = app.Do($"tap {Tap(app, "Keep playing")}");
+        app.Tap("By message");
+        Assert.Contains("Great!", app.Tap("Send"));
+        var cards = app.Tap("Keep playing");
         Assert.IsType<CardsPage>(app.Page);
         Assert.DoesNotContain("InformationPopup", cards);
         Assert.Equal(12, (int)DatingCard("How you talk")["user_activity"]["answer"]["selected_option"]);
@@ -256,7 +244,7 @@ public class JobsCTests
 
         OpenCards(app);
         Show(app, "How you talk");
-        app.Do($"tap {Tap(app, "Notify")}");
+        app.Tap("Notify");
         Assert.Contains(Server("user-in-app-notifications/", adaToken)["results"], n => (string)n["in_app_notification"]["code"] == "010I");
 
         var theirs = (int)DatingCard("How you talk", adaToken)["user_activity"]["id"];
@@ -264,7 +252,7 @@ public class JobsCTests
         app.Do("back");
         OpenCards(app);
         Show(app, "How you talk");
-        app.Do($"tap {Tap(app, "Show results")}");
+        app.Tap("Show results");
         Assert.IsType<AnswerPage>(app.Page);
         app.Run(() => { app.ViewModel<AnswerPageViewModel>().LikeCommand.Execute(); return Task.CompletedTask; });
         Assert.True((bool)Server($"user-activities/{theirs}/", adaToken)["answer"]["like"]);

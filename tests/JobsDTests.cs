@@ -42,19 +42,6 @@ public class JobsDTests
 
     static string token;
 
-    /// <summary>Taps the target holding the text, or the one the text's line sits under.</summary>
-    static string Tap(AppDriver app, string text)
-    {
-        var screen = app.Host.WaitIdle();
-        string target = null;
-        foreach (var line in screen.Split('\n').Select(l => l.TrimStart()))
-        {
-            if (line.StartsWith('[')) target = line[1..line.IndexOf(']')];
-            if (target != null && line.Contains(text)) return app.Do($"tap {target}");
-        }
-        throw new InvalidOperationException($"No \"{text}\" on\n{screen}");
-    }
-
     /// <summary>GET on the stand-in server as the app's logged-in user (or the one logged in with Login).</summary>
     static JObject Server(string path)
     {
@@ -96,10 +83,10 @@ public class JobsDTests
         var app = NewCouple(out var partner);
         Dismiss(app);
         if (app.Host.WaitIdle().Contains("== WalkthroughPage ==")) app.Do("tap 1");
-        Tap(app, "tab: Me");
-        Tap(app, "Start your free trial");
+        app.Tap("tab: Me");
+        app.Tap("Start your free trial");
         InAppBillingStandIn.SetPurchase(new InAppBillingPurchase { ProductId = "sub_month", PurchaseToken = "tok-" + Guid.NewGuid(), TransactionDateUtc = DateTime.UtcNow });
-        try { Tap(app, "Start Monthly"); }
+        try { app.Tap("Start Monthly"); }
         finally { InAppBillingStandIn.SetPurchase(null); }
         Assert.True((bool)Server("auth/user/")["premium"]);
         return (app, partner);
@@ -138,13 +125,13 @@ public class JobsDTests
         using var app = NewCouple(out _);
         Dismiss(app);
         if (app.Host.WaitIdle().Contains("== WalkthroughPage ==")) app.Do("tap 1");
-        Tap(app, "button: Roulette");
+        app.Tap("button: Roulette");
         Assert.Equal("RoulettePage", app.Page.GetType().Name);
-        Tap(app, Translate.Text("RouletteOneThrowLeft"));
+        app.Tap(Translate.Text("RouletteOneThrowLeft"));
         var award = WaitFor(app, "button: " + Translate.Text("BackToHome"));
         Assert.Contains("button: " + Translate.Text("Play"), award);
         Assert.Equal(0, (int)Server("auth/user/")["spins_remaining"]);
-        Tap(app, "button: " + Translate.Text("BackToHome"));
+        app.Tap("button: " + Translate.Text("BackToHome"));
         Assert.Equal("HomePage", app.Shown.GetType().Name);
     }
 
@@ -180,10 +167,10 @@ public class JobsDTests
         OpenAward(app, "ActivityTruthOrDarePage", ActivityTypeEnum.ActivityTruthOrDare);
         var screen = app.Host.WaitIdle();
         Assert.Contains("Truth", screen);
-        Tap(app, "Dare");
+        app.Tap("Dare");
         Assert.Equal("DarePage", app.Page.GetType().Name);
         var dare = app.ViewModel<DarePageViewModel>().UserActivity.Id;
-        Tap(app, Translate.Text("AcceptDare"));
+        app.Tap(Translate.Text("AcceptDare"));
         var after = Dismiss(app);
         Assert.True((bool)Answer(dare)["accepted"]);
         Assert.DoesNotContain("DarePage", after);
@@ -204,18 +191,18 @@ public class JobsDTests
                 new StringContent("{\"answer\":{\"selected_options\":[241,243,246]}}", System.Text.Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
         }
         token = null;
-        Tap(app, "button: Start!");                                // back Home
-        Tap(app, "button: Roulette");                              // the game opened from the roulette, as its Play does
+        app.Tap("button: Start!");                                // back Home
+        app.Tap("button: Roulette");                              // the game opened from the roulette, as its Play does
         OpenAward(app, "ActivitySpeedCallPage", ActivityTypeEnum.ActivitySpeedCall);
         var id = app.ViewModel<ActivitySpeedCallPageViewModel>().UserActivity.Id;
-        Tap(app, "button: " + Translate.Text("Start"));
+        app.Tap("button: " + Translate.Text("Start"));
         foreach (var pick in new[] { "Sea", "Dog", "Coffee" })
         {
             WaitFor(app, pick);                                    // after the 3-2-1 countdown, one pair at a time
-            Tap(app, pick);
+            app.Tap(pick);
         }
         Assert.Contains(Translate.Text("ShowResults"), app.Host.WaitIdle());
-        Tap(app, "button: " + Translate.Text("ShowResults"));
+        app.Tap("button: " + Translate.Text("ShowResults"));
         Assert.Equal(new[] { 241, 244, 246 }, Answer(id)["selected_options"].Select(x => (int)x));
         Assert.Equal("ActivitySpeedCallAnsweredPage", app.Page.GetType().Name);
         Assert.Contains("66%", app.Host.WaitIdle());
@@ -229,11 +216,11 @@ public class JobsDTests
         OpenAward(app, "ActivitySelectRandomCouponPage", ActivityTypeEnum.ActivitySelectRandomCoupon);
         var vm = app.ViewModel<ActivitySelectRandomCouponPageViewModel>();
         var id = vm.UserActivity.Id;
-        Tap(app, "button: Next");                                  // nothing chosen: Next is disabled, nothing moves or is sent
+        app.Tap("button: Next");                                  // nothing chosen: Next is disabled, nothing moves or is sent
         Assert.Equal(0, vm.Position);
-        Tap(app, "A massage");
-        Tap(app, "button: Next");
-        Tap(app, "button: Send");
+        app.Tap("A massage");
+        app.Tap("button: Next");
+        app.Tap("button: Send");
         Assert.DoesNotContain("== InformationPopup", app.Host.WaitIdle());
         var answer = Answer(id);
         Assert.Equal(212, (int)answer["selected_option"]);
@@ -296,8 +283,8 @@ public class JobsDTests
         OpenAward(app, "ActivitySelectRandomPage", ActivityTypeEnum.ActivitySelectRandom);
         var pick = app.ViewModel<ActivitySelectRandomPageViewModel>();
         id = pick.UserActivity.Id;
-        Tap(app, pick.UserActivity.Activity.Options[2].OptionText);
-        Tap(app, Translate.Text("Send"));
+        app.Tap(pick.UserActivity.Activity.Options[2].OptionText);
+        app.Tap(Translate.Text("Send"));
         Dismiss(app);
         Assert.Equal(233, (int)Answer(id)["selected_option"]);
     }

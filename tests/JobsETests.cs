@@ -68,19 +68,19 @@ public class JobsETests
     /// <summary>From the first start to the journey to reinforce (Intimacy), through the Maps tab.</summary>
     static void OpenJourney(AppDriver app)
     {
-        Tap(app, "Start");
-        Tap(app, "Maps");
+        app.Tap("Start");
+        app.Tap("Maps");
         WaitFor(app, "Keep playing");
-        Tap(app, "Intimacy");
+        app.Tap("Intimacy");
         Assert.Contains("Level 1", WaitFor(app, "Level 1"));
     }
 
     /// <summary>The journey's self-evaluation: three answers, then Finish, back on the levels.</summary>
     static void SelfEvaluate(AppDriver app)
     {
-        Tap(app, "Self-evaluation");
-        for (var i = 0; i < 3; i++) Tap(app, "Agree");
-        Tap(app, "Finish");
+        app.Tap("Self-evaluation");
+        for (var i = 0; i < 3; i++) app.Tap("Agree");
+        app.Tap("Finish");
         Assert.Contains("room to grow", WaitFor(app, "room to grow"));
         app.Do("back");
         WaitFor(app, "== MapDetailPage");
@@ -89,10 +89,10 @@ public class JobsETests
     /// <summary>Level 1's couple quiz: one answer, then Next sends it; back on the level's activities.</summary>
     static void AnswerLevelQuiz(AppDriver app)
     {
-        Tap(app, "Level 1");
-        Tap(app, "Initial quiz");
-        Tap(app, "Dinner out");
-        Tap(app, "Next");
+        app.Tap("Level 1");
+        app.Tap("Initial quiz");
+        app.Tap("Dinner out");
+        app.Tap("Next");
         WaitFor(app, "== MapActivitiesPage");
     }
 
@@ -104,14 +104,14 @@ public class JobsETests
     {
         using var app = NewCouple();
         Partner(http => http.PostAsync(Url("initial-quiz/answer/"), Json("{\"1\":5,\"2\":1,\"3\":2,\"4\":5,\"5\":4}")));
-        Tap(app, "Start");
-        Tap(app, "Maps");
+        app.Tap("Start");
+        app.Tap("Maps");
         WaitFor(app, "Take the quiz");
-        Tap(app, "OK");
+        app.Tap("OK");
         Assert.Contains("5 Questions", WaitFor(app, "Start the test"));
-        Tap(app, "Start the test");
+        app.Tap("Start the test");
         Assert.Contains("We solve arguments by talking.", WaitFor(app, "1 / 5"));
-        for (var i = 0; i < 5; i++) Tap(app, "Agree");
+        for (var i = 0; i < 5; i++) app.Tap("Agree");
 
         var stats = Server("user-progress/stats");
         Assert.False((bool)stats["iq_available"]);
@@ -131,14 +131,14 @@ public class JobsETests
     public void BrowsingJourneysOpensTheOneToReinforceAndLocksTheRest()
     {
         using var app = NewCouple(balanced: true);
-        Tap(app, "Start");
-        Tap(app, "Maps");
+        app.Tap("Start");
+        app.Tap("Maps");
         WaitFor(app, "Keep playing");
         // A free couple: the other journey asks for Pro.
-        Tap(app, "Communication");
+        app.Tap("Communication");
         Assert.Contains("Unlock every map with Pro.", WaitFor(app, "Unlock every map with Pro."));
         app.Do("tap 1");
-        Tap(app, "Intimacy");
+        app.Tap("Intimacy");
         WaitFor(app, "Level 1");
 
         var detail = app.ViewModel<velvivan.ViewModels.Journeys.MapDetailPageViewModel>();
@@ -174,7 +174,7 @@ public class JobsETests
         Assert.True((bool)map["initial_quiz_answered"]);
         Assert.False((bool)map["initial_couple_quiz_answered"]);
         // Answered, the partner not yet: tapping the quiz again reminds the partner.
-        Tap(app, "Initial quiz");
+        app.Tap("Initial quiz");
         JObject inbox = null;
         Partner(async http =>
         {
@@ -193,10 +193,10 @@ public class JobsETests
         SelfEvaluate(app);
         AnswerLevelQuiz(app);
 
-        Tap(app, "Open question");
+        app.Tap("Open question");
         WaitFor(app, "== UserActivitiesPage");
         app.Do($"type {app.Target("input")} The trip to the sea");
-        Tap(app, "Send");
+        app.Tap("Send");
         Assert.DoesNotContain("Popup (over", WaitFor(app, "== MapActivitiesPage"));
 
         var first = Server($"usermaps/{UserMapId(app)}/")["user_activities"][0];
@@ -219,19 +219,4 @@ public class JobsETests
         }
     }
 
-    /// <summary>Waits for the text, then taps the first tappable line holding it (or the tappable line it sits in).</summary>
-    static string Tap(AppDriver app, string text)
-    {
-        var lines = WaitFor(app, text).Split('\n');
-        var i = Array.FindIndex(lines, l => l.Contains(text));
-        Assert.True(i >= 0, $"'{text}' is not on the screen:\n{string.Join('\n', lines)}");
-        int Indent(string l) => l.Length - l.TrimStart().Length;
-        for (var j = i; j >= 0; j--)
-        {
-            var l = lines[j].TrimStart();
-            if (l.StartsWith('[') && (j == i || Indent(lines[j]) < Indent(lines[i])))
-                return app.Do($"tap {l[1..l.IndexOf(']')]}");
-        }
-        throw new InvalidOperationException($"'{text}' is not tappable");
-    }
 }

@@ -38,16 +38,6 @@ public class JobsFTests
         return screen.Contains("MainDialogPopup") ? app.Do("tap 1") : screen;
     }
 
-    /// <summary>Taps the target that holds the first line with the text (an item's texts sit under its "[n] tap:" line).</summary>
-    static string Tap(AppDriver app, string text)
-    {
-        var lines = app.Host.WaitIdle().Split('\n');
-        var at = Array.FindIndex(lines, l => l.Contains(text));
-        if (at < 0) throw new Exception(text + " not on\n" + string.Join("\n", lines));
-        var target = lines.Take(at + 1).Last(l => l.TrimStart().StartsWith('[')).TrimStart();
-        return app.Do($"tap {target[1..target.IndexOf(']')]}");
-    }
-
     /// <summary>What the server holds for the logged-in user.</summary>
     static JToken Server(string path)
     {
@@ -63,17 +53,17 @@ public class JobsFTests
     {
         using var app = NewUser();
         OpenExplore(app);
-        var list = Tap(app, "Communication");
+        var list = app.Tap("Communication");
         Assert.IsType<PostListPage>(app.Page);
         Assert.Contains("Five ways to listen", list);
         Assert.DoesNotContain("Small gestures", list);
 
-        Tap(app, "Talking after a fight");
+        app.Tap("Talking after a fight");
         var post = Assert.IsType<PostPageViewModel>(app.Page.BindingContext);
         OnUi(app, () => post.LikeCommand.Execute(true));
         Assert.True((bool)Server("events/post-0002/")["like"]);
 
-        Tap(app, "Watch the video");
+        app.Tap("Watch the video");
         var video = Assert.IsType<VideoMediaPageViewModel>(app.Page.BindingContext);
         Assert.Equal(("https://media.example/posts/talking-after-a-fight.mp4", null), (video.Resource, video.Image));
         OnUi(app, () => video.Position = TimeSpan.FromSeconds(42));
@@ -84,7 +74,7 @@ public class JobsFTests
         // A podcast plays in its post: the time left runs down while it plays and stands still once paused.
         app.Do("back");
         app.Do("back");
-        Tap(app, "Small gestures");
+        app.Tap("Small gestures");
         var timeLeft = new Regex(@"^\s*-\d\d:\d\d$");
         string[] Screen() => app.Host.WaitIdle().Split('\n');
         string Left() => Screen().First(timeLeft.IsMatch);
@@ -104,13 +94,13 @@ public class JobsFTests
     {
         using var app = NewUser();
         OpenExplore(app);
-        Tap(app, "What is your love style?");
-        Tap(app, "Take the quiz");
+        app.Tap("What is your love style?");
+        app.Tap("Take the quiz");
         Assert.IsType<PostQuizInstructionsPage>(app.Page);
-        Tap(app, "Let's go");
+        app.Tap("Let's go");
         Assert.IsType<PostQuizPage>(app.Page);
-        Tap(app, "Talk");
-        var results = Tap(app, "A letter");
+        app.Tap("Talk");
+        var results = app.Tap("A letter");
 
         Assert.IsType<PostQuizResultsPage>(app.Page);
         Assert.Contains("Say it often.", results);
@@ -128,7 +118,7 @@ public class JobsFTests
         OnUi(app, () => discover.SavePostCommand.Execute(listen));
         Assert.Equal("post-0001", (string)Server("posts/saved/")["results"].Single()["guid"]);
 
-        var saved = Tap(app, "Saved content");
+        var saved = app.Tap("Saved content");
         Assert.IsType<SavedPostsPage>(app.Page);
         Assert.Contains("Five ways to listen", saved);
 

@@ -46,18 +46,6 @@ public class JobsGTests
 
     static JObject ServerUser() => (JObject)Call(HttpMethod.Get, "auth/user/");
 
-    /// <summary>The number of the tappable block that holds the first line with the text.</summary>
-    static int TargetOf(AppDriver app, string text)
-    {
-        var lines = app.Host.WaitIdle().Split('\n');
-        var at = Array.FindIndex(lines, l => l.Contains(text));
-        if (at < 0) throw new InvalidOperationException($"No \"{text}\" on the screen:\n{string.Join('\n', lines)}");
-        var line = lines.Take(at + 1).Last(l => l.TrimStart().StartsWith('[')).TrimStart();
-        return int.Parse(line[1..line.IndexOf(']')]);
-    }
-
-    static string Tap(AppDriver app, string text) => app.Do($"tap {TargetOf(app, text)}");
-
     /// <summary>Waits until the screen shows the text (the app polls or delays on its own).</summary>
     static string WaitFor(AppDriver app, string text)
     {
@@ -67,7 +55,7 @@ public class JobsGTests
         return screen;
     }
 
-    static string OpenMe(AppDriver app) => Tap(app, "tab: Me");
+    static string OpenMe(AppDriver app) => app.Tap("tab: Me");
 
     [Fact]
     public void Job36_OpeningANotificationMarksItReadAndDeletingRemovesIt()
@@ -84,12 +72,12 @@ public class JobsGTests
         app.Do($"tap {app.Target("Notifications")}");
         Assert.Contains("Sam took the balance quiz.", WaitFor(app, "Welcome, Sam!"));
 
-        app.Do($"tap {TargetOf(app, "Sam took the balance quiz.") + 1}"); // the row's Open
+        app.Do($"tap {app.Target("Sam took the balance quiz.") + 1}"); // the row's Open
         Assert.Equal("BalanceRelationshipQuizPage", app.Page.GetType().Name);
         Assert.False((bool)Held("006B")["new"]);
 
         app.Do("back");
-        app.Do($"tap {TargetOf(app, "Welcome, Sam!") - 1}"); // the row's Delete
+        app.Do($"tap {app.Target("Welcome, Sam!") - 1}"); // the row's Delete
         Assert.Null(Held("001A"));
         Assert.DoesNotContain("Welcome, Sam!", app.Host.WaitIdle());
     }
@@ -97,16 +85,16 @@ public class JobsGTests
     /// <summary>The assistant's chat, opened from Home.</summary>
     static void OpenChat(AppDriver app)
     {
-        Tap(app, "button: Chat");
-        Tap(app, "Go to");
+        app.Tap("button: Chat");
+        app.Tap("Go to");
         Assert.Equal("ChatNoaPage", app.Page.GetType().Name);
         WaitFor(app, "input");
     }
 
     static void Send(AppDriver app, string text)
     {
-        app.Do($"type {TargetOf(app, "input")} {text}");
-        app.Do($"tap {TargetOf(app, "input") + 1}");
+        app.Do($"type {app.Target("input")} {text}");
+        app.Do($"tap {app.Target("input") + 1}");
     }
 
     /// <summary>The chat page's bubbles once it shows that many (it polls): the user's messages, and "Noa" for each answer.</summary>
@@ -159,11 +147,11 @@ public class JobsGTests
     {
         using var app = NewUser("Paz");
         OpenMe(app);
-        Tap(app, "Start your free trial");
+        app.Tap("Start your free trial");
         Assert.Equal("SubscriptionPackPage", app.Page.GetType().Name);
 
         // The store answers unpaid: the purchase ends as a cancel, silently, and nothing is bought.
-        var subscribe = TargetOf(app, "Start Monthly");
+        var subscribe = app.Target("Start Monthly");
         app.Do($"tap {subscribe}");
         Assert.Equal("SubscriptionPackPage", app.Page.GetType().Name);
         Assert.False((bool)ServerUser()["premium"]);
@@ -189,7 +177,7 @@ public class JobsGTests
     {
         using var app = NewUser("Rut");
         OpenMe(app);
-        Assert.Contains("We found no Premium purchase to restore.", Tap(app, "Restore purchase"));
+        Assert.Contains("We found no Premium purchase to restore.", app.Tap("Restore purchase"));
         Assert.Contains("-- MePage --", app.Do("tap 1"));
         Assert.False((bool)ServerUser()["premium"]);
     }
@@ -199,18 +187,18 @@ public class JobsGTests
     {
         using var app = NewUser("Ida");
         OpenMe(app);
-        Tap(app, "My information");
+        app.Tap("My information");
         Assert.Equal("MyDataPage", app.Page.GetType().Name);
 
-        app.Do($"type {TargetOf(app, "input: \"Ida\"")} ");
-        Assert.Contains("Invalid name", Tap(app, "button: Save"));
+        app.Do($"type {app.Target("input: \"Ida\"")} ");
+        Assert.Contains("Invalid name", app.Tap("button: Save"));
         app.Do("tap 1");
 
-        app.Do($"type {TargetOf(app, "input: \"\"")} Ivy");
-        app.Do($"type {TargetOf(app, "Year of birth") + 1} 1991");
-        app.Do($"type {TargetOf(app, "picker Gender")} 1");
-        app.Do($"type {TargetOf(app, "picker Country")} Spain");
-        var me = Tap(app, "button: Save");
+        app.Do($"type {app.Target("input: \"\"")} Ivy");
+        app.Do($"type {app.Target("Year of birth") + 1} 1991");
+        app.Do($"type {app.Target("picker Gender")} 1");
+        app.Do($"type {app.Target("picker Country")} Spain");
+        var me = app.Tap("button: Save");
 
         Assert.Equal("MainPage", app.Page.GetType().Name);
         Assert.Contains("Ivy", me);
@@ -229,8 +217,8 @@ public class JobsGTests
         var photo = Path.Combine(Path.GetTempPath(), $"avatar-{Guid.NewGuid():N}.png");
         File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
         app.PickedFile = photo;
-        app.Do($"tap {TargetOf(app, "Ava")}"); // the edit button on the avatar
-        Tap(app, "Choose from gallery");
+        app.Tap("Ava"); // the edit button on the avatar
+        app.Tap("Choose from gallery");
 
         var avatar = ServerUser()["avatar"];
         Assert.Equal(File.ReadAllBytes(photo), Http.GetByteArrayAsync((string)avatar["image"]).GetAwaiter().GetResult());
@@ -242,9 +230,9 @@ public class JobsGTests
     {
         using var app = NewUser("Pia");
         OpenMe(app);
-        Assert.Contains("switch: on", app.Do($"tap {TargetOf(app, "switch: off")}"));
+        Assert.Contains("switch: on", app.Tap("switch: off"));
         Assert.True((bool)ServerUser()["is_send_notifications"]);
-        Assert.Contains("switch: off", app.Do($"tap {TargetOf(app, "switch: on")}"));
+        Assert.Contains("switch: off", app.Tap("switch: on"));
         Assert.False((bool)ServerUser()["is_send_notifications"]);
     }
 
@@ -253,10 +241,10 @@ public class JobsGTests
     {
         using var app = NewUser("Leo");
         OpenMe(app);
-        Tap(app, "Language");
+        app.Tap("Language");
         Assert.Equal("SelectLanguagePage", app.Page.GetType().Name);
-        Tap(app, "Español");
-        var home = Tap(app, "Save");
+        app.Tap("Español");
+        var home = app.Tap("Save");
 
         Assert.Equal("es", (string)ServerUser()["language"]);
         Assert.Equal("MainPage", app.Root.GetType().Name);
@@ -270,7 +258,7 @@ public class JobsGTests
         using var app = NewUser("Eva");
         OpenMe(app);
         foreach (var link in new[] { "Contact", "Try this app for couples!", "Do you like the app? Rate it!", "Acknowledgements", "Instagram", "Facebook", "Twitter", "TikTok" })
-            Tap(app, link);
+            app.Tap(link);
 
         Assert.StartsWith("email to info@company.example", app.Said[0]);
         Assert.StartsWith("share: ", app.Said[1]);
