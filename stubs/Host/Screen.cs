@@ -153,7 +153,7 @@ public sealed class Screen
             depth++;
         }
         // A picture from the network shows by its address.
-        if (e is Image { Source: UriImageSource picture }) Line(depth, $"image: {picture.Uri}");
+        if (e is Image { Source: UriImageSource { Uri: { } picture } }) Line(depth, $"image: {picture}");
         foreach (var child in Children(e)) Walk(child, depth, insideTarget);
     }
 
