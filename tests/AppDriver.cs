@@ -99,12 +99,20 @@ public sealed class AppDriver : IDisposable
         return Host.WaitIdle();
     }
 
+    /// <summary>The screen once it holds the text (the app polls, delays and animates on its own), or as it is when the time is up.</summary>
+    public string WaitFor(string text, int seconds = 10)
+    {
+        var until = DateTime.UtcNow.AddSeconds(seconds);
+        var screen = Host.WaitIdle();
+        for (; !screen.Contains(text) && DateTime.UtcNow < until; screen = Host.WaitIdle()) Thread.Sleep(100);
+        return screen;
+    }
+
     /// <summary>The number of the tappable line that holds the first line with the text below a tappable line, or of
     /// the tappable block that line sits in, once the screen shows the text (the app may still be loading or waiting).</summary>
     public int Target(string text)
     {
-        var screen = Host.WaitIdle();
-        for (var until = DateTime.UtcNow.AddSeconds(10); !screen.Contains(text) && DateTime.UtcNow < until; screen = Host.WaitIdle()) Thread.Sleep(100);
+        var screen = WaitFor(text);
         string target = null;
         foreach (var line in screen.Split('\n').Select(l => l.TrimStart()))
         {

@@ -62,17 +62,6 @@ public class JobsCTests
         return string.IsNullOrEmpty(text) ? null : JToken.Parse(text);
     }
 
-    /// <summary>The screen once it holds the text (delays run off the UI queue).</summary>
-    static string WaitFor(AppDriver app, string text, int seconds = 10)
-    {
-        var until = DateTime.UtcNow.AddSeconds(seconds);
-        while (true)
-        {
-            var screen = app.Host.WaitIdle();
-            if (screen.Contains(text) || DateTime.UtcNow > until) return screen;
-        }
-    }
-
     /// <summary>The token of another user, logged in on the server as the app would.</summary>
     static string LoginToken(string email) =>
         (string)Server("auth/login/", "", HttpMethod.Post, new JObject { ["email"] = email, ["username"] = email, ["password"] = "Secret123" }.ToString())["key"];
@@ -122,13 +111,13 @@ public class JobsCTests
     public void AModalNoticeClosedWithoutItsButtonStaysForNextTimeAndTheRateDialogFollows()
     {
         using var app = AppDriver.LoggedIn("ana@example.com");
-        Assert.Contains("Hello Ana", WaitFor(app, "Hello Ana"));
+        Assert.Contains("Hello Ana", app.WaitFor("Hello Ana"));
         app.Do("tap 1");
         Assert.DoesNotContain("Hello Ana", app.Host.WaitIdle());
         Assert.Single(Server("user-modal-notifications/")["results"]);
 
         // 30 s after Home loads, the rate dialog: its secondary button opens the screen it names, and it is marked done.
-        WaitFor(app, "Send feedback", 40);
+        app.WaitFor("Send feedback", 40);
         app.Tap("Send feedback");
         Assert.StartsWith("email to info@company.example: App feedback", Assert.Single(app.Said));
         Assert.Empty(Server("rate_dialogs/")["results"]);

@@ -58,17 +58,6 @@ public class JobsDTests
         token = (string)JObject.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult())["key"];
     }
 
-    /// <summary>The screen once it holds the text (timed animations and delays run off the UI queue).</summary>
-    static string WaitFor(AppDriver app, string text, int seconds = 10)
-    {
-        var until = DateTime.UtcNow.AddSeconds(seconds);
-        while (true)
-        {
-            var screen = app.Host.WaitIdle();
-            if (screen.Contains(text) || DateTime.UtcNow > until) return screen;
-        }
-    }
-
     /// <summary>Opens a page as the app's own navigation does from the page shown.</summary>
     static void Open(AppDriver app, string page, NavigationParameters parameters = null) =>
         app.Run(() => app.ViewModel<velvivan.ViewModels.ViewModelBase>().GetType().GetProperty("NavigationService",
@@ -128,7 +117,7 @@ public class JobsDTests
         app.Tap("button: Roulette");
         Assert.Equal("RoulettePage", app.Page.GetType().Name);
         app.Tap(Translate.Text("RouletteOneThrowLeft"));
-        var award = WaitFor(app, "button: " + Translate.Text("BackToHome"));
+        var award = app.WaitFor("button: " + Translate.Text("BackToHome"));
         Assert.Contains("button: " + Translate.Text("Play"), award);
         Assert.Equal(0, (int)Server("auth/user/")["spins_remaining"]);
         app.Tap("button: " + Translate.Text("BackToHome"));
@@ -198,7 +187,7 @@ public class JobsDTests
         app.Tap("button: " + Translate.Text("Start"));
         foreach (var pick in new[] { "Sea", "Dog", "Coffee" })
         {
-            WaitFor(app, pick);                                    // after the 3-2-1 countdown, one pair at a time
+            app.WaitFor(pick);                                    // after the 3-2-1 countdown, one pair at a time
             app.Tap(pick);
         }
         Assert.Contains(Translate.Text("ShowResults"), app.Host.WaitIdle());

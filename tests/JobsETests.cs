@@ -70,9 +70,9 @@ public class JobsETests
     {
         app.Tap("Start");
         app.Tap("Maps");
-        WaitFor(app, "Keep playing");
+        app.WaitFor("Keep playing");
         app.Tap("Intimacy");
-        Assert.Contains("Level 1", WaitFor(app, "Level 1"));
+        Assert.Contains("Level 1", app.WaitFor("Level 1"));
     }
 
     /// <summary>The journey's self-evaluation: three answers, then Finish, back on the levels.</summary>
@@ -81,9 +81,9 @@ public class JobsETests
         app.Tap("Self-evaluation");
         for (var i = 0; i < 3; i++) app.Tap("Agree");
         app.Tap("Finish");
-        Assert.Contains("room to grow", WaitFor(app, "room to grow"));
+        Assert.Contains("room to grow", app.WaitFor("room to grow"));
         app.Do("back");
-        WaitFor(app, "== MapDetailPage");
+        app.WaitFor("== MapDetailPage");
     }
 
     /// <summary>Level 1's couple quiz: one answer, then Next sends it; back on the level's activities.</summary>
@@ -93,7 +93,7 @@ public class JobsETests
         app.Tap("Initial quiz");
         app.Tap("Dinner out");
         app.Tap("Next");
-        WaitFor(app, "== MapActivitiesPage");
+        app.WaitFor("== MapActivitiesPage");
     }
 
     static int UserMapId(AppDriver app) =>
@@ -106,11 +106,11 @@ public class JobsETests
         Partner(http => http.PostAsync(Url("initial-quiz/answer/"), Json("{\"1\":5,\"2\":1,\"3\":2,\"4\":5,\"5\":4}")));
         app.Tap("Start");
         app.Tap("Maps");
-        WaitFor(app, "Take the quiz");
+        app.WaitFor("Take the quiz");
         app.Tap("OK");
-        Assert.Contains("5 Questions", WaitFor(app, "Start the test"));
+        Assert.Contains("5 Questions", app.WaitFor("Start the test"));
         app.Tap("Start the test");
-        Assert.Contains("We solve arguments by talking.", WaitFor(app, "1 / 5"));
+        Assert.Contains("We solve arguments by talking.", app.WaitFor("1 / 5"));
         for (var i = 0; i < 5; i++) app.Tap("Agree");
 
         var stats = Server("user-progress/stats");
@@ -120,8 +120,8 @@ public class JobsETests
         Assert.Equal(2, (int)Server("auth/user")["couple_detail"]["category_to_reinforce"]);
 
         // The second answer shows the results once the popup's bar is full.
-        Assert.Contains("We are calculating your results", WaitFor(app, "== LoadingAndFinishQuizPopup"));
-        Assert.Contains("Intimacy", WaitFor(app, "== BalanceRelationshipResultPage", 15));
+        Assert.Contains("We are calculating your results", app.WaitFor("== LoadingAndFinishQuizPopup"));
+        Assert.Contains("Intimacy", app.WaitFor("== BalanceRelationshipResultPage", 15));
         var result = app.ViewModel<velvivan.ViewModels.InitialQuiz.BalanceRelationshipResultPageViewModel>();
         Assert.Equal(2, result.CategoryToReinforce.Id);
         Assert.Equal(2, result.Categories.Count);
@@ -133,13 +133,13 @@ public class JobsETests
         using var app = NewCouple(balanced: true);
         app.Tap("Start");
         app.Tap("Maps");
-        WaitFor(app, "Keep playing");
+        app.WaitFor("Keep playing");
         // A free couple: the other journey asks for Pro.
         app.Tap("Communication");
-        Assert.Contains("Unlock every map with Pro.", WaitFor(app, "Unlock every map with Pro."));
+        Assert.Contains("Unlock every map with Pro.", app.WaitFor("Unlock every map with Pro."));
         app.Do("tap 1");
         app.Tap("Intimacy");
-        WaitFor(app, "Level 1");
+        app.WaitFor("Level 1");
 
         var detail = app.ViewModel<velvivan.ViewModels.Journeys.MapDetailPageViewModel>();
         var levels = Server("usermaps/?category=2")["results"].Select(m => (int)m["id"]).ToList();
@@ -194,10 +194,10 @@ public class JobsETests
         AnswerLevelQuiz(app);
 
         app.Tap("Open question");
-        WaitFor(app, "== UserActivitiesPage");
+        app.WaitFor("== UserActivitiesPage");
         app.Do($"type {app.Target("input")} The trip to the sea");
         app.Tap("Send");
-        Assert.DoesNotContain("Popup (over", WaitFor(app, "== MapActivitiesPage"));
+        Assert.DoesNotContain("Popup (over", app.WaitFor("== MapActivitiesPage"));
 
         var first = Server($"usermaps/{UserMapId(app)}/")["user_activities"][0];
         Assert.True((bool)first["is_answered"]);
@@ -205,18 +205,6 @@ public class JobsETests
         var activities = app.ViewModel<velvivan.ViewModels.Journeys.MapActivitiesPageViewModel>().UserActivities.Where(a => a.Id != 0).ToList();
         Assert.True(activities[0].IsAnswered);
         Assert.True(activities[1].IsAvailable);
-    }
-
-    /// <summary>The screen once it holds the text (timed animations and delays run off the UI queue).</summary>
-    static string WaitFor(AppDriver app, string text, int seconds = 10)
-    {
-        var until = DateTime.UtcNow.AddSeconds(seconds);
-        while (true)
-        {
-            var screen = app.Host.WaitIdle();
-            if (screen.Contains(text) || DateTime.UtcNow > until) return screen;
-            Thread.Sleep(50);
-        }
     }
 
 }

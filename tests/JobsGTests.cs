@@ -46,15 +46,6 @@ public class JobsGTests
 
     static JObject ServerUser() => (JObject)Call(HttpMethod.Get, "auth/user/");
 
-    /// <summary>Waits until the screen shows the text (the app polls or delays on its own).</summary>
-    static string WaitFor(AppDriver app, string text)
-    {
-        var until = DateTime.UtcNow.AddSeconds(15);
-        var screen = app.Host.WaitIdle();
-        while (!screen.Contains(text) && DateTime.UtcNow < until) { Thread.Sleep(300); screen = app.Host.WaitIdle(); }
-        return screen;
-    }
-
     static string OpenMe(AppDriver app) => app.Tap("tab: Me");
 
     [Fact]
@@ -70,7 +61,7 @@ public class JobsGTests
             .FirstOrDefault(n => (string)n["in_app_notification"]["code"] == code);
 
         app.Do($"tap {app.Target("Notifications")}");
-        Assert.Contains("Sam took the balance quiz.", WaitFor(app, "Welcome, Sam!"));
+        Assert.Contains("Sam took the balance quiz.", app.WaitFor("Welcome, Sam!", 15));
 
         app.Do($"tap {app.Target("Sam took the balance quiz.") + 1}"); // the row's Open
         Assert.Equal("BalanceRelationshipQuizPage", app.Page.GetType().Name);
@@ -88,7 +79,7 @@ public class JobsGTests
         app.Tap("button: Chat");
         app.Tap("Go to");
         Assert.Equal("ChatNoaPage", app.Page.GetType().Name);
-        WaitFor(app, "input");
+        app.WaitFor("input", 15);
     }
 
     static void Send(AppDriver app, string text)
@@ -222,7 +213,7 @@ public class JobsGTests
 
         var avatar = ServerUser()["avatar"];
         Assert.Equal(File.ReadAllBytes(photo), Http.GetByteArrayAsync((string)avatar["image"]).GetAwaiter().GetResult());
-        Assert.Contains($"image: {avatar["image"]}", WaitFor(app, "image:"));
+        Assert.Contains($"image: {avatar["image"]}", app.WaitFor("image:", 15));
     }
 
     [Fact]
