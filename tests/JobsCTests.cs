@@ -152,6 +152,10 @@ public class JobsCTests
         Assert.Contains("Welcome, Cy!", Show(app, "Welcome, {0}!"));
         app.Do($"tap {app.Target("Welcome, Cy!") + 1}");             // its play button
         Assert.IsType<velvivan.Views.Learning.VideoMediaPage>(app.Page);
+        app.Do("back");
+        Show(app, "New levels");
+        app.Tap("Go to");
+        Assert.IsType<JourneyPage>(app.Shown);
     }
 
     [Fact]

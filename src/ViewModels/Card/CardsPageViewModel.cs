@@ -12,6 +12,7 @@ using velvivan.Events;
 using velvivan.Libraries.i18n;
 using velvivan.Libraries.Services.Dialogs;
 using velvivan.Models.Cards;
+using velvivan.Models.Categories;
 using velvivan.Models.Events;
 using velvivan.Models.Notification;
 using velvivan.Models.User;
@@ -56,6 +57,7 @@ namespace velvivan.ViewModels.Card
             MakeProCommand = new DelegateCommand(async () => await MakeProAction());
             ReadCardDetailCommand = new DelegateCommand(async () => await ReadCardDetailAction());
             SelectJourneyCommand = new DelegateCommand(async () => await SelectJourneyAction());
+            GoToCategoryCommand = new DelegateCommand<CategoryModel>(async _ => await SelectJourneyAction());
             SelectPostCommand = new DelegateCommand(async () => await SelectPostAction());
             InitiationCommand = new DelegateCommand<CardModel>(async card => await InitiationAction(card));
 
@@ -690,6 +692,8 @@ namespace velvivan.ViewModels.Card
                 OnPropertyChanged();
             }
         }
+
+        public DelegateCommand<CategoryModel> GoToCategoryCommand { get; }
 
         private DelegateCommand _selectPostCommand;
         public DelegateCommand SelectPostCommand
