@@ -119,7 +119,8 @@ public class JobsDTests
         app.Tap(Translate.Text("RouletteOneThrowLeft"));
         var award = app.WaitFor("button: " + Translate.Text("BackToHome"));
         Assert.Contains("button: " + Translate.Text("Play"), award);
-        Assert.Equal(0, (int)Server("auth/user/")["spins_remaining"]);
+        var spinAgain = app.ViewModel<velvivan.ViewModels.Roulette.RoulettePageViewModel>().Award.ProductType == ProductTypeEnum.RouletteSpin;
+        Assert.Equal(spinAgain ? 1 : 0, (int)Server("auth/user/")["spins_remaining"]);   // the seed's "One more spin" gives the spin back
         app.Tap("button: " + Translate.Text("BackToHome"));
         Assert.Equal("HomePage", app.Shown.GetType().Name);
     }
