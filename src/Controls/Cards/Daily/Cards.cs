@@ -246,6 +246,12 @@ public class Cards : CardBase
     /// </summary>
     private static void InitializeButtons(Cards control, CardModel card, bool hasCard)
     {
+        if (control.button.Parent is StackLayout oldButtons && control._gridInformation.Contains(oldButtons))
+        {
+            oldButtons.Clear();
+            control._gridInformation.Remove(oldButtons);
+        }
+
         var stackButtons = new StackLayout
         {
             Orientation = StackOrientation.Horizontal,
@@ -264,6 +270,7 @@ public class Cards : CardBase
             control.button.Theme = DefaultTemplate.ThemeMode.Light;
             control.button.Title = card.ButtonSeeAgain ?? string.Empty;
             control._buttonMaps.Title = card.ButtonNavigate ?? string.Empty;
+            control._buttonMaps.IsVisible = true;
             stackButtons.Add(control._buttonMaps);
         }
         else
