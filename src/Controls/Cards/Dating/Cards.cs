@@ -203,6 +203,8 @@ public class Cards : CardBase
         control._dialogView.IsVisible = false;
         // Row 2 holds either this button or the dialog border.
         control.button.Margin = new Thickness(24.0, 12.0, 24.0, 24.0);
+        (control.button.Parent as Layout)?.Remove(control.button);
+        control._gridContent.Remove(control._dialogView);
         control._gridContent.Add(control.button, 0, 2);
         control.button.Title = card.UserActivity?.IsAnswered == true ? Libraries.i18n.Translate.Text("ShowResults") : Libraries.i18n.Translate.Text("Play");
     }
@@ -300,6 +302,7 @@ public class Cards : CardBase
             control.button.IsVisible = true;
             control.button.Title = !isAnswered ? string.Format(Translate.Text("NotifyTo"), control.User.CoupleName) : Libraries.i18n.Translate.Text("ShowResults");
             // The shared button is moved out of the content grid into the dialog.
+            (control.button.Parent as Layout)?.Remove(control.button);
             grid.Add(control.button, 0, 1);
         }
 
@@ -310,6 +313,7 @@ public class Cards : CardBase
         control._userAndPartner.UserAvatar = control.User.UserAvatar ?? string.Empty;
 
         control._dialogView.Content = grid;
+        control._gridContent.Remove(control._dialogView);
         control._gridContent.Add(control._dialogView, 0, 2);
 
     }
