@@ -104,7 +104,7 @@ public class PieChart : SKCanvasView
         foreach (var item in ChartData)
         {
             // Values 1, 1 and 2 give a total of 4 and sweeps of 90°, 90° and 180°.
-            var sweepAngle = (360f * item.Value) / total;
+            var sweepAngle = ((360f - (AddAngleSeparation ? 5f * ChartData.Count : 0f)) * item.Value) / total;
             SKPath path = new SKPath();
             SKPaint fillPaint = new SKPaint();
             SKPaint strokePaint = new SKPaint();
@@ -130,7 +130,7 @@ public class PieChart : SKCanvasView
             // pie separation
             if (AddAngleSeparation == false) continue;
 
-            // The gap is added on top of the value-based sweeps rather than taken from them, so a
+            // The gaps are taken from the value-based sweeps so the full circle is 360°, and a
             // gap also follows the last slice.
             sweepAngle = 5; // width of separation
 
