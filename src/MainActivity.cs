@@ -47,6 +47,7 @@ namespace velvivan
                 // The channel must exist before messaging shows a notification, since the channel
                 // id is handed to the plugin in CreateNotificationChannel.
                 CreateNotificationChannelIfNeeded();
+                HandleIntent(Intent);
 
                 // Only the launch intent is checked for a link here; intents for an existing
                 // activity go through OnNewIntent.
