@@ -23,6 +23,8 @@ namespace velvivan.Models.Notification
 
         private int Id { get; set; }
 
+        private readonly object _idLock = new object();
+
         /// <summary>
         /// The key includes Id so each notification is cached separately; it must be set before any
         /// cache or fetch call.
@@ -62,7 +64,14 @@ namespace velvivan.Models.Notification
 
                 // The synchronous update runs on a worker thread so the caller's thread is not
                 // blocked; exceptions surface through the await and reach the catches below.
-                await Task.Run(() => { UpdateDataAndInvalidateCache(data); });
+                await Task.Run(() =>
+                {
+                    lock (_idLock)
+                    {
+                        Id = id;
+                        UpdateDataAndInvalidateCache(data);
+                    }
+                });
             }
             catch (RestUtils.BadRequestException e)
             {
@@ -108,7 +117,14 @@ namespace velvivan.Models.Notification
                 {
                     { "new", false}
                 };
-                await Task.Run(() => { UpdateDataAndInvalidateCache(data); });
+                await Task.Run(() =>
+                {
+                    lock (_idLock)
+                    {
+                        Id = id;
+                        UpdateDataAndInvalidateCache(data);
+                    }
+                });
             }
             catch (RestUtils.BadRequestException e)
             {
