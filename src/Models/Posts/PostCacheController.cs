@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using velvivan.Constants;
 using velvivan.Constants.Enums;
@@ -16,13 +17,14 @@ namespace velvivan.Models.Posts
 {
     /// <summary>
     /// Caches one post per id, and the key is the name plus the current Id, for example
-    /// "PostCacheControl42". Id is shared instance state, so concurrent GetPost calls on one
-    /// instance can mix up keys.
+    /// "PostCacheControl42". Id is shared instance state, so GetPost calls on one instance
+    /// run one at a time.
     /// </summary>
     public class PostCacheController : CacheItemController<PostModel>, IPostSources
     {
         private const string Name = "PostCacheControl";
         private int Id { get; set; }
+        private readonly SemaphoreSlim _idLock = new SemaphoreSlim(1, 1);
 
         protected override string Key => Name + Id.ToString();
 
@@ -43,8 +45,16 @@ namespace velvivan.Models.Posts
             try
             {
                 // Id must be set before GetData, because both Key and FetchData read it.
-                Id = postId;
-                return await Task.Run(GetData);
+                await _idLock.WaitAsync();
+                try
+                {
+                    Id = postId;
+                    return await Task.Run(GetData);
+                }
+                finally
+                {
+                    _idLock.Release();
+                }
             }
             catch (RestUtils.BadRequestException ex)
             {
