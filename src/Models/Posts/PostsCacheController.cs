@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using velvivan.Constants;
 using velvivan.Libraries.Cache;
@@ -18,7 +19,12 @@ namespace velvivan.Models.Posts
         private const string Preview = "preview";
         private const string Saved = "saved";
 
-        private string Type { get; set; } = string.Empty;
+        private readonly AsyncLocal<string> _type = new AsyncLocal<string>();
+        private string Type
+        {
+            get { return _type.Value ?? string.Empty; }
+            set { _type.Value = value; }
+        }
         /// <summary>
         /// 900 is passed to the base cache as the lifetime, which the app describes as fifteen
         /// minutes.
@@ -81,9 +87,8 @@ namespace velvivan.Models.Posts
         {
             try
             {
-                // Type is shared mutable state read by Key and FetchData inside GetData, so it
-                // must be set before that call; concurrent calls with different variants can
-                // interleave on it.
+                // Type is per-call state read by Key and FetchData inside GetData, so it
+                // must be set before that call; it flows into the worker started below.
                 Type = null;
                 if (reload)
                 {
