@@ -46,10 +46,13 @@ namespace velvivan.Models.Product
                 }
 
                 // QueryParams persists between calls. A call with no site keeps the last site
-                // filter, and a cached list from another site can be returned until it expires or
-                // reload is set.
+                // filter, and a change of site clears the cached list so it matches the filter.
                 if (site != null)
                 {
+                    if (QueryParams == null || !Equals(QueryParams["product_site"], site))
+                    {
+                        Invalidate();
+                    }
                     QueryParams = new()
                     {
                         { "product_site", site }
