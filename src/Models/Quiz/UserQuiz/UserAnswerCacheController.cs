@@ -31,8 +31,7 @@ public class UserAnswerCacheController : CacheItemController<IEnumerable<UserAns
     {
         try
         { 
-            // A failed fetch yields an empty list, so an outage is cached like "no answers" until
-            // the entry expires or is invalidated.
+            // A failed fetch is rethrown, so an outage is not cached like "no answers".
             return RestUtils.GetItems<UserAnswerModel>(RestApi.CreateClient(),
                 UrlConstants.USER_ANSWER);
         }
@@ -40,7 +39,7 @@ public class UserAnswerCacheController : CacheItemController<IEnumerable<UserAns
         {
             Crashes.TrackError(ex);
             LocalEnv.Instance.Log.Error("Exception in UserAnswerCacheController in get: "+ex.Message);
-            return new List<UserAnswerModel>();
+            throw;
 
         }
     }
@@ -84,7 +83,7 @@ public class UserAnswerCacheController : CacheItemController<IEnumerable<UserAns
         {
             Crashes.TrackError(e);
             LocalEnv.Instance.Log.Error("Exception in UserAnswerCacheController.GetUserAnswers: " + e.Message);
-            // Null here means an error, unlike the empty list returned by FetchData.
+            // Null here means an error, unlike an empty list which means no answers.
             return null;
         }
     }
