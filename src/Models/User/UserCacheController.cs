@@ -82,7 +82,7 @@ public class UserCacheController : CacheItemController<UserModel>, IUserSource
 
     /// <summary>
     /// Sends a partial update for the current user. Does nothing when no user is loaded on the
-    /// session, and swallows failures after logging.
+    /// session, and rethrows failures after logging.
     /// </summary>
     protected override void UpdateData(Dictionary<string, object> model)
     {
@@ -99,11 +99,13 @@ public class UserCacheController : CacheItemController<UserModel>, IUserSource
         catch (BadRequestException ex)
         {
             LocalEnv.Instance.Log.Error("Exception in UserCacheController.UpdateData: " + ex.Message);
+            throw;
         }
         catch (Exception exception)
         {
             Crashes.TrackError(exception);
             LocalEnv.Instance.Log.Error("Exception in UserCacheController.UpdateData: " + exception.Message);
+            throw;
         }
     }
 
@@ -153,7 +155,7 @@ public class UserCacheController : CacheItemController<UserModel>, IUserSource
         try
         {
             // Assumes user is non-null once a token exists; a null user throws here and is logged
-            // by the catch below, whose own user access can throw again.
+            // by the catch below.
             var existingToken = user!.RegistrationId;
             if (existingToken == null)
             {
@@ -170,7 +172,7 @@ public class UserCacheController : CacheItemController<UserModel>, IUserSource
             Crashes.TrackError(exception);
 
             LocalEnv.Instance.Log.Error(
-                $"Error with of the user {user!.Id} in CreateOrUpdateNotification: {exception}");
+                $"Error with of the user {user?.Id} in CreateOrUpdateNotification: {exception}");
         }
     }
 
