@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
 using velvivan.Libraries.Cache;
@@ -16,6 +17,8 @@ namespace velvivan.Models.User
   public class UsersChatAiController : CacheItemController<UserChatAiModel>, IUsersChatAi
   {
     private string Identity { get; set; }
+
+    private readonly SemaphoreSlim _detailLock = new SemaphoreSlim(1, 1);
 
     /// <summary>
     /// 60 * 15 seconds gives the fifteen-minute lifetime passed to the cache base.
@@ -50,9 +53,17 @@ namespace velvivan.Models.User
       try
       {
         // Identity must be set before GetData runs, because both Key and FetchData read it;
-        // concurrent calls with different identities share this field.
-        Identity = identity;
-        return await Task.Run(GetData);
+        // the lock keeps concurrent calls with different identities from overlapping on this field.
+        await _detailLock.WaitAsync();
+        try
+        {
+          Identity = identity;
+          return await Task.Run(GetData);
+        }
+        finally
+        {
+          _detailLock.Release();
+        }
       }
       catch (RestUtils.NotFoundException)
       {
