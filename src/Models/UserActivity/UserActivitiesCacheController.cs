@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using velvivan.Constants;
 using velvivan.Libraries.Cache;
@@ -12,6 +13,8 @@ namespace velvivan.Models.UserActivity
     public class UserActivitiesCacheController : CacheItemController<IEnumerable<UserActivityModel>>, IUserActivitiesSource
     {
         private int UserMapId { get; set; }
+
+        private readonly SemaphoreSlim _userMapLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// The key includes UserMapId, so each map gets its own cache entry; UserMapId must be set
@@ -46,10 +49,11 @@ namespace velvivan.Models.UserActivity
         /// </summary>
         public async Task<IEnumerable<UserActivityModel>> GetInitialQuizActivityById(int userMapId, bool reload = false)
         {
+            await _userMapLock.WaitAsync();
             try
             {
-                // This shared field makes concurrent calls for different maps race on the key and
-                // URL.
+                // The lock keeps this shared field, the key and the URL on this map until the data
+                // is read.
                 UserMapId = userMapId;
                 if(reload) Invalidate();
                 return await Task.Run(GetData);
@@ -65,6 +69,10 @@ namespace velvivan.Models.UserActivity
                 LocalEnv.Instance.Log.Error($"Exception in UserActivitiesCacheController.GetInitialQuizActivityById: {e.Message}");
                 return new List<UserActivityModel>();
             }
+            finally
+            {
+                _userMapLock.Release();
+            }
         }
         /// <summary>
         /// Returns false instead of throwing; the cache is invalidated only after a successful
@@ -72,6 +80,7 @@ namespace velvivan.Models.UserActivity
         /// </summary>
         public async Task<bool> PostInitialQuizByAnswer(int userMapId, Dictionary<string, object> answer)
         {
+            await _userMapLock.WaitAsync();
             try
             {
                 UserMapId = userMapId;
@@ -91,6 +100,10 @@ namespace velvivan.Models.UserActivity
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
                 LocalEnv.Instance.Log.Error($"Exception in UserActivitiesCacheController.PostInitialQuizByAnswer: {e.Message}");
                 return false;
+            }
+            finally
+            {
+                _userMapLock.Release();
             }
         }
         
