@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using velvivan.Constants;
 using velvivan.Constants.Enums;
@@ -27,6 +28,8 @@ namespace velvivan.Models.UserActivity
         }
 
         private int Id { get; set; }
+
+        private readonly SemaphoreSlim _idLock = new SemaphoreSlim(1, 1);
 
         protected override string Key => "UserActivityCacheController" + Id;
 
@@ -70,9 +73,17 @@ namespace velvivan.Models.UserActivity
         {
             try
             {
-                Id = id;
-                if(reload) Invalidate();
-                return await Task.Run(GetData);
+                await _idLock.WaitAsync();
+                try
+                {
+                    Id = id;
+                    if(reload) Invalidate();
+                    return await Task.Run(GetData);
+                }
+                finally
+                {
+                    _idLock.Release();
+                }
             }
             catch (RestUtils.BadRequestException e)
             {
@@ -95,11 +106,19 @@ namespace velvivan.Models.UserActivity
         {
             try
             {
-                Id = id;
-                if(reload) Invalidate();
-                // The cached model is changed in place, so a later plain Get for the same Id also
-                // sees the partner options.
-                return SetOptionsWithProfile(await Task.Run(GetData), user);
+                await _idLock.WaitAsync();
+                try
+                {
+                    Id = id;
+                    if(reload) Invalidate();
+                    // The cached model is changed in place, so a later plain Get for the same Id also
+                    // sees the partner options.
+                    return SetOptionsWithProfile(await Task.Run(GetData), user);
+                }
+                finally
+                {
+                    _idLock.Release();
+                }
             }
             catch (RestUtils.BadRequestException e)
             {
