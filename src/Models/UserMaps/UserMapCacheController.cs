@@ -14,6 +14,7 @@ namespace velvivan.Models.UserMaps
     public class UserMapCacheController : CacheItemController<UserMapsModel>, IUserMapSource
     {
         private int _userMapId = 0;
+        private readonly SemaphoreSlim _userMapLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// One cache entry per map id, e.g. id 7 gives "UserMapCacheController7".
@@ -54,15 +55,23 @@ namespace velvivan.Models.UserMaps
             try
             {
                 // The cache key is built from this field, so it must be set before Invalidate or
-                // GetData. Concurrent calls with different ids share the field and may read each
-                // other's map.
-                _userMapId = userMapId;
-                if (reload)
+                // GetData. Calls share the field, so they run one at a time until the data is read.
+                UserMapsModel result;
+                await _userMapLock.WaitAsync();
+                try
                 {
-                    Invalidate();
-                }
+                    _userMapId = userMapId;
+                    if (reload)
+                    {
+                        Invalidate();
+                    }
 
-                var result = await Task.Run(() => GetData());
+                    result = await Task.Run(() => GetData());
+                }
+                finally
+                {
+                    _userMapLock.Release();
+                }
 
                 var steps = result.Map?.Steps;
                 var userActivities = result.UserActivities;
