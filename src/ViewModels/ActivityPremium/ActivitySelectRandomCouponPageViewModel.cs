@@ -256,9 +256,10 @@ namespace velvivan.ViewModels.ActivityPremium
             var random = new Random();
             // Draws without replacement, so no two options share a resource. With 3 options and 5
             // resources, three distinct resources are drawn. With fewer resources than options,
-            // random.Next(0) returns 0 and indexing the empty list throws.
+            // the pool is refilled once it empties, so some resources are reused.
             foreach (var option in options)
             {
+                if (resources.Count == 0) resources = optionResource.ToList();
                 var randomIndex = random.Next(resources.Count);
                 var optionSelected = resources[randomIndex];
                 // Add throws on a duplicate option Id. Options with a null Id all map to key 0, so
