@@ -517,9 +517,12 @@ public class ActivitySpeedCallPageViewModel : ActivityPremiumViewModelBase
             }
         };
 
-        UserActivity = await SendAndCatchActivityToBack(request);
-        if(UserActivity != null)
-            IsAnswer = UserActivity.IsAnswered; 
+        var sentActivity = await SendAndCatchActivityToBack(request);
+        if(sentActivity != null)
+        {
+            UserActivity = sentActivity;
+            IsAnswer = UserActivity.IsAnswered;
+        }
 
 
     } 
