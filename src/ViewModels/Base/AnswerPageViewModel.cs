@@ -292,9 +292,10 @@ public class AnswerPageViewModel : ViewModelBase
             if (Category == null)
                 Category = new CategoryModel { PrimaryColor = "#A3A3A3" };
         }
-        // Runs after the loads, so any topic title set for a dating card is replaced by the
+        // Runs after the loads; a dating card keeps its topic title, otherwise the title is the
         // category name (null when there is no category).
-        Title = Category?.Name;
+        if (!DatingCard)
+            Title = Category?.Name;
     }
 
     private async Task LoadUserActivitiesList(int id)
