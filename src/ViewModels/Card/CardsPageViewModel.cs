@@ -448,14 +448,16 @@ namespace velvivan.ViewModels.Card
 
         /// <summary>
         /// Starts the 24-hour countdown from the last activity time, e.g. a last activity at 09:30
-        /// local unlocks at 09:30 the next day. Ticked and Completed are subscribed on every call,
-        /// so each further call adds another pair of handlers to the same Countdown.
+        /// local unlocks at 09:30 the next day. Ticked and Completed are re-subscribed on every call,
+        /// so the same Countdown keeps a single pair of handlers.
         /// </summary>
         private Task LoadTimeAsync(DateTime time)
         {
             _countdown.EndDate = time + new TimeSpan(24, 00, 0);
             _countdown.Start();
+            _countdown.Ticked -= OnCountdownTicked;
             _countdown.Ticked += OnCountdownTicked;
+            _countdown.Completed -= OnCountdownCompleted;
             _countdown.Completed += OnCountdownCompleted;
             return Task.CompletedTask;
         }
