@@ -184,11 +184,10 @@ public class HomePageViewModel : ViewModelBase
                 ReloadPage(parameters);
                 break;
             case NavigationMode.New:
-                // The "Action" parameter is handled only after LoadPage finishes, which includes
-                // the 30-second wait in DisplayRateDialog, so a tab switch requested here is
-                // delayed by at least that long.
-                await LoadPage();
+                // The "Action" parameter is handled before LoadPage starts, so a tab switch
+                // requested here is not held back by the popups or the rate prompt wait.
                 EvaluateNavigationParameters(parameters);
+                await LoadPage();
                 break;
         }
     }
@@ -275,10 +274,9 @@ public class HomePageViewModel : ViewModelBase
                 await Task.Delay(1000);
 
                 var modalNotification = userModalNotification.ModalNotification;
-                // A notice without ModalNotification ends the whole loop, so later notices are not
-                // shown on this pass.
+                // A notice without ModalNotification is skipped and the loop moves to the next.
                 if (modalNotification == null)
-                    return;
+                    continue;
 
                 try
                 {
