@@ -155,7 +155,7 @@ public class JourneyPageViewModel : ViewModelBase
 
         // A published ReloadJourneyEvent forces a reload from the sources (reload = true). It
         // bypasses the empty-data check in OnAppearing.
-        EventAggregator.GetEvent<ReloadJourneyEvent>().Subscribe(async void() => await LoadPage(true));
+        EventAggregator.GetEvent<ReloadJourneyEvent>().Subscribe(async void() => await RunSafe(LoadPage(true)));
     }
 
     public override async void OnAppearing()

@@ -231,7 +231,7 @@ public class UsPageViewModel : ViewModelBase
 
         // Other pages publish ReloadUsEvent to force a full reload, including fresh categories
         // from the server.
-        EventAggregator.GetEvent<ReloadUsEvent>().Subscribe(async () => await LoadPage(true));
+        EventAggregator.GetEvent<ReloadUsEvent>().Subscribe(async () => await RunSafe(LoadPage(true)));
     }
 
     #endregion
