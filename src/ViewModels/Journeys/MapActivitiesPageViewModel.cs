@@ -207,6 +207,7 @@ public class MapActivitiesPageViewModel : ViewModelBase
         switch (parameters.GetNavigationMode())
         {
             case NavigationMode.Back:
+                if (BlockedMaxActivities) ResumeCountdown();
                 await ReloadPage(parameters);
                 break;
             case NavigationMode.New:
@@ -249,6 +250,10 @@ public class MapActivitiesPageViewModel : ViewModelBase
 
             var map = parameters.GetValue<UserMapsModel>("Map");
             await LoadAndCreateUserMap(map);
+
+            // Without a Category parameter, the category is known only after the map loads.
+            if (Category == null && UserMap?.Map != null)
+                Category = await _categorySource.GetCategory(UserMap.Map.Category);
         }
         else if (parameters.ContainsKey("ObjectId"))
         {
@@ -341,8 +346,9 @@ public class MapActivitiesPageViewModel : ViewModelBase
         // activity at 09:30 unblocks at 09:30 the next day.
         _countdown.EndDate = time + new TimeSpan(24, 00, 00);
         _countdown.Start();
-        // Handlers are attached after Start, and every call adds them again. UnloadAsync removes
-        // only one subscription of each.
+        // Handlers are attached after Start. Any earlier subscription is removed first, so each
+        // handler is attached once.
+        UnloadAsync();
         _countdown.Ticked += OnCountdownTicked;
         _countdown.Completed += OnCountdownCompleted;
         return Task.CompletedTask;
@@ -355,6 +361,14 @@ public class MapActivitiesPageViewModel : ViewModelBase
     {
         _countdown.Ticked -= OnCountdownTicked;
         _countdown.Completed -= OnCountdownCompleted;
+    }
+
+    private void ResumeCountdown()
+    {
+        UnloadAsync();
+        _countdown.Ticked += OnCountdownTicked;
+        _countdown.Completed += OnCountdownCompleted;
+        if (_countdown.EndDate <= DateTime.Now) OnCountdownCompleted();
     }
 
     private void OnCountdownTicked()
