@@ -70,6 +70,7 @@ public class JobsFTests
         app.Do("back");
         // The player's position comes back to the post, for the next play.
         Assert.Equal(TimeSpan.FromSeconds(42), post.Position);
+        Assert.Equal("00:00:42.000000", (string)Server("events/post-0002/")["reproduction_time"]);
 
         // A podcast plays in its post: the time left runs down while it plays and stands still once paused.
         app.Do("back");

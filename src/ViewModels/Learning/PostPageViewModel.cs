@@ -274,6 +274,7 @@ public class PostPageViewModel : ViewModelBase
                 if (parameters.ContainsKey("SessionTime"))
                 {
                     Position = parameters.GetValue<TimeSpan>("SessionTime");
+                    await RunSafe(UpdateEvents(true), false);
                 }
 
                 User = GetUserLocal();
