@@ -267,9 +267,9 @@ public class PostQuizPageViewModel : ViewModelBase
     {
         if (forward)
         {
-            if (IsFinishQuiz)
+            if (IsFinishQuiz || Position == TotalPages - 1)
             {
-                await CloseAction(isFinish: IsFinishQuiz);
+                await CloseAction(isFinish: true);
                 return;
             }
        
