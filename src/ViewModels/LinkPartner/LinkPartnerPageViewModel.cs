@@ -170,7 +170,7 @@ public class LinkPartnerPageViewModel:ViewModelBase
         // Each async command is wrapped in an async void lambda because DelegateCommand takes a
         // synchronous delegate; the RunSafe wrappers are where errors from those actions are
         // handled.
-        CopyInvitationCodeCommand = new DelegateCommand(async void () => await CopyInvitationCodeAction());
+        CopyInvitationCodeCommand = new DelegateCommand(async void () => await RunSafe(CopyInvitationCodeAction()));
         ChangeNotificationStatusCommand = new DelegateCommand<object>(async void (x) => 
             await RunSafe(ChangeNotificationStatusAction(x)));
         CoupleStatesSelectedCommand = new DelegateCommand<GenericModel>(CoupleStatesSelectedAction);
