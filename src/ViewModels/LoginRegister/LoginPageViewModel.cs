@@ -98,6 +98,11 @@ public class LoginPageViewModel : ViewModelBase
             return;
         }
 
+        if (messageError != null)
+        {
+            return;
+        }
+
         // Runs only after a successful login (a failed one leaves no token); the absolute
         // navigation then clears the login pages from the stack.
         if (string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token))
@@ -116,8 +121,8 @@ public class LoginPageViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Returns the message to show, or null when there is nothing to show. Null covers both success
-    /// and the failures that have already navigated to the no-connection page.
+    /// Returns the message to show, null on success, or an empty string for the failures that have
+    /// already navigated to the no-connection page.
     /// </summary>
     private async Task<string> DoVerifyRegisterOrLogin(string email, string password)
     {
@@ -141,13 +146,13 @@ public class LoginPageViewModel : ViewModelBase
         catch (TimeoutException e)
         {
             await GoToPageNoConnection("Time out in register Exception " + e.Message);
-            return null;
+            return string.Empty;
         }
         catch (Exception e)
         {
             Crashes.TrackError(e);
             await GoToPageNoConnection("Exception in register Exception " + e.Message);
-            return null;
+            return string.Empty;
         }
     }
 
