@@ -33,6 +33,7 @@ public class RegisterPageViewModel : ViewModelBase
     /// </summary>
     private bool _registerSuccessful;
     private bool _repeatedUser;
+    private bool _isRegistering;
     
     private string _email;
     public string Email
@@ -102,9 +103,14 @@ public class RegisterPageViewModel : ViewModelBase
         GoBackToLoginPageCommand = new DelegateCommand(async () => 
             await GoBackToLoginPageAction());
 
-        // The command is not guarded against re-entry, so a second tap can start another
-        // registration while one is still running.
-        RegisterCommand = new DelegateCommand(async () => await RegisterAction());
+        // The command ignores further taps while a registration is still running.
+        RegisterCommand = new DelegateCommand(async () =>
+        {
+            if (_isRegistering) return;
+            _isRegistering = true;
+            try { await RegisterAction(); }
+            finally { _isRegistering = false; }
+        });
         
         TermsAndUseCommand = new DelegateCommand(async () => 
             await NavigationUtil.OpenBrowser(Translate.Text("TermsAndUseUrl")));
