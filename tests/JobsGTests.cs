@@ -1,6 +1,7 @@
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using Plugin.Firebase.CloudMessaging;
 using Plugin.InAppBilling;
 using velvivan.Libraries.Services.ChatAI;
 using velvivan.Libraries.Session;
@@ -71,6 +72,22 @@ public class JobsGTests
         app.Do($"tap {app.Target("Welcome, Sam!") - 1}"); // the row's Delete
         Assert.Null(Held("001A"));
         Assert.DoesNotContain("Welcome, Sam!", app.Host.WaitIdle());
+    }
+
+    [Fact]
+    public void Job36_ANotificationDeliveredToAnEmptyListShowsOnIt()
+    {
+        using var app = NewUser("Ola");
+        var me = (int)ServerUser()["id"];
+        app.Do($"tap {app.Target("Notifications")}");
+        Assert.Equal("NotificationPage", app.Page.GetType().Name);
+        var sender = (string)Call(HttpMethod.Post, "auth/registration/",
+            new { email = $"s{Guid.NewGuid():N}@example.com", password1 = "x", password2 = "x", first_name = "Sam" }, "none")["key"];
+        Call(HttpMethod.Post, "notification/send/", new { code = "001A", user_id_to_send_notification = me }, sender);
+
+        // The push reaches the device, as the platform hands it to the messaging plugin.
+        app.Run(() => { CrossFirebaseCloudMessaging.Current.OnNotificationReceived(new FCMNotification("Sam", "Welcome")); return Task.CompletedTask; });
+        Assert.Contains("Welcome, Sam!", app.WaitFor("Welcome, Sam!", 15));
     }
 
     /// <summary>The assistant's chat, opened from Home.</summary>

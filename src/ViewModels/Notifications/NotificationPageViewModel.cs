@@ -252,9 +252,8 @@ public class NotificationPageViewModel : ViewModelBase
         {
             var notifications = await _userInAppNotificationsSources.Get(true);
 
-            // An empty list is never refilled here, so a refresh or reload event does nothing
-            // until LoadPage has populated the collection.
-            if (Notifications.Count == 0)
+            // A null result leaves the current list as it is.
+            if (notifications == null)
             {
                 return;
             }
