@@ -665,6 +665,10 @@ namespace velvivan.ViewModels.Purchases
             {
                 // Preselect the annual
                 ProductSelected = SubscriptionsList.Find(x => x.ProductId == "sub_annual");
+                if (ProductSelected != null)
+                {
+                    SubscriptionsList.ForEach(x => { x.Selected = x == ProductSelected; });
+                }
             }
 
             if (PaywallType == SubscriptionTypeEnum.Charity)
@@ -1068,6 +1072,7 @@ namespace velvivan.ViewModels.Purchases
             // grouped "month", with the monthly plan preselected.
             IEnumerable<ProductModel> charitySubscriptions = AllSubscriptionsList.Where(x => x.GroupId == "month");
             ProductSelected = AllSubscriptionsList.Find(x => x.ProductId == "sub_month");
+            AllSubscriptionsList.ForEach(x => { x.Selected = false; });
             ProductSelected.Selected = true;
 
             SubscriptionsListCharity = new List<ProductModel>(charitySubscriptions);
