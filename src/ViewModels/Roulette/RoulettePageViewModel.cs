@@ -145,6 +145,7 @@ namespace velvivan.ViewModels.Roulette
             {
                 Spin = true;
                 SpinButtonEnable = false;
+                Award = null;
 
                 // Without a partner link, the wheel still animates for 3 seconds before the link
                 // page opens, so the tap gets visible feedback.
@@ -185,8 +186,8 @@ namespace velvivan.ViewModels.Roulette
                 SpinButtonEnable = true;
             }
 
-            // Award stays null when no spin happened or the request failed. It is not cleared
-            // between spins, so a later failed spin can show the previous award again.
+            // Award stays null when no spin happened or the request failed. It is cleared at
+            // the start of each spin, so a previous award is not shown again.
             if (Award == null)
             {
                 Spin = false;
