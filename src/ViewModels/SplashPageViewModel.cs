@@ -154,10 +154,18 @@ namespace velvivan.ViewModels
         {
             // Both tasks run on the main thread, and their errors stay inside this lambda.
             MainThread.BeginInvokeOnMainThread(async () => {
-                await Task.WhenAll(
-                    SetEvents(),
-                    GetAndUpdateFcmToken()
-                );
+                try
+                {
+                    await Task.WhenAll(
+                        SetEvents(),
+                        GetAndUpdateFcmToken()
+                    );
+                }
+                catch (Exception e)
+                {
+                    Crashes.TrackError(e);
+                    LocalEnv.Instance.Log.Error("Error running initial background tasks", e);
+                }
             });
 
             SetCounterBadge();
