@@ -194,7 +194,7 @@ public partial class ResponseTemplate : TemplatedView,IDisposable
             defaultValue: null,
             defaultBindingMode: BindingMode.OneWay,
             validateValue: null,
-            propertyChanged: OnAnswerChanged);
+            propertyChanged: null);
 
     public string CoupleAnswer
     {
