@@ -57,7 +57,8 @@ public partial class InitiationCard : TemplatedView, IDisposable
     }
 
     public static readonly BindableProperty UserFirstNameProperty =
-        BindableProperty.Create(nameof(UserFirstName), typeof(string), typeof(InitiationCard), defaultBindingMode: BindingMode.TwoWay);
+        BindableProperty.Create(nameof(UserFirstName), typeof(string), typeof(InitiationCard), defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: UserFirstNamePropertyChanged);
 
     public string TitleWithUserName
     {
@@ -113,8 +114,15 @@ public partial class InitiationCard : TemplatedView, IDisposable
             return;
         }
 
-        // The title is only worked out when Card changes; a later change to UserFirstName leaves
-        // the old title in place until another card is set.
+        // The title is worked out when Card changes, and again when UserFirstName changes.
+        control.TitleWithUserName = GetTitleWithUserName(control);
+    }
+
+    static void UserFirstNamePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is not InitiationCard control || control.Card is null)
+            return;
+
         control.TitleWithUserName = GetTitleWithUserName(control);
     }
 
