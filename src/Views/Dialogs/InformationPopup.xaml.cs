@@ -75,12 +75,14 @@ namespace velvivan.Views.Dialogs
                         ButtonGrid.SetColumnSpan(PrimaryButton, 2);
                         ButtonGrid.SetRow(PrimaryButton, 0);
                     }
-                    // When a secondary button exists, the primary again spans both columns, so in
-                    // the shown code the two never sit side by side.
+                    // When a secondary button exists and buttons are not centred, the primary takes
+                    // column 0 and the secondary column 1, so the two sit side by side.
                     if (!string.IsNullOrEmpty(popupParameters.SecondaryButtonText))
                     {
                         ButtonGrid.SetColumn(PrimaryButton, 0);
-                        ButtonGrid.SetColumnSpan(PrimaryButton, 2);
+                        ButtonGrid.SetColumnSpan(PrimaryButton, popupParameters.CenterButtons ? 2 : 1);
+                        if (!popupParameters.CenterButtons)
+                            ButtonGrid.SetColumn(SecondaryButtonText, 1);
                     }
                 }
                 // The secondary button is shown even without a primary one; ButtonGrid is made
