@@ -26,6 +26,7 @@ public partial class MePage : ContentPage
         AppBarSave.IsVisible = false;
         UpdateAppBar(false);
         
+        ViewModel.ViewIsDisappearing = false;
         CheckUserStatus();
         base.OnAppearing();
     }
