@@ -266,7 +266,7 @@ public partial class HistoryCardTemplate : TemplatedView
             if (IsOwnAnswer == value)
                 return;
 
-            SetValue(IsOwnAnswerProperty, value);
+            SetValue(IsOwnAnswerProperty, value ?? false);
             OnPropertyChanged();
         }
     }
