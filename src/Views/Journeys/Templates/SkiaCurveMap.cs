@@ -26,7 +26,8 @@ namespace velvivan.Views.Journeys.Templates
                 typeof(Color),
                 typeof(MapItemTemplate),
                 defaultValue: Color.FromArgb("#F6F3F0"),
-                defaultBindingMode: BindingMode.TwoWay);
+                defaultBindingMode: BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => (bindable as SkiaCurveMap)?.InvalidateSurface());
 
         public bool IsRotate
         {
@@ -46,7 +47,8 @@ namespace velvivan.Views.Journeys.Templates
                 typeof(bool),
                 typeof(MapItemTemplate),
                 defaultValue: false,
-                defaultBindingMode: BindingMode.TwoWay);
+                defaultBindingMode: BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => (bindable as SkiaCurveMap)?.InvalidateSurface());
 
         protected override void OnPaintSurface(SKPaintSurfaceEventArgs args)
         {
