@@ -40,6 +40,8 @@ public class RouletteView: FFImageLoading.Svg.Maui.SvgCachedImage
             animation.Commit(control, "rotate", 16, rotationTime, Easing.SpringIn,
                 (s, e) =>
                 {
+                    if (e)
+                        return;
                     // Runs after the first stage finishes and continues from 1080 to 1800, two
                     // more turns over 3.5 s.
                     Animation snd = new Animation(v => control.Rotation = v, 1080.0, 1800.0);
@@ -49,6 +51,8 @@ public class RouletteView: FFImageLoading.Svg.Maui.SvgCachedImage
                     StartVibrationEffect((int)rotationTime / 8);
                     snd.Commit(control, "rotate", 16, rotationTime, Easing.Linear, (ss, se) =>
                     {
+                        if (se)
+                            return;
                         // The last stage covers one turn in 4.5 s, so it is the slowest.
                         Animation rem = new Animation(v => control.Rotation = v, 1800.0, 2160.0);
                         rotationTime = 4500;
