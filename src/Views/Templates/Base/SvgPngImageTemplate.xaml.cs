@@ -194,11 +194,15 @@ public partial class SvgPngImageTemplate : ContentView, IDisposable
 	}
 	static void OnSourceChanged(BindableObject bindable, object oldValue, object newValue)
 	{
-		// A null source returns here, so clearing Source leaves the previous picture and
-		// visibility in place.
-		if (bindable is not SvgPngImageTemplate imageTemplate
-			|| newValue is not string source)
+		// A null source clears both views and keeps the visibility in place.
+		if (bindable is not SvgPngImageTemplate imageTemplate)
 			return;
+		if (newValue is not string source)
+		{
+			imageTemplate.ImagePlain.Source = null;
+			imageTemplate.ImageSvg.Source = null;
+			return;
+		}
 
 		// Both views get the same source, so switching between vector and bitmap only needs a
 		// visibility change.
