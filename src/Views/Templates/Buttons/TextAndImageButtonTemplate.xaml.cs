@@ -88,14 +88,34 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
   /// </summary>
   public TextAndImageButtonTemplate() => this.InitializeComponent();
 
+  private bool _hasLightColours;
+  private Color _lightTextColour;
+  private Color _lightBackgroundColour;
+  private Brush _lightStroke;
+
   private static void OnThemeChanged(BindableObject bindable, object oldValue, object newValue)
   {
     if (!(bindable is TextAndImageButtonTemplate template && newValue is TextAndImageButtonTemplate.ThemeMode themeMode))
       return;
     if (themeMode == TextAndImageButtonTemplate.ThemeMode.Light)
+    {
+      if (template._hasLightColours)
+      {
+        template.TitleView.TextColor = template._lightTextColour;
+        ((View) template.ButtonBase).BackgroundColor = template._lightBackgroundColour;
+        template.ButtonBase.Stroke = template._lightStroke;
+      }
       return;
-    // Only Dark gets here. Light returns early and leaves the Gray200 stroke and default colours
-    // from the XAML as they are.
+    }
+    // Only Dark gets here. Light puts back the Gray200 stroke and default colours from the XAML
+    // that were saved before the first switch to Dark.
+    if (!template._hasLightColours)
+    {
+      template._lightTextColour = template.TitleView.TextColor;
+      template._lightBackgroundColour = ((View) template.ButtonBase).BackgroundColor;
+      template._lightStroke = template.ButtonBase.Stroke;
+      template._hasLightColours = true;
+    }
     template.TitleView.TextColor = Colors.White;
     ((View) template.ButtonBase).BackgroundColor = Colors.Black;
     template.ButtonBase.Stroke = (Brush) Colors.Black;
