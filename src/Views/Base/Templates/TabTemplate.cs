@@ -94,7 +94,7 @@ namespace velvivan.Views.Base.Templates
 		/// </summary>
 		public object CommandParameter
 		{
-			get => (object) GetValue(TabTemplate.CommandParameterProperty);
+			get => GetValue(TabTemplate.CommandParameterProperty);
 			set
 			{
 				// Object.Equals lets a boxed value equal to the current parameter skip the store.

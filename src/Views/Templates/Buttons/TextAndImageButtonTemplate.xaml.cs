@@ -13,7 +13,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
     Dark = 1
   }
 
-  public static readonly BindableProperty ThemeProperty = BindableProperty.Create(nameof(Theme), typeof(TextAndImageButtonTemplate.ThemeMode), typeof(TextAndImageButtonTemplate), defaultValue: ((object) TextAndImageButtonTemplate.ThemeMode.Light), defaultBindingMode: BindingMode.OneWay, propertyChanged: new BindableProperty.BindingPropertyChangedDelegate(OnThemeChanged));
+  public static readonly BindableProperty ThemeProperty = BindableProperty.Create(nameof(Theme), typeof(TextAndImageButtonTemplate.ThemeMode), typeof(TextAndImageButtonTemplate), defaultValue: TextAndImageButtonTemplate.ThemeMode.Light, defaultBindingMode: BindingMode.OneWay, propertyChanged: new BindableProperty.BindingPropertyChangedDelegate(OnThemeChanged));
   public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof (Title), typeof (string), typeof (TextAndImageButtonTemplate), propertyChanged: new BindableProperty.BindingPropertyChangedDelegate(OnTitleChanged));
   public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof (Source), typeof (string), typeof (TextAndImageButtonTemplate), propertyChanged: new BindableProperty.BindingPropertyChangedDelegate(OnSourceChanged));
   public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof (Command), typeof (ICommand), typeof (TextAndImageButtonTemplate), propertyChanged: new BindableProperty.BindingPropertyChangedDelegate(OnCommandChanged));
@@ -27,7 +27,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
       // Setting the current value again writes nothing and raises no change.
       if (this.Theme == value)
         return;
-      this.SetValue(TextAndImageButtonTemplate.ThemeProperty, (object) value);
+      this.SetValue(TextAndImageButtonTemplate.ThemeProperty, value);
       this.OnPropertyChanged(nameof (Theme));
     }
   }
@@ -41,7 +41,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
       // stored.
       if (string.Equals(this.Title, value, StringComparison.Ordinal))
         return;
-      this.SetValue(TextAndImageButtonTemplate.TitleProperty, (object) value);
+      this.SetValue(TextAndImageButtonTemplate.TitleProperty, value);
       this.OnPropertyChanged(nameof (Title));
     }
   }
@@ -53,7 +53,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
     {
       if (string.Equals(this.Source, value, StringComparison.Ordinal))
         return;
-      this.SetValue(TextAndImageButtonTemplate.SourceProperty, (object) value);
+      this.SetValue(TextAndImageButtonTemplate.SourceProperty, value);
       this.OnPropertyChanged(nameof (Source));
     }
   }
@@ -63,9 +63,9 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
     get => (ICommand) this.GetValue(TextAndImageButtonTemplate.CommandProperty);
     set
     {
-      if (object.Equals((object) this.Command, (object) value))
+      if (object.Equals(this.Command, value))
         return;
-      this.SetValue(TextAndImageButtonTemplate.CommandProperty, (object) value);
+      this.SetValue(TextAndImageButtonTemplate.CommandProperty, value);
       this.OnPropertyChanged(nameof (Command));
     }
   }
@@ -102,7 +102,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
       if (template._hasLightColours)
       {
         template.TitleView.TextColor = template._lightTextColour;
-        ((View) template.ButtonBase).BackgroundColor = template._lightBackgroundColour;
+        template.ButtonBase.BackgroundColor = template._lightBackgroundColour;
         template.ButtonBase.Stroke = template._lightStroke;
       }
       return;
@@ -112,13 +112,13 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
     if (!template._hasLightColours)
     {
       template._lightTextColour = template.TitleView.TextColor;
-      template._lightBackgroundColour = ((View) template.ButtonBase).BackgroundColor;
+      template._lightBackgroundColour = template.ButtonBase.BackgroundColor;
       template._lightStroke = template.ButtonBase.Stroke;
       template._hasLightColours = true;
     }
     template.TitleView.TextColor = Colors.White;
-    ((View) template.ButtonBase).BackgroundColor = Colors.Black;
-    template.ButtonBase.Stroke = (Brush) Colors.Black;
+    template.ButtonBase.BackgroundColor = Colors.Black;
+    template.ButtonBase.Stroke = Colors.Black;
   }
 
   private static void OnTitleChanged(BindableObject bindable, object oldValue, object newValue)
@@ -136,7 +136,7 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
       return;
     // MAUI's implicit string-to-ImageSource conversion turns the string into a file or URI image
     // source.
-    template.ImageView.Source = (ImageSource) source;
+    template.ImageView.Source = source;
   }
 
   private static void OnCommandChanged(BindableObject bindable, object oldValue, object newValue)
@@ -159,5 +159,5 @@ public partial class TextAndImageButtonTemplate : ContentView, IDisposable
   /// <summary>
   /// Dispose only writes null to Command. It releases nothing else.
   /// </summary>
-  public void Dispose() => this.Command = (ICommand) null;
+  public void Dispose() => this.Command = null;
 }
