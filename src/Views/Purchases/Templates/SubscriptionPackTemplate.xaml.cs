@@ -80,17 +80,17 @@ namespace velvivan.Views.Purchases.Templates {
         }
 
         /// <summary>
-        /// The card is the control template built by dh; its bindings all read the properties
+        /// The card is the control template built by CardLoader; its bindings all read the properties
         /// above.
         /// </summary>
         public SubscriptionPackTemplate() {
-            ControlTemplate = new ControlTemplate(new dh { root = this }.LoadDataTemplate);
+            ControlTemplate = new ControlTemplate(new CardLoader { root = this }.LoadDataTemplate);
         }
 
         /// <summary>
         /// Builds one promotion item of the card's promotions list.
         /// </summary>
-        private sealed class di {
+        private sealed class PromotionLoader {
 
             internal SubscriptionPackTemplate root;
 
@@ -101,7 +101,7 @@ namespace velvivan.Views.Purchases.Templates {
             }
         }
 
-        private sealed partial class dh {
+        private sealed partial class CardLoader {
 
             internal SubscriptionPackTemplate root;
 
@@ -236,7 +236,7 @@ namespace velvivan.Views.Purchases.Templates {
                 // Each promotion item is built by its own loader that shares root. Its
                 // parentValues are assigned after the DataTemplate is created, because the chain
                 // must include the template itself.
-                var promotionLoader = new di { root = root };
+                var promotionLoader = new PromotionLoader { root = root };
                 var promotionTemplate = new DataTemplate(promotionLoader.LoadDataTemplate);
                 // The order is the new elements, innermost first, then the inherited parentValues,
                 // so the promotion template sees its ancestor chain from nearest to root.
