@@ -54,9 +54,8 @@ namespace velvivan.Models.Notification
         {
             try
             {
-                // Id must be set before UpdateDataAndInvalidateCache runs, since both the patch
-                // URL and the invalidated key read it.
-                Id = id;
+                // Id is set with the lock held, right before UpdateDataAndInvalidateCache, since
+                // both the patch URL and the invalidated key read it.
                 var data = new Dictionary<string, object>()
                 {
                     { "state", state }
@@ -111,7 +110,6 @@ namespace velvivan.Models.Notification
         {
             try
             {
-                Id = id;
                 // Clearing the "new" flag on the server is what marks the notification as read.
                 var data = new Dictionary<string, object>()
                 {
