@@ -272,12 +272,8 @@ public class PostQuizPageViewModel : ViewModelBase
                 await CloseAction(isFinish: true);
                 return;
             }
-       
-            if (Position == TotalPages - 1)
-                return;
-        
-            if (Position != TotalPages - 1)
-                Position++;
+
+            Position++;
         }
         else
         {
