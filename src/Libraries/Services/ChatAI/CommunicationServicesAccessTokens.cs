@@ -28,7 +28,7 @@ namespace velvivan.Libraries.Services.ChatAI
         private CommunicationIdentityClient InitializeClient()
         {
             return new CommunicationIdentityClient(new Uri("https://chat-service.example/"),
-                new AzureKeyCredential("<ACS_ACCESS_KEY>"));
+                new AzureKeyCredential(System.Environment.GetEnvironmentVariable("ACS_ACCESS_KEY") ?? "<ACS_ACCESS_KEY>"));
         }
 
         public async Task<string> CreateIdentity()

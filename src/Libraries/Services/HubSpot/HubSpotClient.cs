@@ -10,7 +10,7 @@ namespace velvivan.Libraries.Services.HubSpot;
 public class HubSpotClient
 {
     private const string Bearer = "Bearer";
-    private const string AccessToken = "YOUR_HUBSPOT_ACCESS_TOKEN";
+    private static readonly string AccessToken = System.Environment.GetEnvironmentVariable("HUBSPOT_ACCESS_TOKEN") ?? "YOUR_HUBSPOT_ACCESS_TOKEN";
     
     /// <summary>
     /// Each call returns a new client. Callers create one per request. The HUBSPOT_URL setting, where set,
