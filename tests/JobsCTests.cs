@@ -120,6 +120,15 @@ public class JobsCTests
         app.WaitFor("Send feedback", 40);
         app.Tap("Send feedback");
         Assert.StartsWith("email to info@company.example: App feedback", Assert.Single(app.Said));
+        Assert.Equal(2, (int)Assert.Single(Server("rate_dialogs/")["results"])["id"]);
+
+        // The next one's secondary button is no action: its primary button rates the app, and it is marked done too.
+        app.Restart();
+        app.WaitFor("Hello Ana");
+        app.Do("tap 1");
+        app.WaitFor("Not now", 40);
+        app.Tap("Rate the app");
+        Assert.Contains("play.google.com", app.Said.Last());
         Assert.Empty(Server("rate_dialogs/")["results"]);
     }
 

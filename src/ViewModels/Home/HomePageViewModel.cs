@@ -377,9 +377,8 @@ public class HomePageViewModel : ViewModelBase
                 parameters.Add("users_ready", userId);
             }
 
-            // When IsSecondaryButtonAction is true the primary button goes to "RateApp"; when
-            // false neither button sets a screen, so nothing is opened or updated.
-            if (popupDismissed.Action && rateDialog.IsSecondaryButtonAction)
+            // The primary button goes to "RateApp" whether or not the secondary button is an action.
+            if (popupDismissed.Action)
             {
                 screenName = "RateApp";
                 parameters.Add("users_ready", userId);
