@@ -81,6 +81,14 @@ public sealed class AppDriver : IDisposable
         Host.WaitIdle();
     }
 
+    /// <summary>Ends the app's session on the server, as a log-out elsewhere does, so the server refuses what the app sends next.</summary>
+    public void EndSessionOnServer()
+    {
+        using var http = new HttpClient();
+        http.DefaultRequestHeaders.Add("Authorization", "Token " + LocalEnv.Instance.CurrentSession.Token);
+        http.PostAsync(Environment.GetEnvironmentVariable("APP_SERVER_URL") + "/api/auth/logout/", null).GetAwaiter().GetResult();
+    }
+
     public Page Page => Host.CurrentPage;
 
     /// <summary>The first page of the window's navigation stack, under whatever was pushed on it.</summary>

@@ -149,6 +149,17 @@ public class JobsETests
     }
 
     [Fact]
+    public void ASelfEvaluationTheServerRefusesShowsAnError()
+    {
+        using var app = NewCouple(balanced: true);
+        OpenJourney(app);
+        app.Tap("Self-evaluation");
+        for (var i = 0; i < 3; i++) app.Tap("Agree");
+        app.EndSessionOnServer();
+        Assert.Contains("There was an error", app.Tap("Finish"));
+    }
+
+    [Fact]
     public void SelfEvaluationIsSavedAndOpensTheFirstLevel()
     {
         using var app = NewCouple(balanced: true);

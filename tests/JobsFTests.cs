@@ -110,6 +110,19 @@ public class JobsFTests
     }
 
     [Fact]
+    public void AQuizAnswerTheServerRefusesShowsAnError()
+    {
+        using var app = NewUser();
+        OpenExplore(app);
+        app.Tap("What is your love style?");
+        app.Tap("Take the quiz");
+        app.Tap("Let's go");
+        app.EndSessionOnServer();
+        Assert.Contains("Check your internet connection", app.Tap("Talk"));
+        app.Do("tap 1");
+    }
+
+    [Fact]
     public void SavePostsAndSeeTheSavedList()
     {
         using var app = NewUser(premium: true);

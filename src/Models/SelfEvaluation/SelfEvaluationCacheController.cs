@@ -61,7 +61,7 @@ namespace velvivan.Models.SelfEvaluation
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, so callers can't tell if it failed. The cache isn't
+        /// Errors are logged and rethrown, so callers can tell if it failed. The cache isn't
         /// invalidated.
         /// </summary>
         public async Task SendAnswers(int categoryId, Dictionary<string, object> model)
@@ -75,10 +75,12 @@ namespace velvivan.Models.SelfEvaluation
             catch (RestUtils.BadRequestException e)
             {
                 LocalEnv.Instance.Log.Error($"BadRequestException in SelfEvaluationCacheController.SendAnswers: {e.Message}");
+                throw;
             }
             catch (Exception e) 
             {
                 LocalEnv.Instance.Log.Error($"Exception in SelfEvaluationCacheController.SendAnswers: {e.Message}");
+                throw;
             }
         }
     }

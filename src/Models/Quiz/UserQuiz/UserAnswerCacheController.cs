@@ -55,8 +55,7 @@ public class UserAnswerCacheController : CacheItemController<IEnumerable<UserAns
     {
         try
         {
-            // Errors are logged and swallowed, so the caller cannot tell whether the post
-            // succeeded.
+            // Errors are logged and rethrown, so the caller can tell the answer was not saved.
             await RestUtils.SimplePost(RestApi.CreateClient(), UrlConstants.USER_ANSWER, new Dictionary<string, object>{
                 {"answer", answerQuizModel.Id}
             });
@@ -64,6 +63,7 @@ public class UserAnswerCacheController : CacheItemController<IEnumerable<UserAns
         {
             Crashes.TrackError(ex);
             LocalEnv.Instance.Log.Error("Exception in CreateUserAnswer: "+ex.Message);
+            throw;
         }
     }
     
