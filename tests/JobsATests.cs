@@ -2,7 +2,9 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using velvivan.Constants.Enums;
 using velvivan.Libraries.Session;
+using velvivan.Models.Product;
 using velvivan.Models.User;
 using velvivan.Views;
 using velvivan.Views.Home;
@@ -202,6 +204,18 @@ public class JobsATests
         Assert.IsType<WelcomePage>(app.Page);
         Assert.True(string.IsNullOrEmpty(LocalEnv.Instance.CurrentSession.Token));
         Assert.Equal(HttpStatusCode.Unauthorized, (await Get("auth/user/", key)).Status);
+    }
+
+    [Fact]
+    public void ProductsAskedForWithoutASiteAreTheWholeListAfterTheStoresSite()
+    {
+        using var app = AppDriver.LoggedIn("ana@example.com");
+        // The store's products (site 0) are subscriptions; the whole list, which the unsubscribe form asks for, holds the roulette's too.
+        app.Run(async () =>
+        {
+            Assert.All(await app.Resolve<IProductSource>().Get(0, true), p => Assert.Equal(ProductTypeEnum.Subscription, p.ProductType));
+            Assert.Contains(await app.Resolve<IProductSource>().Get(), p => p.ProductType != ProductTypeEnum.Subscription);
+        });
     }
 
     [Fact]

@@ -45,8 +45,8 @@ namespace velvivan.Models.Product
                     Invalidate();
                 }
 
-                // QueryParams persists between calls. A call with no site keeps the last site
-                // filter, and a change of site clears the cached list so it matches the filter.
+                // QueryParams persists between calls. A first or changed site, or no site, clears the
+                // cached list, which a call with another filter may have filled, so it matches.
                 if (site != null)
                 {
                     if (QueryParams == null || !Equals(QueryParams["product_site"], site))
@@ -57,6 +57,11 @@ namespace velvivan.Models.Product
                     {
                         { "product_site", site }
                     };
+                }
+                else
+                {
+                    Invalidate();
+                    QueryParams = null;
                 }
 
                 // GetData is synchronous, so it runs on the thread pool to keep the caller's
