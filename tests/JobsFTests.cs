@@ -119,7 +119,6 @@ public class JobsFTests
         app.Tap("Let's go");
         app.EndSessionOnServer();
         Assert.Contains("Check your internet connection", app.Tap("Talk"));
-        app.Do("tap 1");
     }
 
     [Fact]

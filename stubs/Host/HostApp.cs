@@ -34,8 +34,9 @@ public sealed class HostApp : IPlatformApplication
     public static HostApp Start(HostOptions options)
     {
         var host = new HostApp();
-        // A fresh start shows no popups: those an app started earlier in this process left open are dropped, unanswered.
+        // A fresh start shows no popups or alerts: those an app started earlier in this process left open are dropped, unanswered.
         ((System.Collections.IList)typeof(PopupExtensions).GetField("openPopups", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+        ((System.Collections.IList)typeof(UserDialogs).GetField("alerts", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(UserDialogs.Instance)!).Clear();
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(options.StoreFile))!);
         AppContext.SetData("Azure.Communication.StoreFile", Path.ChangeExtension(Path.GetFullPath(options.StoreFile), ".chat.json"));
         host.Essentials = new Essentials(options.StoreFile, options.Offline, options.Say, options.Ask);
